@@ -1,0 +1,11 @@
+using System;
+
+namespace webapi2.api
+{
+    [Serializable]
+    class SomeClass
+    {
+        public int Id;
+        public string Text;
+    }
+}
