@@ -14,10 +14,10 @@ namespace MyApplication.Licensing
         public LicenseStatus Status { get; set; }
 
         /// <summary>
-        /// Only Trial and Valid allow the program to run. Every other status, including Error,
+        /// Only Trial and Licensed allow the program to run. Every other status, including Error,
         /// blocks it.
         /// </summary>
-        public bool CanRun => Status == LicenseStatus.Trial || Status == LicenseStatus.Valid;
+        public bool CanRun => Status == LicenseStatus.Trial || Status == LicenseStatus.Licensed;
 
         public int DaysRemaining { get; set; }
 
