@@ -3044,9 +3044,9 @@ namespace customcntrol
         }
 
         /// <summary>
-        /// Read-modify-write of web\App_Data\{id}.json. The file must be a JSON array, and only the
-        /// first object is changed. A missing file is skipped silently. Calls from several threads
-        /// can interleave and lose one another's update.
+        /// Read-modify-write of web\App_Data\{id}.json, which holds one object. A missing file is
+        /// skipped silently. Calls from several threads can interleave and lose one another's
+        /// update.
         /// </summary>
         private void changesetting(int id, string type, string status)
         {
@@ -3059,7 +3059,7 @@ namespace customcntrol
                     string settings = System.IO.File.ReadAllText(settingfile);
                     dynamic jsonObj = JsonConvert.DeserializeObject(settings);
 
-                    jsonObj[0][type] = status;
+                    jsonObj[type] = status;
                     string strResultJson = Convert.ToString(JsonConvert.SerializeObject(jsonObj, Newtonsoft.Json.Formatting.Indented));
 
                     System.IO.File.WriteAllText(settingfile, strResultJson);
@@ -3073,7 +3073,7 @@ namespace customcntrol
 
 
         /// <summary>
-        /// Sets all five dashboard status fields of the first object to the same value.
+        /// Sets all five dashboard status fields of the object to the same value.
         /// </summary>
         private void changestatus(int id, string status)
         {
@@ -3086,11 +3086,11 @@ namespace customcntrol
                     string settings = System.IO.File.ReadAllText(settingfile);
                     dynamic jsonObj = JsonConvert.DeserializeObject(settings);
 
-                    jsonObj[0]["black_status"] = status;
-                    jsonObj[0]["freeze_status"] = status;
-                    jsonObj[0]["audio_status"] = status;
-                    jsonObj[0]["io_status"] = status;
-                    jsonObj[0]["pixel_status"] = status;
+                    jsonObj["black_status"] = status;
+                    jsonObj["freeze_status"] = status;
+                    jsonObj["audio_status"] = status;
+                    jsonObj["io_status"] = status;
+                    jsonObj["pixel_status"] = status;
                     string strResultJson = Convert.ToString(JsonConvert.SerializeObject(jsonObj, Newtonsoft.Json.Formatting.Indented));
 
                     System.IO.File.WriteAllText(settingfile, strResultJson);

@@ -536,6 +536,18 @@ namespace gstreamer15
                         prom2.isalarm = isalarm;
                         this.Controls.Add(prom2);
                     }
+                    else if (srctype[cellIndex].ToUpper() == "RTSP")
+                    {
+                        customcntrol.custompanelrtsp prom2 = new customcntrol.custompanelrtsp();
+                        prom2.Name = "vv" + cellCfg.Row + cellCfg.Column;
+                        prom2.Bounds = new Rectangle(x, y, w, h);
+                        if (h < 200)
+                        {
+                            prom2.audiometer.LEDCount = 20;
+                        }
+                        prom2.isalarm = isalarm;
+                        this.Controls.Add(prom2);
+                    }
                     else if (srctype[cellIndex].ToUpper() == "HLS")
                     {
                         customcntrol.custompanelhls prom2 = new customcntrol.custompanelhls();
@@ -668,6 +680,11 @@ namespace gstreamer15
                         customcntrol.custompanelrtmp prom2 = (customcntrol.custompanelrtmp)this.Controls.Find("vv" + cellCfg.Row + cellCfg.Column, true)[0];
                         // RTMP, HLS and SRT panels take no program or interface data, only path,
                         // name and index.
+                        prom2.startview(channelpath[cellIndex], channelname[cellIndex], cellIndex);
+                    }
+                    else if (srctype[cellIndex].ToUpper() == "RTSP")
+                    {
+                        customcntrol.custompanelrtsp prom2 = (customcntrol.custompanelrtsp)this.Controls.Find("vv" + cellCfg.Row + cellCfg.Column, true)[0];
                         prom2.startview(channelpath[cellIndex], channelname[cellIndex], cellIndex);
                     }
                     else if (srctype[cellIndex].ToUpper() == "HLS")

@@ -391,8 +391,9 @@ namespace gstreamer15
             else if (result.SmoothedIndex <= PixelThreshold - 0.20)
             {
                 _pixelizedFrameCount = 0;
-                result.Pixelized = false;
+                _pixelizationAlarm = false;
             }
+            result.Pixelized = _pixelizationAlarm;
 
             // Counts skipped samples, both edges and ignore regions, against the full pixel count.
             // Sampling skips most pixels, so this is far below the real fraction of the area.

@@ -10,7 +10,7 @@ namespace gstreamer15
         {
             try
             {
-                string strkey = "YOUR_ENCRYPTION_KEY";
+                string strkey = @"ENCRYPTION_KEY_PLACEHOLDER";
                 TripleDESCryptoServiceProvider DES = new TripleDESCryptoServiceProvider();
                 MD5CryptoServiceProvider hashMD5 = new MD5CryptoServiceProvider();
                 DES.Key = hashMD5.ComputeHash(ASCIIEncoding.ASCII.GetBytes(strkey));
@@ -28,7 +28,7 @@ namespace gstreamer15
         {
             try
             {
-                string strkey = "YOUR_ENCRYPTION_KEY";
+                string strkey = @"ENCRYPTION_KEY_PLACEHOLDER";
                 TripleDESCryptoServiceProvider DES = new TripleDESCryptoServiceProvider();
                 MD5CryptoServiceProvider hashMD5 = new MD5CryptoServiceProvider();
                 DES.Key = hashMD5.ComputeHash(ASCIIEncoding.ASCII.GetBytes(strkey));
