@@ -698,7 +698,7 @@ namespace customcntrol
             this.lbl1.AutoSize = false;
             this.lbl1.NewText = "";
             this.lbl1.ForeColor = Color.Red;
-            this.lbl1.RotateAngle = -90.0f;
+            this.lbl1.RotateAngle = -90;
             this.lbl1.Size = new System.Drawing.Size(25, 80);
             this.lbl1.Location = new System.Drawing.Point(490, 12);
 
@@ -706,7 +706,7 @@ namespace customcntrol
             this.lbl2.AutoSize = false;
             this.lbl2.NewText = "";
             this.lbl2.ForeColor = Color.Blue;
-            this.lbl2.RotateAngle = -90.0f;
+            this.lbl2.RotateAngle = -90;
             this.lbl2.Size = new System.Drawing.Size(25, 80);
             this.lbl2.Location = new System.Drawing.Point(503, 12);
 
