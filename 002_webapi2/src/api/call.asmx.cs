@@ -129,7 +129,7 @@ namespace webapi2.api
         public string getstream()
         {
 
-            string fpath = Server.MapPath(@"~\App_data");
+            string fpath = Server.MapPath("~/App_Data");
             string basePath = Server.MapPath("~");
             string parent = Path.GetFullPath(Path.Combine(basePath, @"..\"));
             string chstr = "";
@@ -249,9 +249,9 @@ namespace webapi2.api
                 {
                     File.Delete(path);
                 }
-                if (File.Exists(Server.MapPath(@"~\App_data") + "\\" + id + ".json"))
+                if (File.Exists(Server.MapPath("~/App_Data") + "\\" + id + ".json"))
                 {
-                    File.Delete(Server.MapPath(@"~\App_data") + "\\" + id + ".json");
+                    File.Delete(Server.MapPath("~/App_Data") + "\\" + id + ".json");
                 }
                 resst = "{\"status\":true,\"message\":\"Command execute successfully\"}";
             }
@@ -767,7 +767,7 @@ namespace webapi2.api
 
         private void changesetting(string id, string sourcetype, string source,string chname)
         {
-            string filepath = Server.MapPath(@"~\App_data\") + id + ".json";
+            string filepath = Server.MapPath("~/App_Data/") + id + ".json";
             if (File.Exists(filepath))
             {
                 var str = File.ReadAllText(filepath);

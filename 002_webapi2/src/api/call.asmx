@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="call.asmx.cs" Class="webapi2.api.call" %>
