@@ -23,6 +23,7 @@ stop() {
     rm -f "$ngx/fastcgi.pid" "$ngx/fastcgi.sock"
   fi
   for _ in $(seq 50); do [ -f "$ngx/nginx.pid" ] || break; sleep 0.1; done
+  rm -f "$ngx/nginx.pid"
 }
 
 case "$cmd" in
