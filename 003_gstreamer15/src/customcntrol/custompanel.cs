@@ -1,4 +1,3 @@
-using MACTrackBar;
 using System;
 using System.Collections.Generic;
 using System.Data;

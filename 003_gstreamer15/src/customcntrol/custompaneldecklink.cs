@@ -1,4 +1,3 @@
-using Gst.Base;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -17,7 +16,6 @@ using System.Timers;
 using System.Windows.Forms;
 using Gst;
 using Gst.Video;
-using Gst.Audio;
 using Newtonsoft.Json;
 using gstreamer15;
 

@@ -10,14 +10,12 @@ using System.Net.Mail;
 using System.Text;
 using System.Windows.Forms;
 using Gst;
-using Gst.Base;
 using Gst.Video;
 using System.Data.SqlClient;
 using Ernzo.WinForms.Controls;
 using System.Threading;
 using System.Diagnostics;
 using Newtonsoft.Json;
-using Gst.App;
 using System.Security.Cryptography.X509Certificates;
 using System.Net;
 using System.Net.Security;
@@ -1566,7 +1564,7 @@ namespace customcntrol
             }
         }
 
-        private void reloadpanel(Object sender, EventArgs e)
+        private void reloadpanel(object sender, EventArgs e)
         {
             try
             {

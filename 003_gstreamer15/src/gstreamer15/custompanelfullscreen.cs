@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using GtkSharp.GstreamerSharp;
 using Gst;
-using GstreamerTestApplication;
 using Gst.Video;
 using System.Threading;
 using Newtonsoft.Json;
