@@ -6,7 +6,8 @@ export MONO_IOMAP=all
 case "${1:-test}" in
   test)
     dotnet build MV.slnx -c Release -nologo -v q
-    xvfb-run -a dotnet test MV.slnx -c Release --no-build -nologo
+    # one test project at a time: the app's and the web's tests both use 127.0.0.1:5557
+    xvfb-run -a dotnet test MV.slnx -c Release --no-build -nologo -m:1
     ;;
   *) echo "usage: build.sh test"; exit 2 ;;
 esac

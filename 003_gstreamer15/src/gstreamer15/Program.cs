@@ -45,6 +45,9 @@ namespace gstreamer15
     internal class NativeMethods
     {
         public const int HWND_BROADCAST = 0xffff;
+        // With a static constructor WM_SHOWME is set on first use, not when Main is compiled (Mono
+        // has no RegisterWindowMessage).
+        static NativeMethods() { }
         /// <summary>
         /// RegisterWindowMessage returns the same id in every process for the same string, which
         /// lets the two copies agree on the message.

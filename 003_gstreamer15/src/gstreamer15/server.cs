@@ -174,6 +174,25 @@ namespace gstreamer15
             checkrtsppreocess();
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
         }
+        /// <summary>
+        /// Applies the owner's server values as Apply Changes does, without showing the dialog
+        /// (the web's reloadserver command).
+        /// </summary>
+        public void applyowner()
+        {
+            Encoder.Form1 f1 = (Encoder.Form1)this.Owner;
+            nu_rtspport.Value = f1.rtsp_port;
+            nu_rtmpport.Value = f1.rtmp_port;
+            nu_hlsport.Value = f1.hls_port;
+            nu_webrtcport.Value = f1.webrtc_port;
+            chk_rtspserver.Checked = f1.isrtspserver;
+            chk_rtsp.Checked = f1.isrtsp;
+            chk_rtmp.Checked = f1.isrtmp;
+            chk_hls.Checked = f1.ishls;
+            chk_wecrtc.Checked = f1.iswebrtc;
+            chk_remux.Checked = f1.ishlsremux;
+            btn_rtsp_Click(this, EventArgs.Empty);
+        }
         private void checkrtsppreocess()
         {
             // The server is always stopped first, so a restart picks up the new config and leaves
