@@ -85,17 +85,19 @@ namespace Gst
 
     /// <summary>
     /// The code names Windows-only elements; here they become the Debian elements doing the same job.
+    /// d3dvideosink takes any raw format, the X sinks only some: a videoconvert goes before them.
     /// </summary>
     internal static class Names
     {
         static string videoSink;
+        static readonly System.Collections.Generic.HashSet<IntPtr> sinkBins = new System.Collections.Generic.HashSet<IntPtr>();
         static readonly Regex windowsOnly = new Regex(@"(?<![\w.-])(d3dvideosink|directsoundsrc|ksvideosrc|gdiscreencapsrc)(?![\w-])");
 
-        internal static string Map(string factory)
+        static string Map(string factory)
         {
             switch (factory)
             {
-                case "d3dvideosink": return VideoSink();
+                case "d3dvideosink": return "videoconvert ! " + VideoSink();
                 case "directsoundsrc": return "pulsesrc";
                 case "ksvideosrc": return "v4l2src";
                 case "gdiscreencapsrc": return "ximagesrc";
@@ -104,6 +106,24 @@ namespace Gst
         }
 
         internal static string MapLaunch(string description) => windowsOnly.Replace(description, m => Map(m.Value));
+
+        /// <summary>gst_element_factory_make with the Windows-only names mapped (the video sink as a bin with a ghost sink pad).</summary>
+        internal static IntPtr Make(string factory, string name)
+        {
+            if (factory != "d3dvideosink") return N.gst_element_factory_make(Map(factory), name);
+            IntPtr bin = N.gst_parse_bin_from_description(Map(factory), true, out IntPtr error);
+            if (bin == IntPtr.Zero) { N.g_error_free(error); return IntPtr.Zero; }
+            if (name != null) N.gst_object_set_name(bin, name);
+            lock (sinkBins) sinkBins.Add(bin);
+            return bin;
+        }
+
+        /// <summary>Properties set on a mapped video sink bin go to the sink inside it.</summary>
+        internal static Object SinkOf(Object o)
+        {
+            lock (sinkBins) if (!sinkBins.Contains(o.Handle)) return null;
+            return ((Bin)o).GetByInterface(Video.VideoOverlayAdapter.GType);
+        }
 
         /// <summary>xvimagesink scales in hardware but needs the X server's XVideo (Xvfb has none): ximagesink then.</summary>
         static string VideoSink()
@@ -125,7 +145,7 @@ namespace Gst
     public static class ElementFactory
     {
         public static Element Make(string factoryname, string name = null) =>
-            GLib.Object.Wrap(N.gst_element_factory_make(Names.Map(factoryname), name), true) as Element;
+            GLib.Object.Wrap(Names.Make(factoryname, name), true) as Element;
     }
 
     public static class Parse
@@ -166,6 +186,11 @@ namespace Gst
             set
             {
                 IntPtr type = PropertyType(property);
+                if (type == IntPtr.Zero && Names.SinkOf(this) is Object sink)
+                {
+                    sink[property] = value;
+                    return;
+                }
                 if (type == IntPtr.Zero)
                 {
                     Console.Error.WriteLine("{0} has no property '{1}'", Name, property);

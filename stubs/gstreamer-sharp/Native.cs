@@ -101,6 +101,8 @@ namespace Gst
         [DllImport(Gst)] internal static extern void gst_mini_object_unref(IntPtr o);
         [DllImport(Gst)] internal static extern IntPtr gst_element_factory_make(string factory, string name);
         [DllImport(Gst)] internal static extern IntPtr gst_parse_launch(string desc, out IntPtr error);
+        [DllImport(Gst)] internal static extern IntPtr gst_parse_bin_from_description(string desc, bool ghost, out IntPtr error);
+        [DllImport(Gst)] internal static extern bool gst_object_set_name(IntPtr o, string name);
         [DllImport(Gst)] internal static extern IntPtr gst_pipeline_new(string name);
         [DllImport(Gst)] internal static extern bool gst_bin_add(IntPtr bin, IntPtr e);
         [DllImport(Gst)] internal static extern bool gst_bin_remove(IntPtr bin, IntPtr e);
