@@ -13,7 +13,7 @@ namespace AppTests
 {
     // Tiles play loopback streams through GStreamer, built and started the way Form19 does it
     // (new tile, Bounds, isalarm, Controls.Add; later startview).
-    public class TileTests
+    public partial class TileTests
     {
         static readonly Assembly App = typeof(gstreamer15.FreezeDetector).Assembly;
 
