@@ -7,13 +7,14 @@ namespace AppTests
     // Rules the tiles' alarms rest on (issue 7).
     public class AlarmRuleTests
     {
-        // 112x112 puts the sampled columns and rows on the 16-pixel block grid.
+        // 1280x720: a common size whose 10% margins are even numbers.
+        const int W = 1280, H = 720;
         static byte[] Frame(bool blocky)
         {
-            var f = new byte[112 * 112];
-            for (int y = 0; y < 112; y++)
-                for (int x = 0; x < 112; x++)
-                    f[y * 112 + x] = (byte)(blocky && ((x / 16 + y / 16) % 2 == 1) ? 115 : 100);
+            var f = new byte[W * H];
+            for (int y = 0; y < H; y++)
+                for (int x = 0; x < W; x++)
+                    f[y * W + x] = (byte)(blocky && ((x / 16 + y / 16) % 2 == 1) ? 115 : 100);
             return f;
         }
 
@@ -21,13 +22,13 @@ namespace AppTests
         public void PixelationAlarmRaisesAfterDurationAndClearsOnCleanFrames()
         {
             var d = new PixelizationDetector { DurationFrames = 3 };
-            Assert.False(d.Process(Frame(true), 112, 112).Pixelized);
-            Assert.False(d.Process(Frame(true), 112, 112).Pixelized);
-            Assert.True(d.Process(Frame(true), 112, 112).Pixelized);
+            Assert.False(d.Process(Frame(true), W, H).Pixelized);
+            Assert.False(d.Process(Frame(true), W, H).Pixelized);
+            Assert.True(d.Process(Frame(true), W, H).Pixelized);
 
             bool cleared = false;
             for (int i = 0; i < 20 && !cleared; i++)
-                cleared = !d.Process(Frame(false), 112, 112).Pixelized;
+                cleared = !d.Process(Frame(false), W, H).Pixelized;
             Assert.True(cleared);
         }
 

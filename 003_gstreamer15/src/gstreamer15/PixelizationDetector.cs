@@ -259,12 +259,12 @@ namespace gstreamer15
             int internalCount = 0;
             int ignoredPixels = 0;
 
-            // Skips a 10% margin on every side. At 1920 wide, columns 192 through 1727 are
-            // sampled.
-            int minX = _width / 10;
+            // Skips a 10% margin on every side. The odd margin makes the sampled columns and rows
+            // even, so the multiples of 16 are among them: at 1920 wide, columns 194 through 1726.
+            int minX = _width / 10 | 1;
             int maxX = _width - minX;
 
-            int minY = _height / 10;
+            int minY = _height / 10 | 1;
             int maxY = _height - minY;
             int stride = _stride;
 
