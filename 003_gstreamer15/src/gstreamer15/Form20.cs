@@ -120,12 +120,12 @@ namespace gstreamer15
                 Console.WriteLine("Pipeline could not be created");
             }
 
-            _pipeline.SetState(Gst.State.Playing);
             // The sync handler runs on the streaming thread, so the window handle is set before
             // the sink opens a window of its own.
             _pipeline.Bus.EnableSyncMessageEmission();
             _pipeline.Bus.SyncMessage += OnBusSyncMessage;
             _pipeline.Bus.AddWatch(OnBusMessage);
+            _pipeline.SetState(Gst.State.Playing);
 
 
 

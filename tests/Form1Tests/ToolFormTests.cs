@@ -1,0 +1,153 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Form1Tests
+{
+    // The GStreamer tool windows only the main window opens, each from its button, run as far as this
+    // machine goes (no camera, no microphone, no sound card, no network).
+    [Collection("app")]
+    public class ToolFormTests
+    {
+        readonly App app;
+
+        public ToolFormTests(App app)
+        {
+            this.app = app;
+        }
+
+        static object Field(object o, string name) =>
+            o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
+
+        static Gst.State State(object element)
+        {
+            ((Gst.Element)element).GetState(out Gst.State state, out _, 0);
+            return state;
+        }
+
+        T Open<T>(string button) where T : Form
+        {
+            return app.Ui(() =>
+            {
+                app.Find<Button>(button).PerformClick();
+                return Application.OpenForms.OfType<T>().Single();
+            });
+        }
+
+        [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(string name);
+        [DllImport("libX11.so.6")] static extern IntPtr XDefaultRootWindow(IntPtr d);
+        [DllImport("libX11.so.6")] static extern int XQueryTree(IntPtr d, IntPtr w, out IntPtr root, out IntPtr parent, out IntPtr children, out int n);
+        [DllImport("libX11.so.6")] static extern IntPtr XInternAtom(IntPtr d, string name, bool onlyIfExists);
+        [DllImport("libX11.so.6")] static extern int XSendEvent(IntPtr d, IntPtr w, bool propagate, IntPtr mask, byte[] ev);
+        [DllImport("libX11.so.6")] static extern int XFree(IntPtr data);
+        [DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr d);
+
+        // The child windows of an X window (the screen's root when window is zero).
+        static long[] Children(IntPtr window)
+        {
+            IntPtr d = XOpenDisplay(null);
+            XQueryTree(d, window == IntPtr.Zero ? XDefaultRootWindow(d) : window, out _, out _, out IntPtr list, out int n);
+            var ids = new long[n];
+            for (int i = 0; i < n; i++) ids[i] = Marshal.ReadIntPtr(list, i * IntPtr.Size).ToInt64();
+            if (list != IntPtr.Zero) XFree(list);
+            XCloseDisplay(d);
+            return ids;
+        }
+
+        // The screen's top-level window that holds an X window.
+        static long Top(IntPtr window)
+        {
+            IntPtr d = XOpenDisplay(null), root, parent, list;
+            while (XQueryTree(d, window, out root, out parent, out list, out _) != 0 && parent != root)
+            {
+                if (list != IntPtr.Zero) XFree(list);
+                window = parent;
+            }
+            if (list != IntPtr.Zero) XFree(list);
+            XCloseDisplay(d);
+            return window.ToInt64();
+        }
+
+        // What a window manager sends when the user closes a window: WM_PROTOCOLS / WM_DELETE_WINDOW (LP64 XClientMessageEvent).
+        static void CloseWindow(long window)
+        {
+            IntPtr d = XOpenDisplay(null);
+            var ev = new byte[192];
+            BitConverter.GetBytes(33).CopyTo(ev, 0);   // ClientMessage
+            BitConverter.GetBytes(window).CopyTo(ev, 32);
+            BitConverter.GetBytes((long)XInternAtom(d, "WM_PROTOCOLS", false)).CopyTo(ev, 40);
+            BitConverter.GetBytes(32).CopyTo(ev, 48);
+            BitConverter.GetBytes((long)XInternAtom(d, "WM_DELETE_WINDOW", false)).CopyTo(ev, 56);
+            XSendEvent(d, (IntPtr)window, false, IntPtr.Zero, ev);
+            XCloseDisplay(d);
+        }
+
+        [Fact]
+        public void ToolWindowsOpenFromTheMainWindowAndRunAsFarAsTheMachineAllows()
+        {
+            var console = new StringWriter();
+            TextWriter stdout = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(console));
+            gstreamer15.Form20 form20 = null;
+            try
+            {
+                // Form4: its button plays a test tone through a tee (sound branch, scope branch) and waits on the
+                // UI thread for an error or EOS on the bus; closing its video window posts such an error.
+                var form4 = Open<gstreamer15.Form4>("btn_form4");
+                long[] before = Children(IntPtr.Zero);
+                app.Form.BeginInvoke(new Action(() => ((Button)form4.Controls["button1"]).PerformClick()));
+                App.Until(() => console.ToString().Contains("Obtained request pad src_1 for video branch."), "Form4 requests the tee's pads");
+                Assert.Contains("Obtained request pad src_0 for audio branch.", console.ToString());
+                long[] video = null;
+                App.Until(() => (video = Children(IntPtr.Zero).Except(before).ToArray()).Length > 0, "Form4's pipeline plays into a window of its own");
+                IAsyncResult ui = app.Form.BeginInvoke(new Action(() => { }));
+                Assert.False(ui.AsyncWaitHandle.WaitOne(500), "the UI thread waits on the bus");
+                foreach (long w in video) CloseWindow(w);
+                Assert.True(ui.AsyncWaitHandle.WaitOne(30000), "closing the video window ends the wait (pads released, pipeline stopped)");
+                Assert.DoesNotContain("Tee could not be linked", console.ToString());
+
+                // Form5 discovers a fixed remote URI, out of reach here: it only opens.
+                Open<gstreamer15.Form5>("btn_form5");
+
+                // Form12: no sound card, no sound server: its error path.
+                var form12 = Open<gstreamer15.Form12>("btn_form12");
+                app.Ui(() => ((Button)form12.Controls["button1"]).PerformClick());
+                Assert.Contains("Unable to set the pipeline to the playing state", console.ToString());
+
+                // Form20 plays a test picture into its panel and swaps the effect every 5 s.
+                before = Children(IntPtr.Zero);
+                form20 = Open<gstreamer15.Form20>("btn_form20");
+                var pipeline = (Gst.Bin)Field(form20, "_pipeline");
+                var first = (Gst.Object)Field(form20, "cur_effect");
+                App.Until(() => Field(form20, "cur_effect") != first, "Form20 swaps the effect");
+                long form = Top(app.Ui(() => ((Control)Field(form20, "videoPanel")).Handle));
+                Assert.Equal(new[] { form }, Children(IntPtr.Zero).Except(before));   // the video went into its panel, not a window of its own
+                string next = ((Gst.Object)Field(form20, "cur_effect")).Name;
+                Assert.StartsWith("navigationtest", next);
+                Assert.NotNull(pipeline.GetByName(next));
+                Assert.Null(pipeline.GetByName(first.Name));
+                Assert.Equal(Gst.State.Playing, State(pipeline));
+
+                // Online_Class: no camera, no microphone: empty lists and a pipeline that never starts.
+                var online = Open<gstreamer15.Online_Class>("btn_online");
+                Assert.Equal(new[] { 0, 0 }, app.Ui(() => new[] { ((ComboBox)Field(online, "ddlcamera")).Items.Count, ((ComboBox)Field(online, "ddlmic")).Items.Count }));
+                Assert.Equal(Gst.State.Null, State(Field(online, "_pipeline")));
+            }
+            finally
+            {
+                Console.SetOut(stdout);
+                app.Ui(() =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != app.Form).ToArray())
+                        f.Close();
+                });
+                // Form20 leaves its pipeline playing when it closes
+                if (form20 != null) ((Gst.Element)Field(form20, "_pipeline")).SetState(Gst.State.Null);
+            }
+        }
+    }
+}
