@@ -35,6 +35,10 @@ namespace Form1Tests
                 setup.ApplicationBase += "/";
         }
 
+        // A field of one of the app's objects, whatever its access.
+        public static object Field(object o, string name) =>
+            o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+
         public static string At(params string[] parts)
         {
             return Path.Combine(new[] { AppDomain.CurrentDomain.BaseDirectory }.Concat(parts).ToArray());

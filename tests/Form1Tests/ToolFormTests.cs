@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Xunit;
@@ -19,9 +18,6 @@ namespace Form1Tests
         {
             this.app = app;
         }
-
-        static object Field(object o, string name) =>
-            o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
 
         static Gst.State State(object element)
         {
@@ -121,12 +117,12 @@ namespace Form1Tests
                 // Form20 plays a test picture into its panel and swaps the effect every 5 s.
                 before = Children(IntPtr.Zero);
                 form20 = Open<gstreamer15.Form20>("btn_form20");
-                var pipeline = (Gst.Bin)Field(form20, "_pipeline");
-                var first = (Gst.Object)Field(form20, "cur_effect");
-                App.Until(() => Field(form20, "cur_effect") != first, "Form20 swaps the effect");
-                long form = Top(app.Ui(() => ((Control)Field(form20, "videoPanel")).Handle));
+                var pipeline = (Gst.Bin)App.Field(form20, "_pipeline");
+                var first = (Gst.Object)App.Field(form20, "cur_effect");
+                App.Until(() => App.Field(form20, "cur_effect") != first, "Form20 swaps the effect");
+                long form = Top(app.Ui(() => ((Control)App.Field(form20, "videoPanel")).Handle));
                 Assert.Equal(new[] { form }, Children(IntPtr.Zero).Except(before));   // the video went into its panel, not a window of its own
-                string next = ((Gst.Object)Field(form20, "cur_effect")).Name;
+                string next = ((Gst.Object)App.Field(form20, "cur_effect")).Name;
                 Assert.StartsWith("navigationtest", next);
                 Assert.NotNull(pipeline.GetByName(next));
                 Assert.Null(pipeline.GetByName(first.Name));
@@ -134,8 +130,8 @@ namespace Form1Tests
 
                 // Online_Class: no camera, no microphone: empty lists and a pipeline that never starts.
                 var online = Open<gstreamer15.Online_Class>("btn_online");
-                Assert.Equal(new[] { 0, 0 }, app.Ui(() => new[] { ((ComboBox)Field(online, "ddlcamera")).Items.Count, ((ComboBox)Field(online, "ddlmic")).Items.Count }));
-                Assert.Equal(Gst.State.Null, State(Field(online, "_pipeline")));
+                Assert.Equal(new[] { 0, 0 }, app.Ui(() => new[] { ((ComboBox)App.Field(online, "ddlcamera")).Items.Count, ((ComboBox)App.Field(online, "ddlmic")).Items.Count }));
+                Assert.Equal(Gst.State.Null, State(App.Field(online, "_pipeline")));
             }
             finally
             {
@@ -146,7 +142,7 @@ namespace Form1Tests
                         f.Close();
                 });
                 // Form20 leaves its pipeline playing when it closes
-                if (form20 != null) ((Gst.Element)Field(form20, "_pipeline")).SetState(Gst.State.Null);
+                if (form20 != null) ((Gst.Element)App.Field(form20, "_pipeline")).SetState(Gst.State.Null);
             }
         }
     }

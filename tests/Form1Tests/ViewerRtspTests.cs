@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Windows.Forms;
 using gstreamer15.Models;
 using gstreamer15.Services;
@@ -34,8 +33,7 @@ namespace Form1Tests
                 });
                 Assert.Equal("custompanelrtsp", app.Tile("vv00"));
                 var tile = app.Ui(() => app.Viewer().Controls["vv00"]);
-                var address = tile.GetType().GetField("udppath", BindingFlags.NonPublic | BindingFlags.Instance);
-                App.Until(() => (string)address.GetValue(tile) == "rtsp://127.0.0.1:9/none", "the timer starts the RTSP tile");
+                App.Until(() => (string)App.Field(tile, "udppath") == "rtsp://127.0.0.1:9/none", "the timer starts the RTSP tile");
             }
             finally
             {

@@ -30,9 +30,6 @@ namespace Form1Tests
             this.app = app;
         }
 
-        static object Field(object o, string name) =>
-            o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-
         static void Call(object o, string name, params object[] args) =>
             o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
 
@@ -78,8 +75,8 @@ namespace Form1Tests
 
         bool Playing(Control tile) => app.Ui(() =>
         {
-            ((Gst.Element)Field(tile, "_pipeline")).GetState(out Gst.State state, out _, 0);
-            var level = Field(tile, "lbl1");
+            ((Gst.Element)App.Field(tile, "_pipeline")).GetState(out Gst.State state, out _, 0);
+            var level = App.Field(tile, "lbl1");
             return state == Gst.State.Playing && (string)level.GetType().GetProperty("NewText").GetValue(level) != "";
         });
 
@@ -106,10 +103,10 @@ namespace Form1Tests
                 App.Until(() => Playing(udp), "the UDP tile plays the loopback TS with a meter level");
 
                 // the clock ticks, the log shows today's alarm log, the image shows the file
-                string clock = app.Ui(() => ((Label)Field(Tile("vv00"), "clock")).Text);
+                string clock = app.Ui(() => ((Label)App.Field(Tile("vv00"), "clock")).Text);
                 Assert.True(DateTime.TryParseExact(clock, "hh:mm:ss tt", null, System.Globalization.DateTimeStyles.None, out _), clock);
-                App.Until(() => app.Ui(() => ((RichTextBox)Field(Tile("vv01"), "log")).Text).Contains("Viewer test line"), "the log tile shows today's log");
-                Assert.Equal(new Size(64, 48), app.Ui(() => ((PictureBox)Field(Tile("vv11"), "pic")).Image.Size));
+                App.Until(() => app.Ui(() => ((RichTextBox)App.Field(Tile("vv01"), "log")).Text).Contains("Viewer test line"), "the log tile shows today's log");
+                Assert.Equal(new Size(64, 48), app.Ui(() => ((PictureBox)App.Field(Tile("vv11"), "pic")).Image.Size));
             }
             finally
             {
@@ -118,7 +115,7 @@ namespace Form1Tests
                 File.Delete(png);
             }
         }
-            static bool Muted(Control tile) => (bool)((Gst.Element)((Gst.Bin)Field(tile, "_pipeline")).GetByName("vol"))["mute"];
+            static bool Muted(Control tile) => (bool)((Gst.Element)((Gst.Bin)App.Field(tile, "_pipeline")).GetByName("vol"))["mute"];
 
         [Fact]
         public void TileMenuFullScreenMuteAlarmAndReload()
@@ -155,10 +152,10 @@ namespace Form1Tests
 
                 // Disable Alarm blanks the web status of the tile; Enable Alarm turns it back on
                 app.Ui(() => Call(tile, "alarm_Click", null, EventArgs.Empty));
-                Assert.False((bool)Field(tile, "isalarm"));
+                Assert.False((bool)App.Field(tile, "isalarm"));
                 Assert.Equal("", (string)JObject.Parse(File.ReadAllText(App.At("web", "App_Data", "1.json")))["io_status"]);
                 app.Ui(() => Call(tile, "alarm_Click", null, EventArgs.Empty));
-                Assert.True((bool)Field(tile, "isalarm"));
+                Assert.True((bool)App.Field(tile, "isalarm"));
 
                 // Reload puts a new tile of the same name in place, which plays again
                 app.Ui(() => Call(tile, "reloadpanel", null, EventArgs.Empty));
@@ -188,8 +185,8 @@ namespace Form1Tests
                 var panel = app.Ui(() => player.Controls[0]);
                 App.Until(() => app.Ui(() =>
                 {
-                    ((Gst.Element)Field(panel, "_pipeline")).GetState(out Gst.State state, out _, 0);
-                    return state == Gst.State.Playing && (bool)Field(panel, "isvideo") && (bool)Field(panel, "isaudio");
+                    ((Gst.Element)App.Field(panel, "_pipeline")).GetState(out Gst.State state, out _, 0);
+                    return state == Gst.State.Playing && (bool)App.Field(panel, "isvideo") && (bool)App.Field(panel, "isaudio");
                 }), "the full-screen player plays the loopback TS");
                 app.Ui(() => player.Close());
             }
