@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AppTests
 {
-    // Rules the tiles' alarms rest on (issue 7).
+    // Rules the tiles' alarms rest on.
     public class AlarmRuleTests
     {
         // 1280x720: a common size whose 10% margins are even numbers.

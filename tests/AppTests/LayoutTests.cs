@@ -4,12 +4,12 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using gstreamer15.Models;
 using gstreamer15.Services;
 using MultiViewerApp;
 using Xunit;
+using static AppTests.Ui;
 
 namespace AppTests
 {
@@ -19,18 +19,6 @@ namespace AppTests
     public class LayoutTests
     {
         const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
-
-        static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, Any).GetValue(o);
-
-        static void Pump(Func<bool> done, int ms)
-        {
-            var sw = Stopwatch.StartNew();
-            while (!done() && sw.ElapsedMilliseconds < ms)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-        }
 
         // Runs open() (which shows modal windows) and answers each modal window it shows with the next step.
         static void Answer(Action open, params Action<Form>[] steps)
@@ -87,19 +75,20 @@ namespace AppTests
             big.Cells.Add(new CellConfig { Row = 0, Column = 0, ColumnSpan = 2 });
             big.Cells.Add(new CellConfig { Row = 1, Column = 0 });
             big.Cells.Add(new CellConfig { Row = 1, Column = 1 });
-            LayoutService.Save(big, "a16-main");
-            LayoutService.Save(new ViewerLayout { Rows = 1, Columns = 1, Cells = { new CellConfig() } }, "a16-other");
+            LayoutService.Save(big, "preview-main");
+            LayoutService.Save(new ViewerLayout { Rows = 1, Columns = 1, Cells = { new CellConfig() } }, "preview-other");
             try
             {
                 using (var form = new MainForm())
                 {
                     form.Show();
+                    Assert.NotNull(form.Icon);
                     var list = Field<ComboBox>(form, "cmbLayouts");
                     var canvas = Field<Panel>(form, "canvas");
-                    Assert.Contains("a16-main", list.Items.Cast<string>());
-                    Assert.Contains("a16-other", list.Items.Cast<string>());
+                    Assert.Contains("preview-main", list.Items.Cast<string>());
+                    Assert.Contains("preview-other", list.Items.Cast<string>());
 
-                    list.SelectedItem = "a16-main";
+                    list.SelectedItem = "preview-main";
                     Field<Button>(form, "btnLoad").PerformClick();
                     var tiles = canvas.Controls.Cast<Control>().ToArray();
                     Assert.Equal(new[] { "1", "2", "3" }, tiles.Select(t => t.Controls[0].Text));
@@ -109,22 +98,22 @@ namespace AppTests
 
                     // Delete asks first: No keeps the file, Yes removes it from disk and from the list
                     Answer(() => Field<Button>(form, "btnRefresh").PerformClick(), Press(DialogResult.No));
-                    Assert.NotNull(LayoutService.Load("a16-main"));
+                    Assert.NotNull(LayoutService.Load("preview-main"));
                     Answer(() => Field<Button>(form, "btnRefresh").PerformClick(), Press(DialogResult.Yes));
-                    Assert.Null(LayoutService.Load("a16-main"));
-                    Assert.DoesNotContain("a16-main", list.Items.Cast<string>());
-                    Assert.Contains("a16-other", LayoutService.GetLayouts());
+                    Assert.Null(LayoutService.Load("preview-main"));
+                    Assert.DoesNotContain("preview-main", list.Items.Cast<string>());
+                    Assert.Contains("preview-other", LayoutService.GetLayouts());
 
                     // nothing picked: a message, nothing deleted
                     Answer(() => Field<Button>(form, "btnRefresh").PerformClick(), Press(DialogResult.OK));
-                    Assert.Contains("a16-other", LayoutService.GetLayouts());
+                    Assert.Contains("preview-other", LayoutService.GetLayouts());
                     form.Close();
                 }
             }
             finally
             {
-                LayoutService.Delete("a16-main");
-                LayoutService.Delete("a16-other");
+                LayoutService.Delete("preview-main");
+                LayoutService.Delete("preview-other");
             }
         }
 
@@ -163,6 +152,7 @@ namespace AppTests
             using (var d = new LayoutDesignerForm())
             {
                 d.Show();
+                Assert.NotNull(d.Icon);
                 Field<NumericUpDown>(d, "numRows").Value = 2;
                 Field<NumericUpDown>(d, "numCols").Value = 3;
                 Field<Button>(d, "btnBuild").PerformClick();
@@ -179,10 +169,10 @@ namespace AppTests
                 Menu(d, 0, 0, "Add / Change URL", Source("RTSP", Url("rtsp://127.0.0.1:8554/cam", "Cam")));
                 Assert.Equal("Cam - rtsp://127.0.0.1:8554/cam", Cells(d)[0].Title);
 
-                Answer(() => Field<Button>(d, "btnSave").PerformClick(), Type("a17-designed"));
+                Answer(() => Field<Button>(d, "btnSave").PerformClick(), Type("designed"));
                 try
                 {
-                    ViewerLayout saved = LayoutService.Load("a17-designed");
+                    ViewerLayout saved = LayoutService.Load("designed");
                     Assert.Equal(new[] { 2, 3 }, new[] { saved.Rows, saved.Columns });
                     Assert.Equal(new[] { "0,0 2x2 RTSP", "0,2 1x1 ", "1,2 1x1 " },
                         saved.Cells.Select(x => x.Row + "," + x.Column + " " + x.RowSpan + "x" + x.ColumnSpan + " " + x.srctype));
@@ -191,30 +181,36 @@ namespace AppTests
 
                     // the name exists: No keeps the saved file as it was
                     Field<NumericUpDown>(d, "numRows").Value = 3;
-                    Answer(() => Field<Button>(d, "btnSave").PerformClick(), Type("a17-designed"), Press(DialogResult.No));
-                    Assert.Equal(2, LayoutService.Load("a17-designed").Rows);
+                    Answer(() => Field<Button>(d, "btnSave").PerformClick(), Type("designed"), Press(DialogResult.No));
+                    Assert.Equal(2, LayoutService.Load("designed").Rows);
                 }
                 finally
                 {
-                    LayoutService.Delete("a17-designed");
+                    LayoutService.Delete("designed");
                 }
                 d.Close();
             }
         }
 
-        static Action<Form> Scan(string file) => f =>
+        // Scans the address and checks how many programs the dialog found.
+        static Action<Form> Scan(string file, int found = 1) => f =>
         {
             Field<TextBox>(f, "txt_path").Text = file;
             Field<TextBox>(f, "txt_name").Text = "Chan";
             Field<Button>(f, "btn_scan").PerformClick();
-            Pump(() => Field<Label>(f, "lbl_scan").Text.EndsWith("Program Found "), 30000);
+            Pump(() => Field<Label>(f, "lbl_scan").Text.EndsWith("Program Found "), 30);
+            Assert.Equal(found + " Program Found ", Field<Label>(f, "lbl_scan").Text);
         };
 
         // Each type's values come back to the designer's cell in the fields Form1/Form19 read for that type.
         [Fact]
         public void SourceDialogReturnsEveryTypesValuesToTheDesigner()
         {
-            string ts = Path.Combine(Path.GetTempPath(), "a18-" + Guid.NewGuid().ToString("N") + ".ts");
+            string ts = Path.Combine(Path.GetTempPath(), "sources-" + Guid.NewGuid().ToString("N") + ".ts");
+            string logo = Path.ChangeExtension(ts, ".png");
+            int silent;
+            using (var udp = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+                silent = ((System.Net.IPEndPoint)udp.Client.LocalEndPoint).Port;
             var ff = Process.Start(new ProcessStartInfo("ffmpeg",
                 "-v error -y -f lavfi -i testsrc=size=160x120:rate=25:duration=1 -f lavfi -i sine=duration=1 " +
                 "-c:v mpeg2video -c:a mp2 -mpegts_service_id 7 -metadata service_name=Test7 -f mpegts \"" + ts + "\"") { UseShellExecute = false });
@@ -223,7 +219,8 @@ namespace AppTests
             string font = null;
             var cases = new (string type, Action<Form> fill, string[] expect)[]
             {
-                ("UDP", Scan(ts), new[] { ts, "Chan", "7", "Test7", "0x100", "0x101", "" }),
+                // an address that sends nothing ends the scan with no program
+                ("UDP", f => { Scan("udp://127.0.0.1:" + silent, 0)(f); Scan(ts)(f); }, new[] { ts, "Chan", "7", "Test7", "0x100", "0x101", "" }),
                 ("AUDIO-UDP", f => { Scan(ts)(f); Field<ComboBox>(f, "ddl_vpattern").SelectedItem = "snow"; }, new[] { ts, "Chan", "7", "Test7", "snow", "0x101", "" }),
                 ("RTMP", Url("rtmp://127.0.0.1/live/a", "A"), new[] { "rtmp://127.0.0.1/live/a", "A", "0", "A", "0", "0", "" }),
                 ("HLS", Url("http://127.0.0.1/b.m3u8", "B"), new[] { "http://127.0.0.1/b.m3u8", "B", "0", "B", "0", "0", "" }),
@@ -231,8 +228,8 @@ namespace AppTests
                 ("CLOCK", f => { Field<ComboBox>(f, "ddl_fsize").Text = "20"; colours("pan_fcolor")(f); }, new[] { "CLOCK", "CLOCK", "20", "CLOCK", "#123456", null, "" }),
                 ("LOG", f => { Field<ComboBox>(f, "ddl_fsize").Text = "12"; font = Field<ComboBox>(f, "ddl_fontfamily").Text; colours("pan_bcolor")(f); },
                     new[] { "LOG", "LOG", "12", "LOG", null, "#123456", null }),
-                ("IMAGE", f => { Field<ComboBox>(f, "ddl_imgscale").SelectedItem = "Zoom"; Field<TextBox>(f, "txt_imagepath").Text = "/tmp/logo.png"; colours("pan_imgbg")(f); },
-                    new[] { "IMAGE", "IMAGE", "Zoom", "IMAGE", "#123456", "/tmp/logo.png", "" }),
+                ("IMAGE", f => { Field<ComboBox>(f, "ddl_imgscale").SelectedItem = "Zoom"; Field<TextBox>(f, "txt_imagepath").Text = logo; colours("pan_imgbg")(f); },
+                    new[] { "IMAGE", "IMAGE", "Zoom", "IMAGE", "#123456", logo, "" }),
             };
             try
             {
@@ -252,8 +249,13 @@ namespace AppTests
                     }
                     Assert.False(string.IsNullOrEmpty(font));
 
-                    // no capture card here: Save asks for a device, the dialog stays until Cancel, the cell keeps no source
-                    Menu(d, 2, 0, "Add / Change URL", Source("DECKLINK", f => Field<TextBox>(f, "txt_deckname").Text = "Card"),
+                    // no capture card here: the list holds the placeholder alone, Save asks for a device, the dialog stays
+                    // until Cancel, the cell keeps no source
+                    Menu(d, 2, 0, "Add / Change URL", Source("DECKLINK", f =>
+                    {
+                        Assert.Equal(new object[] { "Select Decklink Device" }, Field<ComboBox>(f, "ddl_decklinkin").Items.Cast<object>());
+                        Field<TextBox>(f, "txt_deckname").Text = "Card";
+                    }),
                         Press(DialogResult.OK), f => Field<Button>(f, "button2").PerformClick());
                     Assert.Equal("", Cells(d).Single(x => x.Row == 2 && x.Column == 0).srctype);
                     d.Close();

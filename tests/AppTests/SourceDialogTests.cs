@@ -1,18 +1,15 @@
-using System.Reflection;
 using System.Windows.Forms;
 using gstreamer15.Models;
 using MultiViewerApp.Utilsd;
 using Xunit;
+using static AppTests.Ui;
 
 namespace AppTests
 {
-    // A18: the source dialog reopened on a saved tile shows that tile's values.
+    // The source dialog reopened on a saved tile shows that tile's values.
     [Collection("WinForms")]
     public class SourceDialogTests
     {
-        static T Field<T>(Form f, string name) =>
-            (T)typeof(setting).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-
         [Fact]
         public void ReopenedDialogKeepsSavedValues()
         {

@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Xunit;
+using static AppTests.Ui;
 
 namespace AppTests
 {

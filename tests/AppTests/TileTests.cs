@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
+using static AppTests.Ui;
 
 namespace AppTests
 {
@@ -16,9 +17,6 @@ namespace AppTests
     public partial class TileTests
     {
         static readonly Assembly App = typeof(gstreamer15.FreezeDetector).Assembly;
-
-        static object Field(object o, string name) =>
-            o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 
         static int FreePort(SocketType type, ProtocolType proto)
         {
@@ -31,19 +29,6 @@ namespace AppTests
 
         static Process Run(string file, string args) =>
             Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
-
-        // Pumps the UI thread (the tiles Invoke onto it) until done() or the time is up.
-        static bool Pump(Func<bool> done, int seconds)
-        {
-            var end = DateTime.UtcNow.AddSeconds(seconds);
-            while (DateTime.UtcNow < end)
-            {
-                Application.DoEvents();
-                if (done()) return true;
-                Thread.Sleep(50);
-            }
-            return false;
-        }
 
         static Control NewTile(string type, Form form)
         {

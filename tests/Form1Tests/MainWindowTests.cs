@@ -8,9 +8,6 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
-using gstreamer15.Models;
-using gstreamer15.Services;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Form1Tests
@@ -89,10 +86,10 @@ namespace Form1Tests
             }
         }
 
-        // The web's own sender (call.asmx's sendcommamndfromcode through TcpTransfer).
+        // The web's own sender (call.asmx's sendcommamnd through TcpTransfer); true when the app took the command.
         public static bool Send(string id, string command)
         {
-            return new webapi2.api.call().sendcommamndfromcode(id, command);
+            return new webapi2.api.call().sendcommamnd(id, command).Contains("\"status\":true");
         }
 
         // Channel profiles (config\N.xml) override the layout's cells; status files stay until deleted.
@@ -151,52 +148,14 @@ namespace Form1Tests
         }
 
         [Fact]
-        public void ViewerOpensTheTilesOfASavedLayoutAndCloses()
-        {
-            var layout = new ViewerLayout { Rows = 2, Columns = 2 };
-            layout.Cells.Add(new CellConfig { Row = 0, Column = 0, ColumnSpan = 2, srctype = "CLOCK", InputUrl = "CLOCK", channelname = "CLOCK", progid = "20", video_id = "#FFFFFF", audio_id = "#000000" });
-            layout.Cells.Add(new CellConfig { Row = 1, Column = 0, srctype = "IMAGE", InputUrl = "IMAGE", channelname = "IMAGE", progid = "Zoom", video_id = "#000000", audio_id = App.At("none.png") });
-            layout.Cells.Add(new CellConfig { Row = 1, Column = 1 });
-            LayoutService.Save(layout, "form1test");
-            App.ClearProfiles();
-            try
-            {
-                app.Ui(() =>
-                {
-                    app.Form.updatetext();
-                    app.Find<ComboBox>("ddl_layout").SelectedItem = "form1test";
-                    app.Find<Button>("btn_open").PerformClick();
-                });
-                Assert.True(app.Form.isclose);
-                Assert.Equal("custompanelclock", app.Tile("vv00"));
-                Assert.Equal("custompanelimage", app.Tile("vv10"));
-                Assert.Null(app.Tile("vv11"));
-                Assert.True(app.Ui(() => app.Viewer().Controls["vv00"].Width > app.Viewer().Controls["vv10"].Width * 3 / 2), "the clock spans two columns");
-                var status = JObject.Parse(File.ReadAllText(App.At("web", "App_Data", "2.json")));
-                Assert.Equal("IMAGE", (string)status["type"]);
-                Assert.False(File.Exists(App.At("web", "App_Data", "3.json")));
-                Assert.False(app.Ui(() => app.Find<Button>("btn_open").Enabled));
-
-                app.Ui(() => app.Find<Button>("btn_close").PerformClick());
-                Assert.False(app.Form.isclose);
-                Assert.Null(app.Viewer());
-                Assert.True(app.Ui(() => app.Find<Button>("btn_open").Enabled));
-            }
-            finally
-            {
-                LayoutService.Delete("form1test");
-                app.Ui(() => app.Form.updatetext());
-            }
-        }
-
-        [Fact]
         public void WebCommandsRebuildTheViewer()
         {
             App.Setting("nowindow", 4);
             App.ClearProfiles();
             App.Profile(1, "LOG", "LOG", "LOG", "#FFFFFF", "#000000", "12");
             App.Profile(2, "CLOCK", "CLOCK", "CLOCK", "#FFFFFF", "#000000", "20");
-            app.Ui(() => app.Form.runcommand("reloadsetting", 0));
+            Assert.True(App.Send("0", "reloadsetting"));
+            App.Until(() => (int)App.Field(app.Form, "nowindow") == 4, "reloadsetting reads nowindow");
             app.Ui(() => app.Find<Button>("btn_open").PerformClick());
             try
             {
@@ -282,17 +241,20 @@ namespace Form1Tests
                 App.Until(() => Listening(18554) && Listening(18888), "the streaming server listens on the new ports");
                 Assert.False(Listening(11935));
 
-                // the web's serversetting turns the server off and sends reloadserver
+                // the web's serversetting turns the server off, here with an empty port, and sends reloadserver
                 App.Setting("isserver", false);
+                App.Setting("rtsp_port", "");
                 Assert.True(App.Send("0", "reloadserver"));
                 App.Until(() => !Listening(18554), "reloadserver stops the streaming server");
                 Assert.False(app.Form.isrtspserver);
+                Assert.Equal(18554, app.Form.rtsp_port);
             }
             finally
             {
                 app.Ui(() => dialog.Close());
                 App.Setting("isserver", false);
-                app.Ui(() => app.Form.runcommand("reloadserver", 0));
+                App.Setting("rtsp_port", 8554);
+                App.Send("0", "reloadserver");
             }
         }
     }

@@ -15,7 +15,7 @@ namespace Form1Tests
             this.app = app;
         }
 
-        // A8: an RTSP cell gets an RTSP tile, which the viewer's timer starts on the cell's address.
+        // An RTSP cell gets an RTSP tile, which the viewer's timer starts on the cell's address.
         [Fact]
         public void RtspCellGetsAnRtspTileThatTheTimerStarts()
         {

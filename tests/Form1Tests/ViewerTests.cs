@@ -50,9 +50,9 @@ namespace Form1Tests
 
         static string TodayLog() => App.At("Log", DateTime.Now.ToString("dd-MM-yyyy") + "_alarmlog.txt");
 
-        void Open(params CellConfig[] cells)
+        void Open(int columns, params CellConfig[] cells)
         {
-            var layout = new ViewerLayout { Rows = 2, Columns = 2 };
+            var layout = new ViewerLayout { Rows = 2, Columns = columns };
             layout.Cells.AddRange(cells);
             LayoutService.Save(layout, "viewertest");
             App.ClearProfiles();
@@ -92,12 +92,20 @@ namespace Form1Tests
             File.AppendAllText(TodayLog(), DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", 9, udp://127.0.0.1:9, Nine,  Viewer test line" + Environment.NewLine);
             int port = FreeUdpPort();
             var feed = Feed(port);
-            Open(new CellConfig { Row = 0, Column = 0, srctype = "CLOCK", InputUrl = "CLOCK", channelname = "CLOCK", progid = "20", video_id = "#FFFFFF", audio_id = "#000000" },
-                new CellConfig { Row = 0, Column = 1, srctype = "LOG", InputUrl = "LOG", channelname = "LOG", progid = "10", video_id = "#FFFFFF", audio_id = "#000000", iface = "Sans" },
+            // the clock spans two columns; the last cell has no source
+            Open(3, new CellConfig { Row = 0, Column = 0, ColumnSpan = 2, srctype = "CLOCK", InputUrl = "CLOCK", channelname = "CLOCK", progid = "20", video_id = "#FFFFFF", audio_id = "#000000" },
+                new CellConfig { Row = 0, Column = 2, srctype = "LOG", InputUrl = "LOG", channelname = "LOG", progid = "10", video_id = "#FFFFFF", audio_id = "#000000", iface = "Sans" },
                 Udp(1, 0, port),
-                new CellConfig { Row = 1, Column = 1, srctype = "IMAGE", InputUrl = "IMAGE", channelname = "IMAGE", progid = "Zoom", video_id = "#000000", audio_id = png });
+                new CellConfig { Row = 1, Column = 1, srctype = "IMAGE", InputUrl = "IMAGE", channelname = "IMAGE", progid = "Zoom", video_id = "#000000", audio_id = png },
+                new CellConfig { Row = 1, Column = 2 });
             try
             {
+                Assert.True(app.Form.isclose);
+                Assert.False(app.Ui(() => app.Find<Button>("btn_open").Enabled));
+                Assert.Null(Tile("vv12"));
+                Assert.True(app.Ui(() => Tile("vv00").Width > Tile("vv11").Width * 3 / 2), "the clock spans two columns");
+                Assert.Equal("IMAGE", (string)JObject.Parse(File.ReadAllText(App.At("web", "App_Data", "4.json")))["type"]);
+                Assert.False(File.Exists(App.At("web", "App_Data", "5.json")));
                 var udp = Tile("vv10");
                 Assert.Equal("custompanel", udp.GetType().Name);
                 App.Until(() => Playing(udp), "the UDP tile plays the loopback TS with a meter level");
@@ -105,8 +113,13 @@ namespace Form1Tests
                 // the clock ticks, the log shows today's alarm log, the image shows the file
                 string clock = app.Ui(() => ((Label)App.Field(Tile("vv00"), "clock")).Text);
                 Assert.True(DateTime.TryParseExact(clock, "hh:mm:ss tt", null, System.Globalization.DateTimeStyles.None, out _), clock);
-                App.Until(() => app.Ui(() => ((RichTextBox)App.Field(Tile("vv01"), "log")).Text).Contains("Viewer test line"), "the log tile shows today's log");
+                App.Until(() => app.Ui(() => ((RichTextBox)App.Field(Tile("vv02"), "log")).Text).Contains("Viewer test line"), "the log tile shows today's log");
                 Assert.Equal(new Size(64, 48), app.Ui(() => ((PictureBox)App.Field(Tile("vv11"), "pic")).Image.Size));
+
+                app.Ui(() => app.Find<Button>("btn_close").PerformClick());
+                Assert.False(app.Form.isclose);
+                Assert.Null(app.Viewer());
+                Assert.True(app.Ui(() => app.Find<Button>("btn_open").Enabled));
             }
             finally
             {
@@ -122,7 +135,7 @@ namespace Form1Tests
         {
             int port = FreeUdpPort();
             var feed = Feed(port);
-            Open(Udp(0, 0, port), Udp(0, 1, FreeUdpPort()));
+            Open(2, Udp(0, 0, port), Udp(0, 1, FreeUdpPort()));
             try
             {
                 var tile = Tile("vv00");
@@ -131,15 +144,15 @@ namespace Form1Tests
                 var cell = app.Ui(() => tile.Bounds);
                 var whole = app.Ui(() => new Rectangle(Point.Empty, app.Viewer().Size));
 
-                // FullScreen / Exit FullScreen, then the viewer's own fullscreenwindow / exitfullscreen
+                // FullScreen / Exit FullScreen, then the viewer's fullscreenwindow and the web's exitfullscreen
                 app.Ui(() => Call(tile, "videoPanel_doubleClick", null, EventArgs.Empty));
                 Assert.Equal(whole, app.Ui(() => tile.Bounds));
                 app.Ui(() => Call(tile, "videoPanel_doubleClick", null, EventArgs.Empty));
                 Assert.Equal(cell, app.Ui(() => tile.Bounds));
                 app.Ui(() => app.Viewer().fullscreenwindow(2));
                 Assert.Equal(whole, app.Ui(() => other.Bounds));
-                app.Ui(() => app.Viewer().exitfullscreen());
-                Assert.NotEqual(whole, app.Ui(() => other.Bounds));
+                Assert.True(App.Send("0", "exitfullscreen"));
+                App.Until(() => app.Ui(() => other.Bounds) != whole, "exitfullscreen sends the tile back");
 
                 // one tile heard at a time: clicking a tile mutes the others; Mute mutes it again
                 Assert.True(app.Ui(() => Muted(tile) && Muted(other)));
@@ -171,17 +184,23 @@ namespace Form1Tests
             }
         }
 
+        // The web's showfulscreen opens channel 1 on the second screen. The tile and the player share the UDP port, and the
+        // kernel hands the stream to one of them: once the viewer has closed, the player, which stays open, takes it all.
         [Fact]
-        public void FullScreenPlayerOpensOnTheSecondScreenAndPlays()
+        public void WebOpensAChannelInTheFullScreenPlayerOnTheSecondScreen()
         {
             int port = FreeUdpPort();
             var feed = Feed(port);
-            Open(new CellConfig { Row = 0, Column = 0, srctype = "CLOCK", InputUrl = "CLOCK", channelname = "CLOCK", progid = "20", video_id = "#FFFFFF", audio_id = "#000000" });
+            Open(2, Udp(0, 0, port));
             try
             {
-                app.Ui(() => app.Viewer().showfulscreen("udp://127.0.0.1:" + port, "Full", 1));
+                App.Until(() => Playing(Tile("vv00")), "tile 1 plays");
+                Assert.True(App.Send("1", "showfulscreen"));
+                App.Until(() => app.Ui(() => Application.OpenForms.OfType<gstreamer15.fullscreen>().Any()), "showfulscreen opens the player");
                 var player = app.Ui(() => Application.OpenForms.OfType<gstreamer15.fullscreen>().Single());
+                Assert.Equal("Loop00", app.Ui(() => player.Text));
                 Assert.Equal(app.Ui(() => Screen.AllScreens[1].Bounds), app.Ui(() => player.Bounds));
+                app.Ui(() => app.Find<Button>("btn_close").PerformClick());
                 var panel = app.Ui(() => player.Controls[0]);
                 App.Until(() => app.Ui(() =>
                 {
@@ -242,7 +261,7 @@ namespace Form1Tests
             App.Setting("smtp_port", ((IPEndPoint)smtp.LocalEndpoint).Port);
             int port = FreeUdpPort();
             string line = ", 1, udp://127.0.0.1:" + port + ", Loop00,  IO Error";
-            Open(Udp(0, 0, port));
+            Open(2, Udp(0, 0, port));
             try
             {
                 App.Until(() => File.Exists(TodayLog()) && File.ReadAllText(TodayLog()).Contains(line), "the IO alarm is logged");

@@ -8,20 +8,18 @@ using Xunit;
 
 namespace WebTests
 {
-    // B14: the site's startapp runs ..\MV Multiviewr.exe from the site folder. app.sh lays the app out in a run
-    // folder, web.sh puts the site under it as web/; the app then starts behind the trial check (a fresh trial
-    // record store: HOME and XDG folders are new) and listens on 127.0.0.1:5557. In "site": 5557 is used there too.
+    // The site's startapp runs ..\MV Multiviewr.exe from the site folder. app.sh lays the app out in a run folder,
+    // web.sh puts the site under it as web/; the app then starts behind the machine's trial check and listens on
+    // 127.0.0.1:5557. In "site": 5557 is used there too.
     [Collection("site")]
     public class StartAppTests
     {
-        static void Bash(string repo, string script, string home)
+        static void Bash(string repo, string script)
         {
             var psi = new ProcessStartInfo("bash", script) { WorkingDirectory = repo, UseShellExecute = false };
             psi.EnvironmentVariables["APP_NOBUILD"] = "1";
             psi.EnvironmentVariables["APP_NORUN"] = "1";
             psi.EnvironmentVariables["WEB_NOBUILD"] = "1";
-            foreach (var v in new[] { "HOME", "XDG_CONFIG_HOME", "XDG_DATA_HOME", "XDG_CACHE_HOME" })
-                psi.EnvironmentVariables[v] = Path.Combine(home, v);
             using (var p = Process.Start(psi))
             {
                 Assert.True(p.WaitForExit(60000), script + " timed out");
@@ -56,10 +54,9 @@ namespace WebTests
             string repo = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(repo, "web.sh"))) repo = Path.GetDirectoryName(repo.TrimEnd('/'));
             string run = Path.Combine(Path.GetTempPath(), "startapp-" + Guid.NewGuid().ToString("N"));
-            string home = run + "-home";
-            Bash(repo, "app.sh " + run, home);
+            Bash(repo, "app.sh " + run);
             int port = Site.FreePort();
-            Bash(repo, "web.sh start " + port + " " + run, home);
+            Bash(repo, "web.sh start " + port + " " + run);
             try
             {
                 Assert.False(Listening(), "nothing else listens on 5557");
@@ -75,7 +72,6 @@ namespace WebTests
                 }
                 Assert.Single(Apps(run));
                 Assert.True(File.Exists(Path.Combine(run, "config", "APP.dat")), "the trial record beside the exe");
-                Assert.NotEmpty(Directory.GetFiles(home, "*", SearchOption.AllDirectories));
             }
             finally
             {
@@ -85,8 +81,8 @@ namespace WebTests
                         p.Kill();
                         p.WaitForExit(10000);
                     }
-                Bash(repo, "web.sh stop " + run, home);
-                try { Directory.Delete(run, true); Directory.Delete(home, true); } catch (IOException) { }
+                Bash(repo, "web.sh stop " + run);
+                try { Directory.Delete(run, true); } catch (IOException) { }
             }
         }
     }

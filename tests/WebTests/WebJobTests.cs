@@ -51,10 +51,16 @@ namespace WebTests
         public void ChangepasswordNeedsTheOldPassword()
         {
             site.PressButton1("index.aspx");
-            var r = site.CallJson("changepassword", Site.Form("id", "2", "oldpassword", "PASSWORD_PLACEHOLDER", "password", "n3w"));
-            Assert.Equal("true", (string)r["status"]);
-            Assert.True((bool)site.CallJson("login", new { uname = "rdoe", password = "n3w" })["status"]);
-            r = site.CallJson("changepassword", Site.Form("id", "2", "oldpassword", "PASSWORD_PLACEHOLDER", "password", "x"));
+            // right after a login, which must have let go of the database, several times over
+            string old = "PASSWORD_PLACEHOLDER";
+            for (int i = 0; i < 6; i++)
+            {
+                Assert.True((bool)site.CallJson("login", new { uname = "rdoe", password = old })["status"]);
+                var changed = site.CallJson("changepassword", Site.Form("id", "2", "oldpassword", old, "password", "n3w" + i));
+                Assert.Equal("Password Change successfully", (string)changed["message"]);
+                old = "n3w" + i;
+            }
+            var r = site.CallJson("changepassword", Site.Form("id", "2", "oldpassword", "PASSWORD_PLACEHOLDER", "password", "x"));
             Assert.Equal("Old password not matched", (string)r["message"]);
         }
 

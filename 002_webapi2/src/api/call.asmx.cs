@@ -62,19 +62,27 @@ namespace webapi2.api
                                 myoutput.message = "Login Successfully.";
                                 myoutput.username = sqlite_datareader["name"].ToString();
                                 myoutput.id = Convert.ToInt32(sqlite_datareader["ID"]);
+                                sqlite_datareader.Close();
+                                myConnection.Close();
                                 return new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(myoutput);
 
                             default:
+                                sqlite_datareader.Close();
+                                myConnection.Close();
                                 return "{\"status\":false,\"message\":\"Username or password incorrect!\"}";
                         }
                     }
                     else
                     {
+                        sqlite_datareader.Close();
+                        myConnection.Close();
                         return "{\"status\":false,\"message\":\"Username or password incorrect!\"}";
                     }
                 }
                 else
                 {
+                    sqlite_datareader.Close();
+                    myConnection.Close();
                     return "{\"status\":false,\"message\":\"User not Exist!\"}";
                 }
             }

@@ -101,14 +101,20 @@ namespace Encoder
             isalarm = Convert.ToBoolean((string)c.Element("isalarm"));
             isrtspserver = Convert.ToBoolean((string)c.Element("isserver"));
             isrtsp = Convert.ToBoolean((string)c.Element("isrtsp"));
-            rtsp_port = Convert.ToInt32((string)c.Element("rtsp_port"));
+            rtsp_port = port(c.Element("rtsp_port"), rtsp_port);
             isrtmp = Convert.ToBoolean((string)c.Element("isrtmp"));
-            rtmp_port = Convert.ToInt32((string)c.Element("rtmp_port"));
+            rtmp_port = port(c.Element("rtmp_port"), rtmp_port);
             ishls = Convert.ToBoolean((string)c.Element("ishls"));
-            hls_port = Convert.ToInt32((string)c.Element("hls_port"));
+            hls_port = port(c.Element("hls_port"), hls_port);
             iswebrtc = Convert.ToBoolean((string)c.Element("iswebrtc"));
-            webrtc_port = Convert.ToInt32((string)c.Element("webrtc_port"));
+            webrtc_port = port(c.Element("webrtc_port"), webrtc_port);
             ishlsremux = Convert.ToBoolean((string)c.Element("ishlsremux"));
+        }
+
+        // A port the web saved empty or not a number keeps the value in force.
+        private static int port(XElement value, int current)
+        {
+            return int.TryParse((string)value, out int p) ? p : current;
         }
 
         /// <summary>
@@ -273,7 +279,7 @@ namespace Encoder
             }
         }
 
-        public void runcommand(string command, int id)
+        private void runcommand(string command, int id)
         {
             switch (command)
             {
@@ -284,6 +290,16 @@ namespace Encoder
                     break;
                 case "fullscreen":
                     if (isclose) viewer.fullscreenwindow(id);
+                    break;
+                case "showfulscreen":
+                    if (isclose)
+                    {
+                        int.TryParse(viewer.channelprog[id - 1], out int prog);
+                        viewer.showfulscreen(viewer.channelpath[id - 1], viewer.channelname[id - 1], prog);
+                    }
+                    break;
+                case "exitfullscreen":
+                    if (isclose) viewer.exitfullscreen();
                     break;
                 case "resetconfig":
                     foreach (XElement profile in XDocument.Load(basepath + @"config\reload.xml").Descendants("profile"))

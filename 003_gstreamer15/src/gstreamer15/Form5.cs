@@ -211,7 +211,7 @@ namespace gstreamer15
                 // If we got here, we managed to discover the requested URI
 
                 /* Duration is available as a Long */
-                Console.WriteLine("\nDuration: {0}", new TimeSpan((long)discovererInfo.Duration));
+                Console.WriteLine("\nDuration: {0}", new TimeSpan((long)discovererInfo.Duration / 100));
 
                 TagList tags = discovererInfo.Tags;
                 if (tags != null)
