@@ -7,7 +7,7 @@ namespace FontAwesome.Sharp
 {
     public enum IconChar { None, Play }
 
-    public enum IconFont { Auto, Solid, Regular, Brands }
+    public enum IconFont { Auto }
 
     public class IconButton : Button
     {

@@ -12,11 +12,8 @@ namespace YoutubeDLSharp
 {
     public class YoutubeDL
     {
-        readonly SemaphoreSlim processes;
-
         public YoutubeDL(byte maxNumberOfProcesses = 4)
         {
-            processes = new SemaphoreSlim(maxNumberOfProcesses);
         }
 
         public string YoutubeDLPath { get; set; } = "yt-dlp";
@@ -26,32 +23,20 @@ namespace YoutubeDLSharp
             var args = (overrideOptions?.Args ?? new string[0]).ToList();
             args.Add("-J");
             if (flat) args.Add("--flat-playlist");
-            if (fetchComments) args.Add("--write-comments");
             args.Add("--");
             args.Add(url);
-            await processes.WaitAsync(ct);
-            try
+            using (var process = new Process())
             {
-                using (var process = new Process())
-                {
-                    process.StartInfo.FileName = YoutubeDLPath;
-                    process.StartInfo.Arguments = string.Join(" ", args.Select(a => "\"" + a.Replace("\"", "\\\"") + "\""));
-                    process.StartInfo.UseShellExecute = false;
-                    process.StartInfo.CreateNoWindow = true;
-                    process.StartInfo.RedirectStandardOutput = true;
-                    process.Start();
-                    using (ct.Register(() => { try { process.Kill(); } catch { } }))
-                    {
-                        string json = await process.StandardOutput.ReadToEndAsync();
-                        process.WaitForExit();
-                        bool ok = process.ExitCode == 0 && json.Trim() != "";
-                        return new RunResult<VideoData>(ok, ok ? JsonConvert.DeserializeObject<VideoData>(json) : null);
-                    }
-                }
-            }
-            finally
-            {
-                processes.Release();
+                process.StartInfo.FileName = YoutubeDLPath;
+                process.StartInfo.Arguments = string.Join(" ", args.Select(a => "\"" + a.Replace("\"", "\\\"") + "\""));
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.CreateNoWindow = true;
+                process.StartInfo.RedirectStandardOutput = true;
+                process.Start();
+                string json = await process.StandardOutput.ReadToEndAsync();
+                process.WaitForExit();
+                bool ok = process.ExitCode == 0 && json.Trim() != "";
+                return new RunResult<VideoData>(ok, ok ? JsonConvert.DeserializeObject<VideoData>(json) : null);
             }
         }
     }

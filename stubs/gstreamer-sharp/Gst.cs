@@ -7,12 +7,12 @@ using N = Gst.Native;
 
 namespace Gst
 {
-    public enum State { VoidPending = 0, Null = 1, Ready = 2, Paused = 3, Playing = 4 }
-    public enum StateChangeReturn { Failure = 0, Success = 1, Async = 2, NoPreroll = 3 }
-    public enum PadLinkReturn { Ok = 0, WrongHierarchy = -1, WasLinked = -2, WrongDirection = -3, Noformat = -4, Nosched = -5, Refused = -6 }
-    public enum PadProbeReturn { Drop = 0, Ok = 1, Remove = 2, Pass = 3, Handled = 4 }
+    public enum State { Null = 1, Ready = 2, Paused = 3, Playing = 4 }
+    public enum StateChangeReturn { Failure = 0, Success = 1 }
+    public enum PadLinkReturn { Ok = 0 }
+    public enum PadProbeReturn { Drop = 0, Ok = 1, Pass = 3 }
     [Flags] public enum PadProbeType { Block = 2, Buffer = 16, EventDownstream = 64, BlockDownstream = 2 | 16 | 32 | 64 }
-    [Flags] public enum MapFlags { Read = 1, Write = 2 }
+    [Flags] public enum MapFlags { Read = 1 }
     public enum EventType { Eos = 28174 }
     [Flags]
     public enum MessageType : uint

@@ -37,8 +37,6 @@ namespace Gst
         [DllImport(GObj)] internal static extern bool g_type_check_instance_is_a(IntPtr inst, IntPtr type);
         [DllImport(GObj)] internal static extern IntPtr g_type_fundamental(IntPtr type);
         [DllImport(GObj)] internal static extern bool g_type_is_a(IntPtr type, IntPtr isa);
-        [DllImport(GObj)] internal static extern IntPtr g_type_class_ref(IntPtr type);
-        [DllImport(GObj)] internal static extern IntPtr g_enum_get_value(IntPtr klass, int v);
         [DllImport(GObj)] internal static extern IntPtr g_object_class_find_property(IntPtr klass, string name);
         [DllImport(GObj)] internal static extern IntPtr g_param_spec_get_default_value(IntPtr pspec);
         [DllImport(GObj)] internal static extern void g_object_set_property(IntPtr o, string name, IntPtr v);
@@ -88,7 +86,6 @@ namespace Gst
         [DllImport(Gst)] internal static extern IntPtr gst_bus_get_type();
         [DllImport(Gst)] internal static extern IntPtr gst_device_get_type();
         [DllImport(Gst)] internal static extern IntPtr gst_caps_get_type();
-        [DllImport(Gst)] internal static extern IntPtr gst_structure_get_type();
         [DllImport(Gst)] internal static extern IntPtr gst_value_list_get_type();
         [DllImport(Gst)] internal static extern IntPtr gst_value_array_get_type();
         [DllImport(Gst)] internal static extern uint gst_value_list_get_size(IntPtr v);

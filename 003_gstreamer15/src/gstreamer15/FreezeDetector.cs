@@ -15,12 +15,6 @@ namespace gstreamer15
         private byte[] _previous;
         private int _stillFrames = 0;
 
-        public void Reset()
-        {
-            _previous = null;
-            _stillFrames = 0;
-        }
-
         /// <summary>
         /// Only the first width * height bytes (the Y plane, stride equal to width) are compared,
         /// every second row and column. Returns true while the still run has reached
