@@ -208,9 +208,7 @@ namespace AppTests
         {
             string ts = Path.Combine(Path.GetTempPath(), "sources-" + Guid.NewGuid().ToString("N") + ".ts");
             string logo = Path.ChangeExtension(ts, ".png");
-            int silent;
-            using (var udp = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
-                silent = ((System.Net.IPEndPoint)udp.Client.LocalEndPoint).Port;
+            int silent = FreePort(System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
             var ff = Process.Start(new ProcessStartInfo("ffmpeg",
                 "-v error -y -f lavfi -i testsrc=size=160x120:rate=25:duration=1 -f lavfi -i sine=duration=1 " +
                 "-c:v mpeg2video -c:a mp2 -mpegts_service_id 7 -metadata service_name=Test7 -f mpegts \"" + ts + "\"") { UseShellExecute = false });

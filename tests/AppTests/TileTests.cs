@@ -18,15 +18,6 @@ namespace AppTests
     {
         static readonly Assembly App = typeof(gstreamer15.FreezeDetector).Assembly;
 
-        static int FreePort(SocketType type, ProtocolType proto)
-        {
-            using (var s = new Socket(AddressFamily.InterNetwork, type, proto))
-            {
-                s.Bind(new IPEndPoint(IPAddress.Loopback, 0));
-                return ((IPEndPoint)s.LocalEndPoint).Port;
-            }
-        }
-
         static Process Run(string file, string args) =>
             Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
 
