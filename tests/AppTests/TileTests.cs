@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -57,6 +58,15 @@ namespace AppTests
                 Assert.True(Pump(() => State(tile) == Gst.State.Playing && Level(tile) != "" && overlay.ServiceName == "LoopService", 30),
                     $"state {State(tile)}, level '{Level(tile)}', service '{overlay.ServiceName}'");
                 Assert.InRange(double.Parse(Level(tile)), -60.0, 0.0);
+
+                // the meter and the overlay are set from GStreamer's threads, but Mono's paint dies on a redraw begun off the UI thread
+                var ui = Thread.CurrentThread;
+                var redrawn = new System.Collections.Concurrent.ConcurrentDictionary<string, bool>();
+                InvalidateEventHandler seen = (s, e) => redrawn[s.GetType().Name + (Thread.CurrentThread == ui ? "" : " off the UI thread")] = true;
+                ((Control)Field(tile, "lbl1")).Invalidated += seen;
+                overlay.Invalidated += seen;
+                Pump(() => false, 3);
+                Assert.Equal(new[] { "VideoInfoOverlay", "customlbl" }, redrawn.Keys.OrderBy(k => k, StringComparer.Ordinal));
                 tile.Dispose();
             }
             finally

@@ -255,6 +255,8 @@ namespace Form1Tests
                 App.Setting("isserver", false);
                 App.Setting("rtsp_port", 8554);
                 App.Send("0", "reloadserver");
+                // read between the UI thread's messages: once it is 8554, reloadserver has run to its end and written config.xml
+                App.Until(() => app.Ui(() => app.Form.rtsp_port) == 8554, "reloadserver reads the restored port");
             }
         }
     }

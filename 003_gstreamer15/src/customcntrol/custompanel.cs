@@ -1798,7 +1798,10 @@ namespace customcntrol
             // Stream-format checks piggyback on analyser updates, so they run only when the info
             // overlay is on.
             CheckStreamFormat();
-            overlay.Invalidate();
+            if (overlay.InvokeRequired)
+                overlay.BeginInvoke((MethodInvoker)(() => overlay.Invalidate()));
+            else
+                overlay.Invalidate();
         }
 
         private void Analyzer_StatisticsUpdated(AnalyzerStatistics stat)
@@ -1808,7 +1811,10 @@ namespace customcntrol
             overlay.ServiceBitrate = $"{stat.ServiceBitrateMbps:0.00} Mbps";
             overlay.LostPacket = stat.LostPackets + "";
             overlay.ErrorPackets = stat.CCErrors + "";
-            overlay.Invalidate();
+            if (overlay.InvokeRequired)
+                overlay.BeginInvoke((MethodInvoker)(() => overlay.Invalidate()));
+            else
+                overlay.Invalidate();
         }
 
         TransportStreamAnalyzer _analyzer;

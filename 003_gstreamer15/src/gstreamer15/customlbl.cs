@@ -23,6 +23,10 @@ internal class customlbl : System.Windows.Forms.Label
  set 
  { 
  m_NewText=value;
+ // Set from GStreamer's bus thread: the redraw is queued on the UI thread.
+ if (this.InvokeRequired)
+ this.BeginInvoke((MethodInvoker)(() => this.Invalidate()));
+ else
  this.Invalidate(); // redraws label
  }
  }
