@@ -151,6 +151,7 @@ namespace GLib
     {
         readonly List<Value> items;
         internal ValueArray(List<Value> items) { this.items = items; }
+        public int Count => items.Count;
         public object this[int index] => items[index];
     }
 
