@@ -32,6 +32,16 @@ namespace AppTests
             Assert.True(cleared);
         }
 
+        [Fact]
+        public void PixelationResetClearsTheAlarm()
+        {
+            var d = new PixelizationDetector { DurationFrames = 2 };
+            d.Process(Frame(true), W, H);
+            Assert.True(d.Process(Frame(true), W, H).Pixelized);
+            d.Reset();
+            Assert.False(d.Process(Frame(true), W, H).Pixelized);
+        }
+
         // config.xml's mail_password as the web's mailsetting writes it (web encdec.Encrypt of "smtp-Pass_42").
         [Fact]
         public void TilesReadTheMailPasswordTheWebSaved()

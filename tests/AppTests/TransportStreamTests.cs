@@ -79,5 +79,67 @@ namespace AppTests
             Assert.Equal(2, an.Statistics.LostPackets);
             Assert.Equal(1, an.Statistics.CCErrors);
         }
+
+        // Video CC 0,1,2, then 9 on a packet whose adaptation field sets discontinuity_indicator
+        // (a legal jump), then 10 and 12: only the one packet before 12 is lost.
+        [Fact]
+        public void DiscontinuityIndicatorAllowsCcJumpAndNextPacketIsChecked()
+        {
+            var disc = Packet(0x101, 9);
+            disc[3] = 0x39; // adaptation field and payload, CC 9
+            disc[4] = 1;
+            disc[5] = 0x80; // discontinuity_indicator
+            var an = new TransportStreamAnalyzer(1);
+            an.ProcessBuffer(new[] { Packet(0x101, 0), Packet(0x101, 1), Packet(0x101, 2), disc, Packet(0x101, 10), Packet(0x101, 12) }
+                .SelectMany(p => p).ToArray());
+            Assert.Equal(1, an.Statistics.LostPackets);
+            Assert.Equal(1, an.Statistics.CCErrors);
+        }
+
+        [Fact]
+        public void PacketWithoutSyncByteCountsAsSyncByteError()
+        {
+            var bad = Packet(0x101, 1);
+            bad[0] = 0x00;
+            var an = new TransportStreamAnalyzer(1);
+            an.ProcessBuffer(new[] { Packet(0x101, 0), bad, Packet(0x101, 2) }.SelectMany(p => p).ToArray());
+            Assert.Equal(1, an.Statistics.SyncByteErrors);
+        }
+
+        // A private AC3 stream also carrying a stream_identifier_descriptor (0x52), and an MPEG audio
+        // stream with an ISO 639 language descriptor.
+        [Fact]
+        public void PmtKeepsPrivateAudioCodecAndReadsAudioLanguage()
+        {
+            byte[] pmt = Section(0x02, 0x0001, 0xE1, 0x01, 0xF0, 0x00,
+                0x06, 0xE1, 0x02, 0xF0, 0x06, 0x6A, 0x01, 0x00, 0x52, 0x01, 0x03,
+                0x03, 0xE1, 0x03, 0xF0, 0x06, 0x0A, 0x04, (byte)'d', (byte)'e', (byte)'u', 0x00);
+            var parser = new PMTParser();
+            Assert.True(parser.ParseSection(pmt, pmt.Length));
+            Assert.Equal("AC3", parser.Streams[0].Codec);
+            Assert.Equal("deu", parser.Streams[1].Language);
+        }
+
+        // PCRs that start at an arbitrary clock value and advance exactly one packet time
+        // (1504 bits at 1.504 Mbps = 1 ms = 27,000 ticks) are accurate.
+        [Fact]
+        public void PcrAccuracyIsMeasuredFromTheFirstPcr()
+        {
+            var d = new PCRDetector();
+            d.SetTransportBitrate(1.504);
+            for (int i = 0; i < 5; i++)
+            {
+                long b = 900000000L + 90L * i; // 27,000 ticks = 90 base ticks, extension 0
+                var p = Packet(0x100, 0);
+                p[3] = 0x20; // adaptation field only
+                p[4] = 7;
+                p[5] = 0x10; // PCR_flag
+                p[6] = (byte)(b >> 25); p[7] = (byte)(b >> 17); p[8] = (byte)(b >> 9); p[9] = (byte)(b >> 1);
+                p[10] = (byte)(((b & 1) << 7) | 0x7E); p[11] = 0;
+                d.ProcessPacket(p, 0, 0x100);
+            }
+            Assert.Equal(5, d.Info.PCRCount);
+            Assert.Equal(0, d.Info.AccuracyErrors);
+        }
     }
 }

@@ -109,6 +109,7 @@ namespace gstreamer15
             _height = 0;
             _stride = 0;
             _pixelizedFrameCount = 0;
+            _pixelizationAlarm = false;
         }
 
         private void AllocateBuffers(int width, int height)

@@ -308,17 +308,6 @@ namespace gstreamer15.ContinuityCounter
                 return;
             }
 
-            // Set after a discontinuity_indicator. The next payload packet is taken as the new CC
-            // base without any check.
-            if (st.IgnoreCCPackets > 0)
-            {
-                st.IgnoreCCPackets--;
-                st.LastCC = cc;
-                Buffer.BlockCopy(data, offset, st.LastPacket, 0, TSConstants.TS_PACKET_SIZE);
-                st.HasLastPacket = true;
-                return;
-            }
-
             // discontinuity_indicator exists only when an adaptation field is
             // present (adaptation_field_control='10' (AFC=2) or '11' (AFC=3)).
             // Only read the flag when the adaptation field carries it
@@ -334,6 +323,18 @@ namespace gstreamer15.ContinuityCounter
                 }
             }
 
+            // Set by the discontinuity_indicator: this packet's CC may jump, so it is taken as the
+            // new CC base without any check.
+            if (discontinuity) st.IgnoreCCPackets = 1;
+            if (st.IgnoreCCPackets > 0)
+            {
+                st.IgnoreCCPackets--;
+                st.LastCC = cc;
+                Buffer.BlockCopy(data, offset, st.LastPacket, 0, TSConstants.TS_PACKET_SIZE);
+                st.HasLastPacket = true;
+                return;
+            }
+
             // The CC wraps modulo 16, so a LastCC of 15 expects 0 next.
             byte expected = (byte)((st.LastCC + 1) & 0x0F);
             if (cc == expected)
@@ -341,7 +342,6 @@ namespace gstreamer15.ContinuityCounter
                 st.LastCC = cc;
                 Buffer.BlockCopy(data, offset, st.LastPacket, 0, TSConstants.TS_PACKET_SIZE);
                 st.HasLastPacket = true;
-                if (discontinuity) st.IgnoreCCPackets = 1;
                 return;
             }
 
@@ -364,7 +364,6 @@ namespace gstreamer15.ContinuityCounter
                 st.ErrorCount++;
                 _result.DuplicatePackets++;
                 _result.ErrorPackets++;
-                if (discontinuity) st.IgnoreCCPackets = 1;
                 // LastCC is unchanged, but the stored packet is replaced, so the next same-CC
                 // packet is compared against this one.
                 Buffer.BlockCopy(data, offset, st.LastPacket, 0, TSConstants.TS_PACKET_SIZE);
@@ -382,7 +381,6 @@ namespace gstreamer15.ContinuityCounter
                     _result.ErrorPackets++;
                 }
                 st.LastCC = cc;
-                if (discontinuity) st.IgnoreCCPackets = 1;
                 Buffer.BlockCopy(data, offset, st.LastPacket, 0, TSConstants.TS_PACKET_SIZE);
                 st.HasLastPacket = true;
             }

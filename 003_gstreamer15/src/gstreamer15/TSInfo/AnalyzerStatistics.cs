@@ -35,7 +35,7 @@ namespace gstreamer15.TSInfo
         public long PCRRepetitionErrors;
 
         /// <summary>
-        /// Reset does not clear PCR either, so its timing history survives a statistics reset.
+        /// Reset does not clear PCR, so its timing history survives a statistics reset.
         /// </summary>
         public PCRInfo PCR = new PCRInfo();
 
@@ -77,6 +77,8 @@ namespace gstreamer15.TSInfo
             DuplicatePackets = 0;
             TEIErrors = 0;
             CCErrors = 0;
+
+            ErrorPackets = 0;
 
             PCRIntervalMs = 0;
             PCRJitterUs = 0;

@@ -141,8 +141,8 @@ namespace gstreamer15.TSInfo
 
             if (_transportBitrate > 0)
             {
-                // Expected time assumes 1504 bits, one 188-byte packet, per PCR received, at the
-                // set transport bitrate.
+                // Expected time since the first PCR assumes 1504 bits, one 188-byte packet, per
+                // PCR received, at the set transport bitrate.
                 double expectedArrivalTime =
                     (1504.0 * Info.PCRCount) /
                     _transportBitrate;
@@ -151,8 +151,9 @@ namespace gstreamer15.TSInfo
                     expectedArrivalTime *
                     PCR_CLOCK;
 
+                // TotalInterval already holds this interval: the PCR advance since the first PCR.
                 double pcrAccuracy =
-                    currentPCR - expectedPCR;
+                    Info.TotalInterval * 27000.0 - expectedPCR;
 
                 // The tick error is turned into nanoseconds; more than 500 ns counts as an
                 // accuracy error.

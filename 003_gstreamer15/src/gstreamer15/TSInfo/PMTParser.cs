@@ -228,10 +228,10 @@ namespace gstreamer15.TSInfo
                 }
 
                 // ====================================
-                // PRIVATE
+                // PRIVATE AND AUDIO
                 // ====================================
 
-                if (streamType == 0x06)
+                if (streamType == 0x06 || stream.IsAudio)
                 {
                     ParseDescriptors(
                         section,
@@ -413,10 +413,10 @@ namespace gstreamer15.TSInfo
                         break;
 
                     // =================================
-                    // SCTE35
+                    // SCTE35 (cue identifier)
                     // =================================
 
-                    case 0x52:
+                    case 0x8A:
 
                         stream.Codec = "SCTE-35";
 

@@ -21,6 +21,11 @@ namespace gstreamer15.TSInfo
         }
         public event SectionReadyHandler SectionCompleted;
 
+        public void Reset()
+        {
+            _buffers.Clear();
+        }
+
         private class SectionBuffer
         {
             public byte[] Buffer = new byte[1024 * 4];

@@ -87,6 +87,8 @@ namespace gstreamer15.TSInfo
             _audioBitrate.Reset();
             _cc.Reset();
             _info.Reset();
+            _statistics.Reset();
+            _sectionAssembler.Reset();
         }
         public void ProcessBuffer(byte[] buffer)
         {
@@ -110,6 +112,7 @@ namespace gstreamer15.TSInfo
             {
                 if (buffer[pos] != 0x47)
                 {
+                    _statistics.SyncByteErrors++;
                     continue;
                 }
 

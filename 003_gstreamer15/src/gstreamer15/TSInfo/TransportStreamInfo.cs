@@ -132,6 +132,26 @@ namespace gstreamer15.TSInfo
 
             AudioPackets = 0;
 
+            PCRJitterUs = 0;
+
+            PCRIntervalMs = 0;
+
+            PCRDiscontinuities = 0;
+
+            LostPackets = 0;
+
+            DuplicatePackets = 0;
+
+            TEIErrors = 0;
+
+            SyncLoss = 0;
+
+            PATErrors = 0;
+
+            PMTErrors = 0;
+
+            CRCErrors = 0;
+
             Service = new ServiceInfo();
         }
     }
