@@ -155,9 +155,13 @@ namespace AppTests
                 Assert.NotNull(d.Icon);
                 Field<NumericUpDown>(d, "numRows").Value = 2;
                 Field<NumericUpDown>(d, "numCols").Value = 3;
+                Control old = Field<Panel>(d, "canvas").Controls[0];
                 Field<Button>(d, "btnBuild").PerformClick();
                 Assert.Equal(6, Field<Panel>(d, "canvas").Controls.Count);
+                Assert.True(old.IsDisposed);
 
+                // the 2x2 merge covers half of the merged 0,1-0,2: 0,2 gets a cell of its own again
+                Menu(d, 0, 1, "Merge Cell (Resize)", Type("2x1"));
                 Menu(d, 0, 0, "Merge Cell (Resize)", Type("2x2"));
                 Assert.Equal(3, Cells(d).Count);
                 Menu(d, 0, 2, "Merge Cell (Resize)", Type("1x2"));
@@ -182,6 +186,9 @@ namespace AppTests
                     // the name exists: No keeps the saved file as it was
                     Field<NumericUpDown>(d, "numRows").Value = 3;
                     Answer(() => Field<Button>(d, "btnSave").PerformClick(), Type("designed"), Press(DialogResult.No));
+                    Assert.Equal(2, LayoutService.Load("designed").Rows);
+                    // Yes saves the grid the cells were built for, not the spinner's size without a rebuild
+                    Answer(() => Field<Button>(d, "btnSave").PerformClick(), Type("designed"), Press(DialogResult.Yes));
                     Assert.Equal(2, LayoutService.Load("designed").Rows);
                 }
                 finally

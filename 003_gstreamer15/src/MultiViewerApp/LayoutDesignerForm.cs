@@ -61,7 +61,10 @@ namespace MultiViewerApp
         void createcell()
         {
             // This discards all spans and assigned channels and refills the grid with 1×1 cells
-            // for the current row and column counts.
+            // for the current row and column counts, which become the grid's size until the next
+            // rebuild.
+            layout.Rows = (int)numRows.Value;
+            layout.Columns = (int)numCols.Value;
             cells.Clear();
             for (int r = 0; r < numRows.Value; r++)
             {
@@ -99,9 +102,11 @@ namespace MultiViewerApp
 
         void BuildGrid()
         {
-            int rows = (int)numRows.Value;
-            int cols = (int)numCols.Value;
+            int rows = layout.Rows;
+            int cols = layout.Columns;
 
+            // The old panels are disposed with their labels and handles.
+            foreach (Control old in canvas.Controls.Cast<Control>().ToList()) old.Dispose();
             canvas.Controls.Clear();
             // Integer division leaves unused pixels at the right and bottom. For example, a 1003
             // px width with 4 columns gives 250 px cells and a 3 px strip.
@@ -217,8 +222,8 @@ namespace MultiViewerApp
             int oldRow = cell.RowSpan;
             int oldCol = cell.ColumnSpan;
 
-            int cellWidth = canvas.Width / (int)numCols.Value;
-            int cellHeight = canvas.Height / (int)numRows.Value;
+            int cellWidth = canvas.Width / layout.Columns;
+            int cellHeight = canvas.Height / layout.Rows;
 
             // Integer division rounds down to whole cells. For example, a 1000 px canvas with 4
             // columns gives cellWidth 250, and a panel dragged to 620 px gives span 2. Anything
@@ -227,13 +232,13 @@ namespace MultiViewerApp
             int newRowSpan = Math.Max(1, resizeTarget.Height / cellHeight);
 
             // BOUNDARY CLAMP
-            if (cell.Column + newColSpan > numCols.Value)
-                newColSpan = (int)numCols.Value - cell.Column;
+            if (cell.Column + newColSpan > layout.Columns)
+                newColSpan = layout.Columns - cell.Column;
 
             // These clamps keep the span inside the grid, so Row + RowSpan never exceeds the row
             // count.
-            if (cell.Row + newRowSpan > numRows.Value)
-                newRowSpan = (int)numRows.Value - cell.Row;
+            if (cell.Row + newRowSpan > layout.Rows)
+                newRowSpan = layout.Rows - cell.Row;
 
             //  REMOVE OVERLAPS ONLY
             if (newRowSpan > oldRow || newColSpan > oldCol)
@@ -284,6 +289,10 @@ namespace MultiViewerApp
                     }
                 }
             }
+            // What a removed cell covered outside the new area gets 1×1 cells again.
+            for (int r = 0; r < layout.Rows; r++)
+                for (int c = 0; c < layout.Columns; c++)
+                    if (!IsOccupied(r, c)) AddCell(r, c);
             resizeTarget = null;
             BuildGrid();
         }
@@ -418,13 +427,13 @@ namespace MultiViewerApp
 
             // The input is read as columns x rows: "3x2" gives colSpan 3 and rowSpan 2. Extra
             // parts after the second are ignored, and an uppercase "X" does not split, so the
-            // method returns.
+            // method returns, as it does for a size below 1.
             string input = Prompt.Show("Enter size (2x2)", "Resize");
             if (string.IsNullOrWhiteSpace(input)) return;
 
             var parts = input.Split('x');
             int colSpan, rowSpan;
-            if (parts.Length < 2 || !int.TryParse(parts[0], out colSpan) || !int.TryParse(parts[1], out rowSpan))
+            if (parts.Length < 2 || !int.TryParse(parts[0], out colSpan) || !int.TryParse(parts[1], out rowSpan) || colSpan < 1 || rowSpan < 1)
                 return;
 
             // OLD SPAN
@@ -474,7 +483,7 @@ namespace MultiViewerApp
             // CASE 2: MERGE OPERATION
 
             // Boundary check
-            if (c + colSpan > numCols.Value || r + rowSpan > numRows.Value)
+            if (c + colSpan > layout.Columns || r + rowSpan > layout.Rows)
             {
                 MessageBox.Show("Out of bounds!");
                 return;
@@ -490,6 +499,11 @@ namespace MultiViewerApp
             // Merge
             cell.ColumnSpan = colSpan;
             cell.RowSpan = rowSpan;
+
+            // What a removed cell covered outside the merged area gets 1×1 cells again.
+            for (int row = 0; row < layout.Rows; row++)
+                for (int col = 0; col < layout.Columns; col++)
+                    if (!IsOccupied(row, col)) AddCell(row, col);
 
             BuildGrid();
         }
@@ -558,8 +572,6 @@ namespace MultiViewerApp
                 }
             }
 
-            layout.Rows = (int)numRows.Value;
-            layout.Columns = (int)numCols.Value;
             var orderedCells = cells.OrderBy(x => x.Row).ThenBy(x => x.Column).ToList();
             // Cells are copied into the layout in row-major order, so the saved file keeps the
             // same order as the serial numbers.

@@ -27,11 +27,13 @@ namespace MultiViewerApp
         private void btnDesign_Click(object sender, EventArgs e)
         {
             // ShowDialog blocks until the designer closes, so the list reloads only after any new
-            // layout has been saved.
+            // layout has been saved; the layout selected before stays selected.
+            string selected = cmbLayouts.Text;
             new LayoutDesignerForm()
                 .ShowDialog();
 
             LoadLayoutList();
+            cmbLayouts.SelectedItem = selected;
 
             LoadLayout();
         }
@@ -60,7 +62,14 @@ namespace MultiViewerApp
         void BuildLayout(
             ViewerLayout layout)
         {
-            // Clearing first stops tiles from an earlier layout from stacking under the new ones.
+            // Clearing first stops tiles from an earlier layout from stacking under the new ones;
+            // the old tiles are disposed with the fonts made for their numbers.
+            foreach (Control old in new System.Collections.ArrayList(canvas.Controls))
+            {
+                Font font = old.Controls[0].Font;
+                old.Dispose();
+                font.Dispose();
+            }
             canvas.Controls.Clear();
 
             int rows =
@@ -181,9 +190,11 @@ namespace MultiViewerApp
 
         private void btnDesign_Click_1(object sender, EventArgs e)
         {
+            string selected = cmbLayouts.Text;
             new LayoutDesignerForm().ShowDialog();
 
             LoadLayoutList();
+            cmbLayouts.SelectedItem = selected;
 
             LoadLayout();
         }

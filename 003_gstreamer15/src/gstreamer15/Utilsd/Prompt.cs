@@ -65,6 +65,7 @@ namespace gstreamer15.Utilsd
             form.Controls.Add(ok);
 
             form.ShowDialog();
+            form.Dispose();
 
             return result;
         }
