@@ -28,14 +28,20 @@ namespace webapi2
             String path = Server.MapPath("");
             sql_con = new SQLiteConnection("Data Source=" + path + "\\transcoder.sqlite;Version=3;");
             sql_con.Open();
-            String table = "CREATE TABLE IF NOT EXISTS streams (ID INTEGER PRIMARY KEY ,source varchar(200), destination varchar(200),msg varchar(100),status INTEGER,last_update text )";
-            SQLiteCommand command = new SQLiteCommand(table, sql_con);
-            command.ExecuteNonQuery();
-            // datetime('now') is evaluated by SQLite and stored as UTC text.
-            table = "Insert into streams (ID ,source, destination,msg,status,last_update) values (1,'udp://224.2.2.2:2000', 'udp://224.2.2.4:3000','Running',1,datetime('now'))";
-            command = new SQLiteCommand(table, sql_con);
-            command.ExecuteNonQuery();
-            sql_con.Close();
+            try
+            {
+                String table = "CREATE TABLE IF NOT EXISTS streams (ID INTEGER PRIMARY KEY ,source varchar(200), destination varchar(200),msg varchar(100),status INTEGER,last_update text )";
+                SQLiteCommand command = new SQLiteCommand(table, sql_con);
+                command.ExecuteNonQuery();
+                // datetime('now') is evaluated by SQLite and stored as UTC text.
+                table = "Insert into streams (ID ,source, destination,msg,status,last_update) values (1,'udp://224.2.2.2:2000', 'udp://224.2.2.4:3000','Running',1,datetime('now'))";
+                command = new SQLiteCommand(table, sql_con);
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                sql_con.Close();
+            }
         }
     }
 }

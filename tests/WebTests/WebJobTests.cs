@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using System.Xml.Linq;
@@ -67,18 +68,19 @@ namespace WebTests
         [Fact]
         public void SendRegistrationWritesProfileThatGetconfigReadsAndDeleteconfigRemoves()
         {
-            var r = site.CallJson("SendRegistration", Site.Form("ddl_srctype", "UDP", "source", "udp://239.1.1.1:1234", "chname", "Svc A", "channelid", "3",
+            // a source URL and a name with characters that XML and JSON escape
+            var r = site.CallJson("SendRegistration", Site.Form("ddl_srctype", "UDP", "source", "udp://239.1.1.1:1234?fifo_size=1000&overrun_nonfatal=1", "chname", "Svc \"A\" <HD>", "channelid", "3",
                 "ddl_service", "{\"program_id\":\"1\",\"program_name\":\"News & Co\",\"video_id\":\"0x100\",\"audio_id\":\"0x101\"}",
                 "ddl_networkinterface", "{\"ip\":\"127.0.0.1\",\"name\":\"lo\",\"display\":\"127.0.0.1(lo)\"}"));
             Assert.True((bool)r["status"]);
             string xml = File.ReadAllText(site.At("config", "2.xml"));
             var p = XDocument.Parse(xml).Root.Element("profile");
-            Assert.Equal(new[] { "UDP", "udp://239.1.1.1:1234", "Svc A", "0x100", "0x101", "1", "News & Co", "3", "lo", "127.0.0.1" },
+            Assert.Equal(new[] { "UDP", "udp://239.1.1.1:1234?fifo_size=1000&overrun_nonfatal=1", "Svc \"A\" <HD>", "0x100", "0x101", "1", "News & Co", "3", "lo", "127.0.0.1" },
                 p.Elements().Select(e => e.Value));
             // the app is not running, so the web writes the tile's status file itself
             var status = JObject.Parse(File.ReadAllText(site.At("web", "App_Data", "3.json")));
             Assert.Equal("UDP", (string)status["type"]);
-            Assert.Equal("Svc A", (string)status["chname"]);
+            Assert.Equal("Svc \"A\" <HD>", (string)status["chname"]);
             Assert.Equal(xml, site.Call("getconfig", new { id = "3" }));
 
             Assert.True((bool)site.CallJson("deleteconfig", new { id = "3" })["status"]);
@@ -97,22 +99,29 @@ namespace WebTests
                 "chk_transcoding", "false", "chk_preview", "true", "chk_alarm", "true"))["message"]);
             Assert.Equal(Saved, (string)site.CallJson("setwindow", new { noofwindow = 9 })["message"]);
             Assert.Equal(Saved, (string)site.CallJson("outputsetting", Site.Form("chk_isoutput", "true", "ddl_outputtype", "UDP",
-                "outputurl", "udp://127.0.0.1:5000", "ddl_framesize", "1280x720", "ddl_bitrate", "2000", "ddl_codec", "h264"))["message"]);
+                "outputurl", "udp://127.0.0.1:5000?pkt_size=1316&ttl=4", "ddl_framesize", "1280x720", "ddl_bitrate", "2000", "ddl_codec", "h264"))["message"]);
             Assert.Equal(Saved, (string)site.CallJson("serversetting", Site.Form("chk_isserver", "true", "chk_rtspport", "true", "txt_rtspport", "8554",
                 "chk_rtmpport", "true", "txt_rtmpport", "1935", "chk_httpport", "false", "txt_httpport", "8888", "chk_webrtcport", "false",
                 "txt_webrtcport", "8889", "chk_hlsremux", "false"))["message"]);
-            Assert.Equal(Saved, (string)site.CallJson("mailsetting", Site.Form("chk_ismail", "true", "mailfrom", "mv@example.org", "mailpassword", "s3cret",
+            Assert.Equal(Saved, (string)site.CallJson("mailsetting", Site.Form("chk_ismail", "true", "mailfrom", "mv@example.org", "mailpassword", "s3crét",
                 "smtphost", "127.0.0.1", "smtpport", "2525", "mailto", "ops@example.org", "ccto", "", "repeatmail", "5"))["message"]);
 
             var c = XDocument.Load(site.At("config", "config.xml")).Root.Element("config");
             var expect = new Dictionary<string, string> { ["nowindow"] = "9", ["nip"] = "", ["alarm_snd"] = "beep.wav", ["ispreview"] = "true",
-                ["isudp"] = "true", ["udppath"] = "udp://127.0.0.1:5000", ["udp_size"] = "1280x720", ["rtsp_port"] = "8554", ["ishls"] = "false",
+                ["isudp"] = "true", ["udppath"] = "udp://127.0.0.1:5000?pkt_size=1316&ttl=4", ["udp_size"] = "1280x720", ["rtsp_port"] = "8554", ["ishls"] = "false",
                 ["ismail"] = "true", ["smtp_port"] = "2525", ["mail_to"] = "ops@example.org", ["repeat_mail"] = "5" };
             foreach (var e in expect) Assert.Equal(e.Value, c.Element(e.Key).Value);
-            Assert.NotEqual("s3cret", c.Element("mail_password").Value);
+            // the app's tiles decrypt the saved password for their alarm mail
+            string saved = c.Element("mail_password").Value;
+            var decrypt = Assembly.LoadFrom(Path.Combine(site.Repo, "003_gstreamer15", "bin", "Release", "net48", "MV Multiviewr.exe")).GetType("gstreamer15.encdec").GetMethod("Decrypt");
+            Assert.Equal("s3crét", decrypt.Invoke(null, new object[] { saved }));
 
+            // getsetting leaves the password out, and saving the mail form with it empty keeps the stored one
             var s = JObject.Parse(site.Call("getsetting", null));
-            Assert.Equal("s3cret", (string)s["setting"]["configs"]["config"]["mail_password"]);
+            Assert.Equal("", (string)s["setting"]["configs"]["config"]["mail_password"]);
+            Assert.Equal(Saved, (string)site.CallJson("mailsetting", Site.Form("chk_ismail", "true", "mailfrom", "mv@example.org", "mailpassword", "",
+                "smtphost", "127.0.0.1", "smtpport", "2525", "mailto", "ops@example.org", "ccto", "", "repeatmail", "5"))["message"]);
+            Assert.Equal(saved, XDocument.Load(site.At("config", "config.xml")).Root.Element("config").Element("mail_password").Value);
             var networks = JArray.Parse(site.Call("getinteface", null));
             Assert.Equal(networks.ToString(), s["networks"].ToString());
             Assert.All(networks, n => Assert.Equal((string)n["ip"] + "(" + (string)n["name"] + ")", (string)n["display"]));

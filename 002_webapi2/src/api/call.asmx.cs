@@ -8,6 +8,7 @@ using System.Data.SQLite;
 using System.IO;
 using System.Xml;
 using System.Xml.Linq;
+using System.Security;
 using System.Text;
 using TcpTransferLib;
 using System.Net.Sockets;
@@ -227,7 +228,7 @@ namespace webapi2.api
             {
                 XmlDocument xes = new XmlDocument();
                 xes.Load(path);
-                xes.SelectSingleNode("/configs/config/mail_password").InnerText = encdec.Decrypt(xes.SelectSingleNode("/configs/config/mail_password").InnerText);
+                xes.SelectSingleNode("/configs/config/mail_password").InnerText = "";
                 id = JsonConvert.SerializeXmlNode(xes);
             }
             sret = sret + "\"setting\":" + id;
@@ -274,9 +275,9 @@ namespace webapi2.api
         public string sendcommamnd(string id, string comm)
         {
             string resst = "";
+            TcpTransfer tcp = null;
             try
             {
-                TcpTransfer tcp = null;
                 tcp = new TcpTransfer();
                 tcp.bufferChunk = 4096;
                 tcp.connectionTimeout = 15000;
@@ -300,6 +301,7 @@ namespace webapi2.api
             }
             catch (Exception)
             {
+                if (tcp != null) tcp.Stop();
                 resst = "{\"status\":false,\"message\":\"Failed to stop\"}";
             }
             return resst;
@@ -308,9 +310,9 @@ namespace webapi2.api
         {
 
             bool resst = false;
+            TcpTransfer tcp = null;
             try
             {
-                TcpTransfer tcp = null;
                 tcp = new TcpTransfer();
                 tcp.bufferChunk = 4096;
                 tcp.connectionTimeout = 15000;
@@ -326,6 +328,7 @@ namespace webapi2.api
             }
             catch (Exception)
             {
+                if (tcp != null) tcp.Stop();
                 return resst;
             }
         }
@@ -398,7 +401,7 @@ namespace webapi2.api
                     nw.name = "";
                 }
 
-                string str = string.Format("<xml>{7}<profile>{7} <src_type>{0}</src_type>{7}<source>{1}</source>{7}<name>{2}</name>{7}<video_id>{3}</video_id>{7}<audio_id>{4}</audio_id>{7}<prog_id>{5}</prog_id>{7}<prog_name>{6}</prog_name>{7}<ID>{8}</ID>{7}<ifacename>{9}</ifacename>{7}<ifaceip>{10}</ifaceip>{7}</profile>{7}</xml>", formVars.Form("ddl_srctype").ToString(), formVars.Form("source").ToString(), formVars.Form("chname").ToString(), pg.video_id, pg.audio_id, pg.program_id, pg.program_name.Replace("&", "&amp;"), "\n\r", formVars.Form("channelid").ToString(), nw.name, nw.ip);
+                string str = string.Format("<xml>{7}<profile>{7} <src_type>{0}</src_type>{7}<source>{1}</source>{7}<name>{2}</name>{7}<video_id>{3}</video_id>{7}<audio_id>{4}</audio_id>{7}<prog_id>{5}</prog_id>{7}<prog_name>{6}</prog_name>{7}<ID>{8}</ID>{7}<ifacename>{9}</ifacename>{7}<ifaceip>{10}</ifaceip>{7}</profile>{7}</xml>", SecurityElement.Escape(formVars.Form("ddl_srctype").ToString()), SecurityElement.Escape(formVars.Form("source").ToString()), SecurityElement.Escape(formVars.Form("chname").ToString()), SecurityElement.Escape(pg.video_id), SecurityElement.Escape(pg.audio_id), SecurityElement.Escape(pg.program_id), SecurityElement.Escape(pg.program_name), "\n\r", SecurityElement.Escape(formVars.Form("channelid").ToString()), SecurityElement.Escape(nw.name), SecurityElement.Escape(nw.ip));
                 string basePath = Server.MapPath("~");
                 string parent = Path.GetFullPath(Path.Combine(basePath, @"..\"));
                 string path = parent + @"config\" + (Convert.ToInt32(formVars.Form("channelid")) - 1).ToString() + ".xml";
@@ -662,7 +665,7 @@ namespace webapi2.api
 
                     doc.Element("configs").Element("config").SetElementValue("isudp", formVars.Form("chk_isoutput"));
                     doc.Element("configs").Element("config").SetElementValue("output_type", formVars.Form("ddl_outputtype"));
-                    doc.Element("configs").Element("config").SetElementValue("udppath", formVars.Form("outputurl").Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;"));
+                    doc.Element("configs").Element("config").SetElementValue("udppath", formVars.Form("outputurl"));
                     doc.Element("configs").Element("config").SetElementValue("udp_size", formVars.Form("ddl_framesize"));
                     doc.Element("configs").Element("config").SetElementValue("bitrate", formVars.Form("ddl_bitrate"));
                     doc.Element("configs").Element("config").SetElementValue("codec", formVars.Form("ddl_codec"));
@@ -745,7 +748,8 @@ namespace webapi2.api
                     XDocument doc = XDocument.Load(path);
                     doc.Element("configs").Element("config").SetElementValue("ismail", formVars.Form("chk_ismail")  );
                     doc.Element("configs").Element("config").SetElementValue("mail_from", formVars.Form("mailfrom"));
-                    doc.Element("configs").Element("config").SetElementValue("mail_password", encdec.Encrypt(formVars.Form("mailpassword")).Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;"));
+                    if (formVars.Form("mailpassword") != "")
+                        doc.Element("configs").Element("config").SetElementValue("mail_password", encdec.Encrypt(formVars.Form("mailpassword")).Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;"));
                     doc.Element("configs").Element("config").SetElementValue("smtp_host", formVars.Form("smtphost"));
                     doc.Element("configs").Element("config").SetElementValue("smtp_port", formVars.Form("smtpport"));
                     doc.Element("configs").Element("config").SetElementValue("mail_to",formVars.Form("mailto"));
@@ -790,7 +794,7 @@ namespace webapi2.api
             }
             else
             {
-                string str= "{\"ID\":\"" + id + "\",\"type\":\"" + sourcetype + "\",\"source\":\"" + source + "\",\"chname\":\"" + chname + "\",\"black_status\":\"\",\"freeze_status\":\"\",\"audio_status\":\"\",\"io_status\":\"\",\"last_update\":\"" + DateTime.Now.ToString("dd MMM yyyy HH:mm:ss") + "\"}";
+                string str= "{\"ID\":\"" + id + "\",\"type\":\"" + HttpUtility.JavaScriptStringEncode(sourcetype) + "\",\"source\":\"" + HttpUtility.JavaScriptStringEncode(source) + "\",\"chname\":\"" + HttpUtility.JavaScriptStringEncode(chname) + "\",\"black_status\":\"\",\"freeze_status\":\"\",\"audio_status\":\"\",\"io_status\":\"\",\"last_update\":\"" + DateTime.Now.ToString("dd MMM yyyy HH:mm:ss") + "\"}";
                 System.IO.File.WriteAllText(filepath, str);
             }
         }
@@ -834,10 +838,10 @@ namespace webapi2.api
                     process.StartInfo.Arguments = arg;
                     process.Start();
                     var result = "";
-                    while (!process.HasExited)
+                    do
                     {
                         result += process.StandardOutput.ReadToEnd();
-                    }
+                    } while (!process.HasExited);
                     output = result;
                 }
             }
@@ -1059,10 +1063,10 @@ namespace webapi2.api
                     process.StartInfo.Arguments = arg;
                     process.Start();
                     var result = "";
-                    while (!process.HasExited)
+                    do
                     {
                         result += process.StandardOutput.ReadToEnd();
-                    }
+                    } while (!process.HasExited);
 
                     output = result;
                 }

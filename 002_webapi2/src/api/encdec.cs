@@ -18,7 +18,7 @@ namespace webapi2.api
                 desCrypto.Mode = CipherMode.ECB;
                 ICryptoTransform ictDecrypt = desCrypto.CreateDecryptor();
                 byte[] bytesBuff = Convert.FromBase64String(myString);
-                return Encoding.ASCII.GetString(ictDecrypt.TransformFinalBlock(bytesBuff, 0, bytesBuff.Length));
+                return Encoding.UTF8.GetString(ictDecrypt.TransformFinalBlock(bytesBuff, 0, bytesBuff.Length));
             }
             catch (System.Exception)
             {
@@ -38,7 +38,7 @@ namespace webapi2.api
                 desCrypto.Mode = CipherMode.ECB;
                 ICryptoTransform ictEncrpyto = desCrypto.CreateEncryptor();
                 ASCIIEncoding AE = new ASCIIEncoding();
-                byte[] bytesBuff = Encoding.ASCII.GetBytes(myString);
+                byte[] bytesBuff = Encoding.UTF8.GetBytes(myString);
                 return Convert.ToBase64String(ictEncrpyto.TransformFinalBlock(bytesBuff, 0, bytesBuff.Length));
             }
             catch (System.Exception)

@@ -17,7 +17,7 @@ namespace gstreamer15
                 DES.Mode = CipherMode.ECB;
                 ICryptoTransform DESDecrypt = DES.CreateDecryptor();
                 byte[] Buffer = Convert.FromBase64String(myString);
-                return ASCIIEncoding.ASCII.GetString(DESDecrypt.TransformFinalBlock(Buffer, 0, Buffer.Length));
+                return Encoding.UTF8.GetString(DESDecrypt.TransformFinalBlock(Buffer, 0, Buffer.Length));
             }
             catch (Exception ex)
             {
@@ -36,7 +36,7 @@ namespace gstreamer15
                 ICryptoTransform DESEncrypt = DES.CreateEncryptor();
                 ASCIIEncoding ByteConverter = new ASCIIEncoding();
 
-                byte[] buffer = ASCIIEncoding.ASCII.GetBytes(myString);
+                byte[] buffer = Encoding.UTF8.GetBytes(myString);
 
                 return Convert.ToBase64String(DESEncrypt.TransformFinalBlock(buffer, 0, buffer.Length));
             }
