@@ -86,6 +86,21 @@ namespace AppTests
         }
 
         [Fact]
+        public void AudioUdpTileShowsMonoAudioLevel()
+        {
+            int port = FreePort(SocketType.Dgram, ProtocolType.Udp);
+            WithTile("custompanelaudio", (dir, procs) => procs.Add(Run("ffmpeg", "-hide_banner -loglevel error -re -f lavfi -i sine=frequency=440:sample_rate=48000 " +
+                    "-ac 1 -c:a aac -f mpegts -t 40 udp://127.0.0.1:" + port + "?pkt_size=1316")),
+                tile => tile.GetType().GetMethod("startview").Invoke(tile, new object[] { "udp://127.0.0.1:" + port, "Radio", 1, "", "", 0, "smpte" }),
+                tile =>
+                {
+                    Assert.True(Pump(() => Level(tile) != "", 20), $"state {State(tile)}, level '{Level(tile)}'");
+                    Assert.InRange(double.Parse(Level(tile)), -60.0, 0.0);
+                    Assert.Equal("No Audio", Right(tile));
+                });
+        }
+
+        [Fact]
         public void RtmpTilePlaysLoopbackNginxRtmp()
         {
             int port = FreePort(SocketType.Stream, ProtocolType.Tcp);

@@ -76,6 +76,54 @@ namespace AppTests
             }
         }
 
+        // Plays a loopback TS made by ffmpeg from the given inputs on a UDP tile, then check(tile).
+        static void UdpTile(string inputs, Action<Control> check)
+        {
+            int port = FreePort(SocketType.Dgram, ProtocolType.Udp);
+            var sender = Run("ffmpeg", "-hide_banner -loglevel error -re " + inputs + " -c:v libx264 -preset ultrafast -tune zerolatency -g 25 " +
+                "-c:a aac -f mpegts -t 60 udp://127.0.0.1:" + port + "?pkt_size=1316");
+            var form = new Form { Size = new Size(560, 400) };
+            try
+            {
+                var tile = NewTile("custompanel", form);
+                form.Show();
+                tile.GetType().GetMethod("startview").Invoke(tile, new object[] { "udp://127.0.0.1:" + port, "Loop", 1, "", "", 0 });
+                check(tile);
+                tile.Dispose();
+            }
+            finally
+            {
+                form.Dispose();
+                if (!sender.HasExited) sender.Kill();
+            }
+        }
+
+        static string Right(Control tile) { var l = Field(tile, "lbl2"); return (string)l.GetType().GetProperty("NewText").GetValue(l); }
+
+        // level posts a one-entry peak array for mono: the meter's first label shows its dB, the second "No Audio"
+        [Fact]
+        public void UdpTileShowsMonoAudioLevel()
+        {
+            UdpTile("-f lavfi -i testsrc=size=320x240:rate=25 -f lavfi -i sine=frequency=440:sample_rate=48000 -ac 1", tile =>
+            {
+                Assert.True(Pump(() => Level(tile) != "", 20), $"state {State(tile)}, level '{Level(tile)}'");
+                Assert.InRange(double.Parse(Level(tile)), -60.0, 0.0);
+                Assert.Equal("No Audio", Right(tile));
+            });
+        }
+
+        // a program without video keeps the red border while its audio plays
+        [Fact]
+        public void UdpTileWithoutVideoStaysRedWhileAudioPlays()
+        {
+            UdpTile("-f lavfi -i sine=frequency=440:sample_rate=48000 -ac 2", tile =>
+            {
+                Assert.True(Pump(() => Level(tile) != "", 20), $"state {State(tile)}, level '{Level(tile)}'");
+                Pump(() => false, 5);
+                Assert.False(Pump(() => (Color)Field(tile, "cl") != Color.Red, 3), "the border turned green while the video is missing");
+            });
+        }
+
         [Fact]
         public void HlsTilePlaysLoopbackPlaylist()
         {

@@ -62,6 +62,8 @@ namespace customcntrol
         bool islog = false;
         private System.ComponentModel.IContainer components = null;
         Color cl = Color.Green;
+        // Serialises the read-modify-write of this tile's status file across threads.
+        readonly object statuslock = new object();
         int videocnt = 500;
         bool isfullscreen = false;
         int height = 0;
@@ -209,7 +211,10 @@ namespace customcntrol
 
 
             if (_pipeline == null)
+            {
                 Console.WriteLine("Pipeline could not be created");
+                return;
+            }
 
 
             // SYNC  MESSAGES
@@ -274,8 +279,8 @@ namespace customcntrol
                 case Gst.MessageType.Element:
                     {
                         // The level element posts "level" messages with one peak value per channel
-                        // in dB. A stereo stream gives a ValueArray; the else branch handles a
-                        // single value.
+                        // in dB, always as a ValueArray. Two or more channels take the first branch;
+                        // a mono stream's one-entry array takes the else branch.
                         if (message.Structure.Name == "level" && !isexit)
                         {
                             try
@@ -284,7 +289,7 @@ namespace customcntrol
                                 var p = s.GetValue("peak");
                                 
 
-                                if (p.Val.GetType() == typeof(ValueArray))
+                                if (p.Val.GetType() == typeof(ValueArray) && ((GLib.ValueArray)p.Val).Count > 1)
                                 {
                                     var v = (GLib.ValueArray)p.Val;
                                     lbl1.NewText = ((GLib.Value)v[0]).Val.ToString();
@@ -359,11 +364,11 @@ namespace customcntrol
                                         else
                                         {
                                             // Only clears red when the first channel is above 1,
-                                            // i.e. above -40 dB. A red border set by another alarm
-                                            // is also cleared here.
+                                            // i.e. above -40 dB, and the input has video: a red
+                                            // border for lost or missing video stays.
                                             if (cl == Color.Red)
                                             {
-                                                if (channels[0] > 1)
+                                                if (channels[0] > 1 && isvideo)
                                                 {
                                                     cl = Color.Green;
                                                     this.Invalidate();
@@ -388,15 +393,14 @@ namespace customcntrol
                                 }
                                 else
                                 {
-                                    // The single-channel branch still casts to ValueArray. If that
-                                    // cast throws, the outer catch drops the whole message.
+                                    // The single-channel branch reads the one channel of the array.
                                     ValueArray v = (GLib.ValueArray)p.Val;
 
-                                    lbl1.NewText = p.Val.ToString();
+                                    lbl1.NewText = ((GLib.Value)v[0]).Val.ToString();
                                     lbl2.NewText = "No Audio";
 
 
-                                    var y = Math.Pow(10, (double)((GLib.Value)p.Val).Val / 20) * 100;
+                                    var y = Math.Pow(10, (double)((GLib.Value)v[0]).Val / 20) * 100;
                                     int[] channels = { (int)y };
 
                                     try
@@ -443,7 +447,7 @@ namespace customcntrol
                                         {
                                             if (cl == Color.Red)
                                             {
-                                                if (channels[0] > 1)
+                                                if (channels[0] > 1 && isvideo)
                                                 {
                                                     cl = Color.Green;
                                                     this.Invalidate();
@@ -892,11 +896,12 @@ namespace customcntrol
 
                     try
                     {
-                        // The probe runs off the UI thread, so label changes go through Invoke.
-                        // That call blocks the streaming thread until the UI thread handles it.
+                        // The probe runs off the UI thread, so label changes go through
+                        // BeginInvoke, which never makes the streaming thread wait on the UI
+                        // thread (that may be stopping the pipeline).
                         if (llb1.InvokeRequired)
                         {
-                            llb1.Invoke((MethodInvoker)(() =>
+                            llb1.BeginInvoke((MethodInvoker)(() =>
                             {
                                 llb1.Text = "Pixeleted Frame";
                                 llb1.Visible = true;
@@ -904,7 +909,7 @@ namespace customcntrol
                         }
                         else
                         {
-                            // Only the Invoke path changes the text, so this path would show
+                            // Only the BeginInvoke path changes the text, so this path would show
                             // whatever text llb1 last held.
                             llb1.Visible = true;
                         }
@@ -931,7 +936,7 @@ namespace customcntrol
                     {
                         if (llb1.InvokeRequired)
                         {
-                            llb1.Invoke((MethodInvoker)(() =>
+                            llb1.BeginInvoke((MethodInvoker)(() =>
                             {
                                 llb1.Visible = false;
                             }));
@@ -970,7 +975,7 @@ namespace customcntrol
                     {
                         if (llb1.InvokeRequired)
                         {
-                            llb1.Invoke((MethodInvoker)(() =>
+                            llb1.BeginInvoke((MethodInvoker)(() =>
                             {
                                 llb1.Text = "BLACK FRAME";
                                 llb1.Visible = true;
@@ -1004,7 +1009,7 @@ namespace customcntrol
                     {
                         if (llb1.InvokeRequired)
                         {
-                            llb1.Invoke((MethodInvoker)(() =>
+                            llb1.BeginInvoke((MethodInvoker)(() =>
                             {
                                 llb1.Visible = false;
                             }));
@@ -1045,7 +1050,7 @@ namespace customcntrol
                     {
                         if (llb2.InvokeRequired)
                         {
-                            llb2.Invoke((MethodInvoker)(() =>
+                            llb2.BeginInvoke((MethodInvoker)(() =>
                             {
                                 llb2.Visible = true;
                             }));
@@ -1078,7 +1083,7 @@ namespace customcntrol
                     {
                         if (llb2.InvokeRequired)
                         {
-                            llb2.Invoke((MethodInvoker)(() =>
+                            llb2.BeginInvoke((MethodInvoker)(() =>
                             {
                                 llb2.Visible = false;
                             }));
@@ -2106,6 +2111,7 @@ namespace customcntrol
             }
             catch (Exception er)
             {
+                Console.WriteLine("Unable to start the pipeline: " + er.Message);
 
             }
 
@@ -2221,8 +2227,8 @@ namespace customcntrol
                 pic = null;
 
 
-                _pipeline.SetState(State.Ready);
-                _pipeline.SetState(State.Null);
+                _pipeline?.SetState(State.Ready);
+                _pipeline?.SetState(State.Null);
                 _mainLoop.Quit();
                 base.Dispose(disposing);
 
@@ -2565,7 +2571,7 @@ namespace customcntrol
             try
             {
 
-                MailMessage mail = new MailMessage();
+                using MailMessage mail = new MailMessage();
                 mail.From = new MailAddress(mail_from, "MV Multiview");
 
                 // Split the string in To addresses
@@ -2623,7 +2629,7 @@ namespace customcntrol
 
 
                 mail.IsBodyHtml = true;
-                SmtpClient smtpClient = new SmtpClient();
+                using SmtpClient smtpClient = new SmtpClient();
                 smtpClient.Host = smtp_host;
                 smtpClient.Port = smtp_port;
                 smtpClient.Credentials = new NetworkCredential(mail_from, mail_password);
@@ -2711,6 +2717,8 @@ namespace customcntrol
                 // call decides where it appears.
                 stripMenus.Show(videoPanel, e.Location);
                 stripMenus.Show(System.Windows.Forms.Cursor.Position);
+                // Each right-click builds a new menu: it is released once it has closed.
+                stripMenus.Closed += (s, ev) => BeginInvoke((MethodInvoker)stripMenus.Dispose);
             }
 
 
@@ -3050,11 +3058,12 @@ namespace customcntrol
 
         /// <summary>
         /// Read-modify-write of web\App_Data\{id}.json, which holds one object. A missing file is
-        /// skipped silently. Calls from several threads can interleave and lose one another's
-        /// update.
+        /// skipped silently. Calls from several threads take turns on statuslock, so none loses
+        /// another's update.
         /// </summary>
         private void changesetting(int id, string type, string status)
         {
+            lock (statuslock)
             try
             {
                 string settingfile = AppDomain.CurrentDomain.BaseDirectory + @"web\App_Data\" + id + ".json";
@@ -3082,6 +3091,7 @@ namespace customcntrol
         /// </summary>
         private void changestatus(int id, string status)
         {
+            lock (statuslock)
             try
             {
                 string settingfile = AppDomain.CurrentDomain.BaseDirectory + @"web\App_Data\" + id + ".json";

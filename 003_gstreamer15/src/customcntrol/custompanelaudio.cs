@@ -174,10 +174,10 @@ namespace customcntrol
                         {
                             var structure = message.Structure;
                             var peaks = structure.GetValue("peak");
-                            // A ValueArray of peaks means multichannel audio; only channels 0 and
-                            // 1 are read, for the two meter bands. The other branch handles a
-                            // single peak value as mono.
-                            if (peaks.Val.GetType() == typeof(GLib.ValueArray))
+                            // A ValueArray of two or more peaks means multichannel audio; only
+                            // channels 0 and 1 are read, for the two meter bands. The other branch
+                            // handles a one-entry array as mono.
+                            if (peaks.Val.GetType() == typeof(GLib.ValueArray) && ((GLib.ValueArray)peaks.Val).Count > 1)
                             {
 
                                 var list = (GLib.ValueArray)peaks.Val;
@@ -300,11 +300,11 @@ namespace customcntrol
                             {
                                 var list = (GLib.ValueArray)peaks.Val;
 
-                                lbl1.NewText = peaks.Val.ToString();
+                                lbl1.NewText = ((GLib.Value)list[0]).Val.ToString();
                                 lbl2.NewText = "No Audio";
                                 // In mono only the left band gets data, and lbl2 shows "No Audio"
                                 // in place of a right-channel value.
-                                double rmsLinearL = Math.Pow(10, (Double)((GLib.Value)peaks.Val).Val / 20) * 100;
+                                double rmsLinearL = Math.Pow(10, (Double)((GLib.Value)list[0]).Val / 20) * 100;
 
                                 int[] colr = new int[1];
                                 colr[0] = (int)rmsLinearL;
@@ -1190,7 +1190,7 @@ namespace customcntrol
         {
             try
             {
-                MailMessage msgmail = new System.Net.Mail.MailMessage();
+                using MailMessage msgmail = new System.Net.Mail.MailMessage();
 
                 msgmail.From = new MailAddress(mail_from, "MV Multiview");
 
@@ -1238,7 +1238,7 @@ namespace customcntrol
                 msgmail.AlternateViews.Add(htmlView);
 
                 msgmail.IsBodyHtml = true;
-                SmtpClient client = new SmtpClient();
+                using SmtpClient client = new SmtpClient();
                 client.Host = smtp_host;
                 client.Port = smtp_port;
                 client.Credentials = new NetworkCredential(mail_from, mail_password);
@@ -1314,6 +1314,8 @@ namespace customcntrol
                 m.Show(this.videoPanel, e.Location);
 
                 m.Show(Cursor.Position);
+                // Each right-click builds a new menu: it is released once it has closed.
+                m.Closed += (s, ev) => BeginInvoke((MethodInvoker)m.Dispose);
 
 
             }
@@ -1785,7 +1787,7 @@ namespace customcntrol
                 case "checkers-2":
                     ret = 8;
                     break;
-                case "checkers-3":
+                case "checkers-4":
                     ret = 9;
                     break;
                 case "checkers-8":

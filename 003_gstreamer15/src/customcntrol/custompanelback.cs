@@ -129,7 +129,10 @@ namespace customcntrol
 
            _pipeline = CreatePipelinenew("camera-pipeline");
             if (_pipeline == null)
+            {
                 Console.WriteLine("Pipeline could not be created");
+                return;
+            }
             // Sync messages are delivered on the streaming thread that posts them. This is
             // required for the prepare-window-handle request, which must be answered before the
             // sink creates its own window.
@@ -194,8 +197,8 @@ namespace customcntrol
                             GLib.Value val = s.GetValue("peak");
                             // The level element reports peak as a value array with one entry per
                             // channel. The stereo branch reads entries 0 and 1, and the else
-                            // branch handles a single scalar value.
-                            if (val.Val.GetType() == typeof(GLib.ValueArray))
+                            // branch handles a one-entry array (mono).
+                            if (val.Val.GetType() == typeof(GLib.ValueArray) && ((GLib.ValueArray)val.Val).Count > 1)
                             {
                                  GLib.ValueArray array = (GLib.ValueArray)(val.Val);
                                 lbl1.NewText = ((GLib.Value)(array[0])).Val.ToString();
@@ -261,11 +264,10 @@ namespace customcntrol
                                         if (cl == Color.Red)
                                         {
                                             // The border returns to green only once the left level
-                                            // is above 1 %, which is louder than -40 dB. The
-                                            // border is shared with the IO and input alarms, so
-                                            // any audio above that level clears a red border that
-                                            // another alarm may have set.
-                                            if (data[0] > 1)
+                                            // is above 1 %, which is louder than -40 dB, and the
+                                            // input has video, so a red border for lost or missing
+                                            // video stays.
+                                            if (data[0] > 1 && isvideo)
                                             {
                                                 cl = Color.Green;
                                                 this.Invalidate();
@@ -289,13 +291,13 @@ namespace customcntrol
                             }
                             else
                             {
-                                 // Mono path. The peak value is treated as a single number, and
+                                 // Mono path. The one channel's peak is read from the array, and
                                  // the second meter label shows "No Audio" because there is no
                                  // right channel.
                                  GLib.ValueArray array = (GLib.ValueArray)(val.Val);
-                                lbl1.NewText = val.Val.ToString();
+                                lbl1.NewText = ((GLib.Value)(array[0])).Val.ToString();
                                 lbl2.NewText = "No Audio";
-                                double currentL = Math.Pow(10, (Double)((GLib.Value)(val.Val)).Val / 20) * 100;
+                                double currentL = Math.Pow(10, (Double)((GLib.Value)(array[0])).Val / 20) * 100;
                                 int[] data = { (int)currentL };
                                 try
                                 {
@@ -335,7 +337,7 @@ namespace customcntrol
                                     {
                                         if (cl == Color.Red)
                                         {
-                                            if (data[0] > 1)
+                                            if (data[0] > 1 && isvideo)
                                             {
                                                 cl = Color.Green;
                                                 this.Invalidate();
@@ -494,7 +496,7 @@ namespace customcntrol
                         // that differed.
                         if(lumaold==luma || (Math.Abs((decimal)(lumaold - luma))) < new decimal(0.00003))
                         {
-                            writelog(luma.ToString());
+                            Console.WriteLine(luma.ToString());
                             ulong timeout = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
 
                             if (oldlumatime == 0)
@@ -1376,6 +1378,7 @@ namespace customcntrol
             }
             catch (Exception ex)
             {
+                Console.WriteLine("Unable to start the pipeline: " + ex.Message);
             }
         }
         public void stopaudio()
@@ -1420,8 +1423,8 @@ namespace customcntrol
                 lbl1 = null;
                 lbl2 = null;
                 pic = null;
-                _pipeline.SetState(Gst.State.Ready);
-                _pipeline.SetState(Gst.State.Null);
+                _pipeline?.SetState(Gst.State.Ready);
+                _pipeline?.SetState(Gst.State.Null);
                 _mainLoop.Quit();
 
                 base.Dispose(disposing);
@@ -1763,7 +1766,7 @@ DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath
         {
             try
             {
-                MailMessage mail = new MailMessage();
+                using MailMessage mail = new MailMessage();
                 mail.From = new MailAddress(mail_from, "MV Multiview");
                 string[] Multi1 = mail_to.Split(',');
                 foreach (string email in Multi1)
@@ -1802,7 +1805,7 @@ DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath
                 mail.AlternateViews.Add(PlainView);
                 mail.AlternateViews.Add(HtmlView);
                 mail.IsBodyHtml = true;
-                SmtpClient smtp = new SmtpClient();
+                using SmtpClient smtp = new SmtpClient();
                 smtp.Host = this.smtp_host;
                 smtp.Port = this.smtp_port;
                 smtp.Credentials = new System.Net.NetworkCredential(mail_from, mail_password);
@@ -1868,6 +1871,8 @@ DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath
                 m.Size = new System.Drawing.Size(176, 104);
                 m.Show(videoPanel, e.Location);
                 m.Show(Cursor.Position);
+                // Each right-click builds a new menu: it is released once it has closed.
+                m.Closed += (s, ev) => BeginInvoke((MethodInvoker)m.Dispose);
             }
         }
         /// <summary>

@@ -143,14 +143,14 @@ GtkSharp.GstreamerSharp.ObjectManager.Initialize();
                       Gst.Structure s = message.Structure;
                      
                       var peak = s.GetValue("peak");
-                      if (peak.Val.GetType() == typeof(GLib.ValueArray))
+                      if (peak.Val.GetType() == typeof(GLib.ValueArray) && ((GLib.ValueArray)peak.Val).Count > 1)
                       {
                           var arr = (GLib.ValueArray)peak.Val;
                           // The level element reports peak per channel in dB, and 10^(dB/20)*100
                           // turns it into a percentage of full scale for the meter. For example, 0
                           // dB gives 100, -6 dB gives about 50 and -20 dB gives 10. Index 1
-                          // assumes at least two channels; a mono array throws here and the outer
-                          // catch drops that reading.
+                          // is read only when the array has at least two channels; a mono array
+                          // takes the else branch.
                           var leftpeak = Math.Pow(10, (double)((GLib.Value)((arr)[0])).Val / 20) * 100;
                           var rightpeak = Math.Pow(10, (double)((GLib.Value)((arr)[1])).Val / 20) * 100;
                          
@@ -166,14 +166,14 @@ GtkSharp.GstreamerSharp.ObjectManager.Initialize();
                       }
                       else
                       {
-                          // This branch handles a peak value that is not a ValueArray. The meter
-                          // is then fed a single value and the labels show the raw value and "No
+                          // This branch handles a one-entry (mono) array. The meter is then fed a
+                          // single value and the labels show that channel's value and "No
                           // Audio".
                           var arr = (GLib.ValueArray)peak.Val;
 
-                          lbl1.NewText = peak.Val.ToString();
+                          lbl1.NewText = ((GLib.Value)((arr)[0])).Val.ToString();
                           lbl2.NewText = "No Audio";
-                          var leftpeak = Math.Pow(10, (double)((GLib.Value)peak.Val).Val / 20) * 100;
+                          var leftpeak = Math.Pow(10, (double)((GLib.Value)((arr)[0])).Val / 20) * 100;
                           int[] arrData = new int[1];
                           arrData[0] = (int)leftpeak;
                           
@@ -847,7 +847,7 @@ GtkSharp.GstreamerSharp.ObjectManager.Initialize();
         {
             try
             {
-                MailMessage mm = new MailMessage();
+                using MailMessage mm = new MailMessage();
                 mm.From = new MailAddress(mail_from, "ELLEVO Multiview");
                 // Each address is added on its own, so one malformed or empty entry, such as a
                 // trailing comma, is skipped without losing the rest.
@@ -883,7 +883,7 @@ GtkSharp.GstreamerSharp.ObjectManager.Initialize();
                 mm.AlternateViews.Add(plainView);
                 mm.AlternateViews.Add(htmlView);
                 mm.IsBodyHtml = true;
-                SmtpClient smtp = new SmtpClient();
+                using SmtpClient smtp = new SmtpClient();
                 smtp.Host = smtp_host;
                 smtp.Port = smtp_port;
                 smtp.Credentials = new System.Net.NetworkCredential(mail_from, mail_password);

@@ -64,7 +64,10 @@ namespace gstreamer15
 
             _pipeline = CreatePipelinenew("camera-pipeline");
             if (_pipeline == null)
+            {
                 Console.WriteLine("Pipeline could not be created");
+                return;
+            }
 
             _pipeline.Bus.EnableSyncMessageEmission();
             _pipeline.Bus.SyncMessage += OnBusSyncMessage;
@@ -407,6 +410,8 @@ namespace gstreamer15
             x = this.Location.X;
             y = this.Location.Y;
             ledcount = audiometer.LEDCount;
+            if (_pipeline == null)
+                return;
 
             Element udpsrc = _pipeline.GetByName("udp");
             Element textdata = _pipeline.GetByName("txt");
@@ -513,8 +518,8 @@ namespace gstreamer15
                 {
                     components.Dispose();
                 }
-                _pipeline.SetState(State.Ready);
-                _pipeline.SetState(State.Null);
+                _pipeline?.SetState(State.Ready);
+                _pipeline?.SetState(State.Null);
                 _mainLoop.Quit();
 
                 base.Dispose(disposing);
@@ -564,7 +569,7 @@ namespace gstreamer15
                         {
                             Gst.Structure messageStructure = message.Structure;
                             GLib.Value peakVal = messageStructure.GetValue("peak");
-                            if (peakVal.Val.GetType() == typeof(GLib.ValueArray))
+                            if (peakVal.Val.GetType() == typeof(GLib.ValueArray) && ((GLib.ValueArray)peakVal.Val).Count > 1)
                             {
                                 GLib.ValueArray peaks = (GLib.ValueArray)peakVal.Val;
                                 var peakDbChannels0 = ((GLib.Value)peaks[0]).Val;
@@ -591,7 +596,7 @@ namespace gstreamer15
                             else
                             {
                                  GLib.ValueArray peaks = (GLib.ValueArray)peakVal.Val;
-                                double peakDbChannel0 = Math.Pow(10, (double)((GLib.Value)peakVal.Val).Val / 20.0) * 100;
+                                double peakDbChannel0 = Math.Pow(10, (double)((GLib.Value)peaks[0]).Val / 20.0) * 100;
 
                                 int[] data = new int[1];
                                 data[0] = (int)peakDbChannel0;
