@@ -60,6 +60,15 @@ namespace AppTests
             Assert.True((bool)Field(tile, "isvideo") && (bool)Field(tile, "isaudio"));
         }
 
+        // A mono source's level has one channel: lbl1 shows its dB, lbl2 "No Audio".
+        static void PlaysWithMeter(Control tile, int channels)
+        {
+            PlaysWithMeter(tile);
+            var lbl2 = Field(tile, "lbl2");
+            Func<string> text = () => (string)lbl2.GetType().GetProperty("NewText").GetValue(lbl2);
+            if (channels == 1) Assert.True(Pump(() => text() == "No Audio", 5), $"lbl2 '{text()}'");
+        }
+
         static bool Listening(int port)
         {
             try { using (var c = new TcpClient()) { c.Connect(IPAddress.Loopback, port); return true; } }
@@ -85,8 +94,10 @@ namespace AppTests
                 });
         }
 
-        [Fact]
-        public void RtmpTilePlaysLoopbackNginxRtmp()
+        [Theory]
+        [InlineData(2)]
+        [InlineData(1)]
+        public void RtmpTilePlaysLoopbackNginxRtmp(int channels)
         {
             int port = FreePort(SocketType.Stream, ProtocolType.Tcp);
             WithTile("custompanelrtmp", (dir, procs) =>
@@ -95,24 +106,28 @@ namespace AppTests
                     $"pid {dir}/nginx.pid;\nerror_log {dir}/error.log;\nevents {{}}\nrtmp {{ server {{ listen 127.0.0.1:{port}; application live {{ live on; }} }} }}\n");
                 procs.Add(Run("nginx", $"-p {dir} -e {dir}/error.log -c {dir}/nginx.conf"));
                 Assert.True(Pump(() => Listening(port), 10), "nginx rtmp did not listen");
-                procs.Add(Run("ffmpeg", "-hide_banner -loglevel error -re -f lavfi -i testsrc=size=320x240:rate=25 -f lavfi -i sine=frequency=440 -ac 2 " +
+                procs.Add(Run("ffmpeg", $"-hide_banner -loglevel error -re -f lavfi -i testsrc=size=320x240:rate=25 -f lavfi -i sine=frequency=440 -ac {channels} " +
                     $"-c:v libx264 -preset ultrafast -tune zerolatency -g 25 -c:a aac -ar 44100 -t 60 -f flv rtmp://127.0.0.1:{port}/live/x"));
             },
                 tile => tile.GetType().GetMethod("startview").Invoke(tile, new object[] { $"rtmp://127.0.0.1:{port}/live/x", "Loop", 0 }),
-                PlaysWithMeter);
+                tile => PlaysWithMeter(tile, channels));
         }
 
-        [Fact]
-        public void SrtTilePlaysLoopbackSrtListener()
+        [Theory]
+        [InlineData(2)]
+        [InlineData(1)]
+        public void SrtTilePlaysLoopbackSrtListener(int channels)
         {
             int port = FreePort(SocketType.Dgram, ProtocolType.Udp);
-            WithTile("custompanelsrt", (dir, procs) => procs.Add(Run("gst-launch-1.0", $"-q {Video} ! mpegtsmux name=m ! srtsink uri=srt://:{port} {Audio} ! m.")),
+            WithTile("custompanelsrt", (dir, procs) => procs.Add(Run("gst-launch-1.0", $"-q {Video} ! mpegtsmux name=m ! srtsink uri=srt://:{port} {Audio.Replace("channels=2", "channels=" + channels)} ! m.")),
                 tile => tile.GetType().GetMethod("startview").Invoke(tile, new object[] { $"srt://127.0.0.1:{port}", "Loop", 0 }),
-                PlaysWithMeter);
+                tile => PlaysWithMeter(tile, channels));
         }
 
-        [Fact]
-        public void RtspTilePlaysLoopbackRtspServer()
+        [Theory]
+        [InlineData(2)]
+        [InlineData(1)]
+        public void RtspTilePlaysLoopbackRtspServer(int channels)
         {
             int port = FreePort(SocketType.Stream, ProtocolType.Tcp);
             WithTile("custompanelrtsp", (dir, procs) =>
@@ -120,13 +135,13 @@ namespace AppTests
                 string script = Path.Combine(dir, "rtsp.py");
                 File.WriteAllText(script, "import sys, gi\ngi.require_version('GstRtspServer', '1.0')\nfrom gi.repository import Gst, GstRtspServer, GLib\n" +
                     "Gst.init(None)\ns = GstRtspServer.RTSPServer(address='127.0.0.1', service=sys.argv[1])\nf = GstRtspServer.RTSPMediaFactory()\nf.set_shared(True)\n" +
-                    $"f.set_launch('( {Video} ! rtph264pay name=pay0 pt=96 {Audio} ! rtpmp4gpay name=pay1 pt=97 )')\n" +
+                    $"f.set_launch('( {Video} ! rtph264pay name=pay0 pt=96 {Audio.Replace("channels=2", "channels=" + channels)} ! rtpmp4gpay name=pay1 pt=97 )')\n" +
                     "s.get_mount_points().add_factory('/live', f)\ns.attach(None)\nGLib.MainLoop().run()\n");
                 procs.Add(Run("/usr/bin/python3", $"{script} {port}"));
                 Assert.True(Pump(() => Listening(port), 10), "RTSP server did not listen");
             },
                 tile => tile.GetType().GetMethod("startview").Invoke(tile, new object[] { $"rtsp://127.0.0.1:{port}/live", "Loop", 0 }),
-                PlaysWithMeter);
+                tile => PlaysWithMeter(tile, channels));
         }
 
         [Fact]

@@ -236,7 +236,7 @@ namespace customcntrol
                         {
                             var s = message.Structure;
                             var peak = s.GetValue("peak");
-                            if (peak.Val.GetType() == typeof(GLib.ValueArray))
+                            if (peak.Val.GetType() == typeof(GLib.ValueArray) && ((GLib.ValueArray)peak.Val).Count > 1)
                             {
                                 GLib.ValueArray ar = (GLib.ValueArray)(peak.Val);
                                 lbl1.NewText = ((GLib.Value)ar[0]).Val.ToString();
@@ -330,14 +330,14 @@ namespace customcntrol
                             }
                             else
                             {
-                                // This branch handles a single-channel peak value, so only one
+                                // This branch handles a one-channel peak array, so only one
                                 // meter band is fed and the second label reads "No Audio".
                                 GLib.ValueArray ar = (GLib.ValueArray)(peak.Val);
-                                lbl1.NewText = peak.Val.ToString();
+                                lbl1.NewText = ((GLib.Value)ar[0]).Val.ToString();
                                 lbl2.NewText = "No Audio";
                                 // Same dB-to-percent conversion as the stereo case: -40 dB maps to
                                 // 1.
-                                double ch1 = Math.Pow(10, ((double)((GLib.Value)peak.Val).Val) / 20) * 100;
+                                double ch1 = Math.Pow(10, ((double)((GLib.Value)ar[0]).Val) / 20) * 100;
                                 int[] bands = { (int)ch1 };
                                 try
                                 {

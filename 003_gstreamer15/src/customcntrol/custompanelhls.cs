@@ -198,7 +198,7 @@ namespace customcntrol
                             Gst.Structure structure = message.Structure;
                             GLib.Value lvl_values = structure.GetValue("peak");
 
-                            if (lvl_values.Val.GetType() == typeof(GLib.ValueArray))
+                            if (lvl_values.Val.GetType() == typeof(GLib.ValueArray) && ((GLib.ValueArray)lvl_values.Val).Count > 1)
                             {
                                 GLib.ValueArray arr = (GLib.ValueArray)lvl_values.Val;
                                 lbl1.NewText = ((GLib.Value)arr[0]).Val.ToString();
@@ -288,13 +288,13 @@ namespace customcntrol
                             }
                             else
                             {
-                                // This branch handles a peak that is not an array. The value is
-                                // used directly as a single band, and the right label shows "No
+                                // This branch handles a one-channel (mono) peak array. Its value
+                                // is used as a single band, and the right label shows "No
                                 // Audio".
                                 GLib.ValueArray arr = (GLib.ValueArray)lvl_values.Val;
-                                lbl1.NewText = lvl_values.Val.ToString();
+                                lbl1.NewText = ((GLib.Value)arr[0]).Val.ToString();
                                 lbl2.NewText = "No Audio";
-                                double l = Math.Pow(10, ((double)((GLib.Value)lvl_values.Val).Val) / 20) * 100;
+                                double l = Math.Pow(10, ((double)((GLib.Value)arr[0]).Val) / 20) * 100;
                                 int[] lvl = new int[1];
                                 lvl[0] = (int)l;
                                 try

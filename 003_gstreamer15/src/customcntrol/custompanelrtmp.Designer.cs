@@ -183,7 +183,7 @@ namespace customcntrol
                         {
                             Gst.Structure s = msg.Structure;
                             GLib.Value val = s.GetValue("peak");
-                            if (val.Val.GetType() == typeof(GLib.ValueArray))
+                            if (val.Val.GetType() == typeof(GLib.ValueArray) && ((GLib.ValueArray)val.Val).Count > 1)
                             {
                                 GLib.ValueArray l = (GLib.ValueArray)val.Val;
                                 lbl1.NewText = ((GLib.Value)l[0]).Val.ToString();
@@ -251,9 +251,9 @@ namespace customcntrol
                             else
                             {
                                 GLib.ValueArray l = (GLib.ValueArray)val.Val;
-                                lbl1.NewText = val.Val.ToString();
+                                lbl1.NewText = ((GLib.Value)l[0]).Val.ToString();
                                 lbl2.NewText = "No Audio";
-                                double db = Math.Pow(10.0, (double)(((GLib.Value)val.Val).Val) / 20.0) * 100.0;
+                                double db = Math.Pow(10.0, (double)(((GLib.Value)l[0]).Val) / 20.0) * 100.0;
                                 int[] dataArray = new int[1];
                                 dataArray[0] = (int)db;
                                 try

@@ -220,8 +220,8 @@ namespace customcntrol
         case MessageType.Element:
 
           // Posted by the "level" element (message=true in the pipeline string). "peak" holds one
-          // dB value per channel. It is a ValueArray for multichannel audio, and the else branch
-          // handles the single-value case.
+          // dB value per channel in a ValueArray. Two or more channels take the first branch, and
+          // the else branch handles a one-channel (mono) array.
           if (message.Structure.Name == "level")
           {
             if (!isexit)
@@ -230,7 +230,7 @@ namespace customcntrol
               {
                 Structure structure = message.Structure;
                 GLib.Value peakvalue = structure.GetValue("peak");
-                if (peakvalue.Val.GetType() == typeof(GLib.ValueArray))
+                if (peakvalue.Val.GetType() == typeof(GLib.ValueArray) && ((GLib.ValueArray)peakvalue.Val).Count > 1)
                 {
                   GLib.ValueArray peakarr = (GLib.ValueArray)peakvalue.Val;
                   lbl1.NewText = ((GLib.Value)peakarr[0]).Val.ToString();
@@ -313,12 +313,12 @@ namespace customcntrol
                 }
                 else
                 {
-                  // This branch repeats the stereo logic for a peak that is not a ValueArray,
-                  // showing one meter band and "No Audio" on the second label.
+                  // This branch repeats the stereo logic for a one-channel peak array, showing
+                  // one meter band and "No Audio" on the second label.
                   GLib.ValueArray peakarr = (GLib.ValueArray)peakvalue.Val;
-                  lbl1.NewText = peakvalue.Val.ToString();
+                  lbl1.NewText = ((GLib.Value)peakarr[0]).Val.ToString();
                   lbl2.NewText = "No Audio";
-                  double leftaudiolevel = Math.Pow(10, (double)((GLib.Value)peakvalue.Val).Val / 20) * 100;
+                  double leftaudiolevel = Math.Pow(10, (double)((GLib.Value)peakarr[0]).Val / 20) * 100;
                   int[] values = new int[1];
                   values[0] = (int)leftaudiolevel;
                   try

@@ -200,9 +200,9 @@ namespace customcntrol
 
                             GLib.Value gl = (s.GetValue("peak"));
                             // A stereo (or multi-channel) stream yields a GLib.ValueArray of
-                            // per-channel peaks. Any other shape takes the single-value path
-                            // below.
-                            if (gl.Val.GetType() == typeof(GLib.ValueArray))
+                            // per-channel peaks. A one-channel (mono) array takes the
+                            // single-channel path below.
+                            if (gl.Val.GetType() == typeof(GLib.ValueArray) && ((GLib.ValueArray)gl.Val).Count > 1)
                             {
                                 GLib.ValueArray val = (GLib.ValueArray)gl.Val;
                                 lbl1.NewText = ((GLib.Value)val[0]).Val.ToString();
@@ -293,12 +293,12 @@ namespace customcntrol
                             else
                             {
                                 GLib.ValueArray val = (GLib.ValueArray)gl.Val;
-                                lbl1.NewText = gl.Val.ToString();
+                                lbl1.NewText = ((GLib.Value)val[0]).Val.ToString();
                                 lbl2.NewText = "No Audio";
 
                                 // Single-channel path: the same dB-to-percent conversion on the
                                 // lone value, sent as a one-band array to the meter.
-                                double s1 = Math.Pow(10, (double)((GLib.Value)gl.Val).Val / 20) * 100.0;
+                                double s1 = Math.Pow(10, (double)((GLib.Value)val[0]).Val / 20) * 100.0;
                                 int[] data = { (int)(s1) };
                                 try
                                 {
