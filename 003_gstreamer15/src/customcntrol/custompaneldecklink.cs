@@ -1696,6 +1696,7 @@ namespace customcntrol
         {
             try
             {
+                lock (statuslock)
                 File.AppendAllText(AppDomain.CurrentDomain.BaseDirectory + @"Log\" + DateTime.Now.ToString("dd-MM-yyyy") + "_alarmlog.txt", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath + ", " + channelname + ",  " + msg + Environment.NewLine);
             }
             catch (Exception) { }
@@ -1783,7 +1784,7 @@ namespace customcntrol
         {
             try
             {
-                MailMessage mail = new MailMessage();
+                using MailMessage mail = new MailMessage();
                 mail.From = new MailAddress(mail_from, "MV Multiview");
                 string[] mail_to_list = mail_to.Split(',');
 
@@ -1823,7 +1824,7 @@ namespace customcntrol
                 mail.AlternateViews.Add(plainView);
                 mail.AlternateViews.Add(htmlView);
                 mail.IsBodyHtml = true;
-                SmtpClient client = new SmtpClient();
+                using SmtpClient client = new SmtpClient();
                 client.Host = smtp_host;
                 client.Port = smtp_port;
                 client.Credentials = new NetworkCredential(mail_from, mail_password);
@@ -1836,6 +1837,8 @@ namespace customcntrol
             {
             }
         }
+        // The menu of the last right click, disposed when the next one is built.
+        System.Windows.Forms.ContextMenuStrip lastmenu;
         /// <summary>
         /// The context menu is rebuilt on each right click so its labels follow the current
         /// full-screen and alarm state.
@@ -1844,7 +1847,8 @@ namespace customcntrol
         {
             if (e.Button == System.Windows.Forms.MouseButtons.Right)
             {
-                System.Windows.Forms.ContextMenuStrip mnu = new System.Windows.Forms.ContextMenuStrip();
+                lastmenu?.Dispose();
+                System.Windows.Forms.ContextMenuStrip mnu = lastmenu = new System.Windows.Forms.ContextMenuStrip();
 
                 System.Windows.Forms.ToolStripMenuItem menuItem1 = new System.Windows.Forms.ToolStripMenuItem();
                 menuItem1.Name = "addToolStripMenuItem1";
@@ -2169,6 +2173,9 @@ namespace customcntrol
         {
             TextRenderer.DrawText(e.Graphics, "Garlara", this.Font, new Point(10, 10), Color.Red);
         }
+        // changesetting, changestatus and writelog are called from several threads; one lock
+        // keeps each read-modify-write of a status file, and each append to the log, whole.
+        static readonly object statuslock = new object();
         /// <summary>
         /// Read-modify-write of one field in the panel's JSON status file. A missing file is left
         /// alone, and any error is ignored.
@@ -2178,6 +2185,7 @@ namespace customcntrol
             try
             {
                 string filePath = AppDomain.CurrentDomain.BaseDirectory + @"web\App_Data\" + id + ".json";
+                lock (statuslock)
                 if (File.Exists(filePath))
                 {
 
@@ -2202,6 +2210,7 @@ namespace customcntrol
             try
             {
                 string filePath = AppDomain.CurrentDomain.BaseDirectory + @"web\App_Data\" + id + ".json";
+                lock (statuslock)
                 if (File.Exists(filePath))
                 {
 

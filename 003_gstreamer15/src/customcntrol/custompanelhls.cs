@@ -867,6 +867,8 @@ namespace customcntrol
                 Console.WriteLine("Elements could not be linked.");
                 return null;
             }
+            // hlsdemux exposes its stream pad at runtime; it feeds the decoder.
+            demux.PadAdded += (o, args) => args.NewPad.Link(dv.GetStaticPad("sink"));
 
             // A single video and a single audio branch are linked. Any further pad of the same
             // kind is ignored, because the queue sink is already linked.
@@ -1775,7 +1777,7 @@ namespace customcntrol
         {
             try
             {
-                System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage();
+                using System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage();
                 mail.From = new System.Net.Mail.MailAddress(mail_from, "MV Multiview");
                 // Addresses are comma separated. Each invalid or empty entry is skipped on its
                 // own, so one bad address does not stop the mail.
@@ -1824,7 +1826,7 @@ namespace customcntrol
                 mail.AlternateViews.Add(txtView);
                 mail.AlternateViews.Add(htmlView);
                 mail.IsBodyHtml = true;
-                SmtpClient smtp = new SmtpClient();
+                using SmtpClient smtp = new SmtpClient();
                 smtp.Host = smtp_host;
                 smtp.Port = smtp_port;
                 smtp.Credentials = new NetworkCredential(mail_from, mail_password);
@@ -1837,11 +1839,14 @@ namespace customcntrol
 
             }
         }
+        // The menu of the last right click, disposed when the next one is built.
+        ContextMenuStrip lastmenu;
         private void videoPanel_CellMouseUp(object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Right)
             {
-                ContextMenuStrip mnu = new ContextMenuStrip();
+                lastmenu?.Dispose();
+                ContextMenuStrip mnu = lastmenu = new ContextMenuStrip();
                
                 ToolStripMenuItem add = new ToolStripMenuItem();
                 add.Name = "addToolStripMenuItem1";
@@ -1956,6 +1961,7 @@ namespace customcntrol
         {
             try
             {
+                lock (statuslock)
                 File.AppendAllText(AppDomain.CurrentDomain.BaseDirectory + "Log\\" + DateTime.Now.ToString("dd-MM-yyyy") + "_alarmlog.txt", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath + ", " + channelname + ",  " + msg + Environment.NewLine);
             }
             catch (Exception ex)
@@ -2281,6 +2287,9 @@ namespace customcntrol
             }
         }
 
+        // changesetting, changestatus and writelog are called from several threads; one lock
+        // keeps each read-modify-write of a status file, and each append to the log, whole.
+        static readonly object statuslock = new object();
         public void changesetting(int id, string type, string status)
         {
             try
@@ -2288,6 +2297,7 @@ namespace customcntrol
                 // Each tile has its own status file, named by its 1-based index. Only existing
                 // files are updated, so a tile without a file writes nothing.
                 string pt = AppDomain.CurrentDomain.BaseDirectory + "web\\App_Data\\" + id+ ".json";
+                lock (statuslock)
                 if (System.IO.File.Exists(pt))
                 {
                     string json1 = System.IO.File.ReadAllText(pt);
@@ -2311,6 +2321,7 @@ namespace customcntrol
             try
             {
                 string pt = AppDomain.CurrentDomain.BaseDirectory + "web\\App_Data\\" + id + ".json";
+                lock (statuslock)
                 if (File.Exists(pt))
                 {
                     string json1 = System.IO.File.ReadAllText(pt);
@@ -2344,7 +2355,7 @@ namespace customcntrol
                 {
                     string json1 = System.IO.File.ReadAllText(pt);
                     dynamic jsonObj1 = Newtonsoft.Json.JsonConvert.DeserializeObject(json1);
-                    status = jsonObj1[type];
+                    status = jsonObj1[type] ?? "0";
                 }
             }
             catch (Exception ex)

@@ -52,14 +52,14 @@ namespace customcntrol
         }
         public void startview(string address, string chname, string prog, string networkip, string networkname)
         {
-            // Any failure here, such as a missing image file or an unparsable HTML colour, skips
-            // the remaining settings in this block, but the size and position below are still
-            // recorded.
+            // The image is loaded last, so a missing image file still leaves the colour and scale
+            // mode applied; an unparsable HTML colour skips the rest of this block. The size and
+            // position below are still recorded.
             try
             {
-                pic.Image = Image.FromFile(address);
                 pic.BackColor = ColorTranslator.FromHtml(chname);
                 pic.SizeMode = getmode(prog);
+                pic.Image = Image.FromFile(address);
             }
             catch (Exception ex)
             { }
@@ -98,6 +98,8 @@ namespace customcntrol
             catch (Exception ex)
             { }
         }
+        // The menu of the last right click, disposed when the next one is built.
+        ContextMenuStrip lastmenu;
         /// <summary>
         /// Wired to the PictureBox rather than the panel because the docked picture covers the
         /// whole panel and receives the mouse events. A new menu is built on every right-click.
@@ -106,7 +108,8 @@ namespace customcntrol
         {
             if (e.Button == MouseButtons.Right)
             {
-                ContextMenuStrip m = new ContextMenuStrip();
+                lastmenu?.Dispose();
+                ContextMenuStrip m = lastmenu = new ContextMenuStrip();
                 ToolStripComboBox cMemberDatabas = new ToolStripComboBox();
                 ToolStripMenuItem removeCellMenuItem = new ToolStripMenuItem();
                 removeCellMenuItem.DropDownItems.AddRange(new ToolStripItem[] { cMemberDatabas });

@@ -1405,6 +1405,7 @@ namespace customcntrol
         private void writelog(string msg)
         {
             try {
+                lock (statuslock)
                 File.AppendAllText(AppDomain.CurrentDomain.BaseDirectory + "Log\\" + DateTime.Now.ToString("dd-MM-yyyy") + "_alarmlog.txt", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", "+ (idx+1) +", " + udppath + ", " + channelname + ",  "+ msg + Environment.NewLine);
             }
             catch(Exception ex)
@@ -1463,7 +1464,7 @@ namespace customcntrol
         {
             try
             {
-                MailMessage mail = new MailMessage();
+                using MailMessage mail = new MailMessage();
                 mail.From = new MailAddress(mail_from, "MV Multiview");
 
                 string[] strArray = mail_to.Split(',');
@@ -1489,7 +1490,7 @@ namespace customcntrol
                 mail.AlternateViews.Add(plainTextView);
                 mail.AlternateViews.Add(htmlView);
                 mail.IsBodyHtml = true;
-                SmtpClient client = new SmtpClient();
+                using SmtpClient client = new SmtpClient();
                 client.Host = smtp_host;
                 client.Port = smtp_port;
                 client.Credentials = new NetworkCredential(mail_from, mail_password);
@@ -1503,6 +1504,8 @@ namespace customcntrol
             }
 
         }
+        // The menu of the last right click, disposed when the next one is built.
+        ContextMenuStrip lastmenu;
         private void videoPanel_CellMouseUp(object sender, MouseEventArgs e)
         {
 
@@ -1511,7 +1514,8 @@ namespace customcntrol
             {
 
 
-                ContextMenuStrip m = new ContextMenuStrip();
+                lastmenu?.Dispose();
+                ContextMenuStrip m = lastmenu = new ContextMenuStrip();
                 System.Windows.Forms.ToolStripMenuItem addToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
                 addToolStripMenuItem1.Name = "addToolStripMenuItem1";
                 addToolStripMenuItem1.Size = new System.Drawing.Size(175, 24);
@@ -1864,11 +1868,15 @@ namespace customcntrol
                 }
 
         }
+        // changesetting, changestatus and writelog are called from several threads; one lock
+        // keeps each read-modify-write of a status file, and each append to the log, whole.
+        static readonly object statuslock = new object();
         public void changesetting(int id,string type,string status)
         {
             try
             {
                 string path = AppDomain.CurrentDomain.BaseDirectory + "web\\App_Data\\" + id + ".json";
+                lock (statuslock)
                 if (System.IO.File.Exists(path))
                 {
                     string myJsonString = System.IO.File.ReadAllText(path);
@@ -1889,6 +1897,7 @@ namespace customcntrol
             try
             {
                 string path = AppDomain.CurrentDomain.BaseDirectory + "web\\App_Data\\" + id + ".json";
+                lock (statuslock)
                 if (System.IO.File.Exists(path))
                 {
                     string myJsonString = System.IO.File.ReadAllText(path);
@@ -1918,7 +1927,7 @@ namespace customcntrol
                     string myJsonString = System.IO.File.ReadAllText(path);
 
                     dynamic jsonObj = JsonConvert.DeserializeObject(myJsonString);
-                    status = jsonObj[type];
+                    status = jsonObj[type] ?? "0";
                 }
             }
             catch (Exception es)

@@ -1266,8 +1266,8 @@ namespace customcntrol
     }
 
     /// <summary>
-    /// This matches startview but is used when the panel is rebuilt. It appends " live=1" to the
-    /// location and leaves the status file as the error handlers set it.
+    /// This matches startview but is used when the panel is rebuilt. It leaves the status file as
+    /// the error handlers set it.
     /// </summary>
     public void startviewreinit(string address, string chname, int id = -1)
     {
@@ -1288,7 +1288,7 @@ namespace customcntrol
       Element demux = _pipeline.GetByName("demux");
       Element decoder = _pipeline.GetByName("decoder");
       Element decodera = _pipeline.GetByName("decodera");
-      src["location"] = address + " live=1";
+      src["location"] = address;
 
       txt["text"] = chname.Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;");
       txt["font-desc"] = mviewfontfamily + ", " + fontdis;
@@ -1792,6 +1792,7 @@ namespace customcntrol
     {
       try
       {
+        lock (statuslock)
         File.AppendAllText(AppDomain.CurrentDomain.BaseDirectory + "Log\\" + DateTime.Now.ToString("dd-MM-yyyy") + "_alarmlog.txt", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss")+", "+(idx + 1) + ", " + udppath + ", " + channelname + ",  " + msg + Environment.NewLine);
       }
       catch (Exception ex)
@@ -1879,7 +1880,7 @@ namespace customcntrol
     {
       try
       {
-        MailMessage mail = new MailMessage();
+        using MailMessage mail = new MailMessage();
         mail.From = new MailAddress(mail_from, "MV Multiview");
         var mls = mail_to.Split(',');
 
@@ -1923,7 +1924,7 @@ namespace customcntrol
         mail.AlternateViews.Add(htmlView);
 
         mail.IsBodyHtml = true;
-        SmtpClient smtp = new SmtpClient();
+        using SmtpClient smtp = new SmtpClient();
         smtp.Host = smtp_host;
         smtp.Port = smtp_port;
         smtp.Credentials = new NetworkCredential(mail_from, mail_password);
@@ -1937,13 +1938,16 @@ namespace customcntrol
       }
     }
 
+    // The menu of the last right click, disposed when the next one is built.
+    ContextMenuStrip lastmenu;
     private void videoPanel_CellMouseUp(object sender, MouseEventArgs e)
     {
 
       if (e.Button == MouseButtons.Right)
       {
 
-        ContextMenuStrip m = new ContextMenuStrip();
+        lastmenu?.Dispose();
+        ContextMenuStrip m = lastmenu = new ContextMenuStrip();
 
         ToolStripMenuItem menuItem = new ToolStripMenuItem();
         menuItem.Name = "addToolStripMenuItem1";
@@ -2341,16 +2345,20 @@ namespace customcntrol
 
     }
 
+    // changesetting, changestatus and writelog are called from several threads; one lock
+    // keeps each read-modify-write of a status file, and each append to the log, whole.
+    static readonly object statuslock = new object();
     /// <summary>
     /// Rewrites one field in web\App_Data\&lt;id&gt;.json. It does nothing if the file does not
-    /// exist. Callers pass idx + 1. Reads and writes are not locked, and the several threads that
-    /// call this can overlap.
+    /// exist. Callers pass idx + 1. The several threads that call this take statuslock, so their
+    /// reads and writes do not overlap.
     /// </summary>
     public void changesetting(int id, string type, string status)
     {
       try
       {
         string destinationFile = AppDomain.CurrentDomain.BaseDirectory + "web\\App_Data\\" + id + ".json";
+        lock (statuslock)
         if (File.Exists(destinationFile))
         {
           string contents = System.IO.File.ReadAllText(destinationFile);
@@ -2376,6 +2384,7 @@ namespace customcntrol
       try
       {
         string destinationFile = AppDomain.CurrentDomain.BaseDirectory + "web\\App_Data\\" + id + ".json";
+        lock (statuslock)
         if (File.Exists(destinationFile))
         {
           string contents = System.IO.File.ReadAllText(destinationFile);
@@ -2409,7 +2418,7 @@ namespace customcntrol
         {
           string contents = System.IO.File.ReadAllText(destinationFile);
           dynamic jsondata = JsonConvert.DeserializeObject(contents);
-          res = jsondata[type];
+          res = jsondata[type] ?? "0";
         }
       }
       catch (Exception ex)

@@ -607,7 +607,7 @@ namespace customcntrol
                     msg.ParseWarning(ref warningError, ref warningDebug);
                     // The srtsrc warning is recognised only by this source-location text in the
                     // debug string. The same repeat-limited alarm as the UDP timeout follows.
-                    if (warningDebug.Contains("gstsrtobject.c(1644)"))
+                    if (warningDebug != null && warningDebug.Contains("gstsrtobject.c(1644)"))
                     {
                         if (!isexit)
                         {
@@ -653,6 +653,7 @@ namespace customcntrol
             {
                 // One daily file per date under Log\. Each line holds the timestamp, 1-based panel
                 // number, address, channel and event. The Log folder must already exist.
+                lock (statuslock)
                 System.IO.File.AppendAllText(AppDomain.CurrentDomain.BaseDirectory + "Log\\" + DateTime.Now.ToString("dd-MM-yyyy") + "_alarmlog.txt", DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath + ", " + channelname + ",  " + msg + Environment.NewLine);
 
             }
@@ -833,13 +834,16 @@ namespace customcntrol
             videoPanel.KeyDown += new System.Windows.Forms.KeyEventHandler(this.Form19_KeyDown);
             this.ResumeLayout(false);
         }
+        // The menu of the last right click, disposed when the next one is built.
+        ContextMenuStrip lastmenu;
         private void videoPanel_CellMouseUp(object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Right)
             {
                 // The menu is rebuilt on every right click, so its labels follow the current
                 // full-screen and alarm state.
-                ContextMenuStrip m = new ContextMenuStrip();
+                lastmenu?.Dispose();
+                ContextMenuStrip m = lastmenu = new ContextMenuStrip();
                 ToolStripMenuItem fullscreen = new ToolStripMenuItem();
                 fullscreen.Name = "addToolStripMenuItem1";
                 fullscreen.Size = new System.Drawing.Size(175, 24);
@@ -1251,6 +1255,8 @@ namespace customcntrol
                 Console.WriteLine("Elements could not be linked.");
                 return null;
             }
+            // hlsdemux exposes its stream pad at runtime; it feeds the decoder.
+            demux.PadAdded += delegate (object o, PadAddedArgs args) { args.NewPad.Link(decoderElement.GetStaticPad("sink")); };
             // Each decoded pad is linked once to its branch queue. Later pads of the same type are
             // ignored once the queue's sink is linked.
             decoderElement.PadAdded += delegate (object o, PadAddedArgs args)
@@ -1785,7 +1791,7 @@ namespace customcntrol
                 Element Source = ((Bin)_pipeline).GetByName("udp");
                 Element text = ((Bin)_pipeline).GetByName("txt");
                 Element decodebin = ((Bin)_pipeline).GetByName("decoder");
-                Source["uri"] = address + "?mode=caller ";
+                Source["uri"] = address + "?mode=caller";
                 text["text"] = chname.Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;");
 
                 text["font-desc"] = mviewfontfamily + ", " + fontdis;
@@ -2383,7 +2389,7 @@ namespace customcntrol
         {
             try
             {
-                MailMessage mail = new MailMessage();
+                using MailMessage mail = new MailMessage();
                 mail.From = new MailAddress(mail_from, "MV Multiview");
                 // Invalid or empty entries in the comma lists are skipped one by one, so a
                 // trailing comma does not stop the mail. The sender is always added as a recipient
@@ -2425,7 +2431,7 @@ namespace customcntrol
                 mail.AlternateViews.Add(plainView);
                 mail.AlternateViews.Add(htmlView);
                 mail.IsBodyHtml = true;
-                System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient();
+                using System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient();
                 smtp.Host = smtp_host;
                 smtp.Port = smtp_port;
                 smtp.Credentials = new System.Net.NetworkCredential(mail_from, mail_password);
@@ -2512,6 +2518,9 @@ namespace customcntrol
 
             }
         }
+        // changesetting, changestatus and writelog are called from several threads; one lock
+        // keeps each read-modify-write of a status file, and each append to the log, whole.
+        static readonly object statuslock = new object();
         /// <summary>
         /// Rewrites one key in the dashboard file &lt;id&gt;.json under web\App_Data. Nothing is
         /// written if the file does not exist. "1" marks a fault and "0" marks clear.
@@ -2521,6 +2530,7 @@ namespace customcntrol
             try
             {
                 string file = AppDomain.CurrentDomain.BaseDirectory + "web\\App_Data\\" + id + ".json";
+                lock (statuslock)
                 if (File.Exists(file))
                 {
                     // Read-modify-write of the whole file with no locking. Concurrent writers from
@@ -2546,6 +2556,7 @@ namespace customcntrol
             try
             {
                 string file = AppDomain.CurrentDomain.BaseDirectory + "web\\App_Data\\" + id + ".json";
+                lock (statuslock)
                 if (File.Exists(file))
                 {
                     string json = File.ReadAllText(file);
@@ -2576,7 +2587,7 @@ namespace customcntrol
                 {
                     string json = File.ReadAllText(file);
                     dynamic jsonObj = JsonConvert.DeserializeObject(json);
-                    status = jsonObj[type];
+                    status = jsonObj[type] ?? "0";
                 }
             }
             catch (Exception e)
