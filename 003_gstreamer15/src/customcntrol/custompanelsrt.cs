@@ -2533,8 +2533,8 @@ namespace customcntrol
                 lock (statuslock)
                 if (File.Exists(file))
                 {
-                    // Read-modify-write of the whole file with no locking. Concurrent writers from
-                    // other threads or panels can interleave here.
+                    // Read-modify-write of the whole file, under statuslock so writers on other
+                    // threads do not interleave here.
                     string json = File.ReadAllText(file);
                     dynamic jsonObj = JsonConvert.DeserializeObject(json);
                     jsonObj[type] = status;
