@@ -64,9 +64,7 @@ namespace AppTests
         static void PlaysWithMeter(Control tile, int channels)
         {
             PlaysWithMeter(tile);
-            var lbl2 = Field(tile, "lbl2");
-            Func<string> text = () => (string)lbl2.GetType().GetProperty("NewText").GetValue(lbl2);
-            if (channels == 1) Assert.True(Pump(() => text() == "No Audio", 5), $"lbl2 '{text()}'");
+            if (channels == 1) Assert.True(Pump(() => Right(tile) == "No Audio", 5), $"lbl2 '{Right(tile)}'");
         }
 
         static bool Listening(int port)
