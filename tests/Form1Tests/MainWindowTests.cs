@@ -220,6 +220,8 @@ namespace Form1Tests
                 ((NumericUpDown)d.Controls["nu_rtspport"]).Value = 18554;
                 ((NumericUpDown)d.Controls["nu_rtmpport"]).Value = 11935;
                 ((NumericUpDown)d.Controls["nu_hlsport"]).Value = 18888;
+                ((NumericUpDown)d.Controls["nu_webrtcport"]).Value = 18889;
+                ((CheckBox)d.Controls["chk_wecrtc"]).Checked = false;
                 ((CheckBox)d.Controls["chk_rtspserver"]).Checked = true;
                 ((CheckBox)d.Controls["chk_rtmp"]).Checked = false;
                 ((Button)d.Controls["btn_rtsp"]).PerformClick();
@@ -230,9 +232,12 @@ namespace Form1Tests
                 string[] yml = File.ReadAllLines(App.At("config", "rtspserver.yml"));
                 Assert.Equal("rtspAddress: :18554", yml[73]);
                 Assert.Equal("rtmpDisable: yes", yml[100]);
-                Assert.Equal("hlsAddress: :18888", yml[174]);
+                Assert.Equal("hlsAddress: :18888", yml[122]);
+                // WebRTC has its own keys, and no key is written twice
+                Assert.Equal(new[] { "webrtcDisable: yes", "webrtcAddress: :18889" }, new[] { yml[172], yml[174] });
+                Assert.Single(yml, l => l.StartsWith("hlsAddress:"));
                 var c = XDocument.Load(App.At("config", "config.xml")).Root.Element("config");
-                Assert.Equal(new[] { "true", "18554", "false", "11935" }, new[] { "isserver", "rtsp_port", "isrtmp", "rtmp_port" }.Select(n => c.Element(n).Value));
+                Assert.Equal(new[] { "true", "18554", "false", "11935", "false", "18889" }, new[] { "isserver", "rtsp_port", "isrtmp", "rtmp_port", "iswebrtc", "webrtc_port" }.Select(n => c.Element(n).Value));
                 // the tiles read config.xml by position: saveoutput keeps all 47 in place
                 var ds = new DataSet();
                 ds.ReadXml(App.At("config", "config.xml"));

@@ -1,7 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -88,11 +90,10 @@ namespace Form1Tests
             var console = new StringWriter();
             TextWriter stdout = Console.Out;
             Console.SetOut(TextWriter.Synchronized(console));
-            gstreamer15.Form20 form20 = null;
             try
             {
                 // Form4: its button plays a test tone through a tee (sound branch, scope branch) and waits on the
-                // UI thread for an error or EOS on the bus; closing its video window posts such an error.
+                // UI thread for an error or EOS on the bus; the tone ends by itself, and its EOS ends the wait.
                 var form4 = Open<gstreamer15.Form4>("btn_form4");
                 long[] before = Children(IntPtr.Zero);
                 app.Form.BeginInvoke(new Action(() => ((Button)form4.Controls["button1"]).PerformClick()));
@@ -102,21 +103,50 @@ namespace Form1Tests
                 App.Until(() => (video = Children(IntPtr.Zero).Except(before).ToArray()).Length > 0, "Form4's pipeline plays into a window of its own");
                 IAsyncResult ui = app.Form.BeginInvoke(new Action(() => { }));
                 Assert.False(ui.AsyncWaitHandle.WaitOne(500), "the UI thread waits on the bus");
-                foreach (long w in video) CloseWindow(w);
-                Assert.True(ui.AsyncWaitHandle.WaitOne(30000), "closing the video window ends the wait (pads released, pipeline stopped)");
+                bool ended = ui.AsyncWaitHandle.WaitOne(30000);
+                if (!ended) foreach (long w in video) CloseWindow(w);
+                Assert.True(ended, "the tone's end of stream ends the wait (pads released, pipeline stopped)");
                 Assert.DoesNotContain("Tee could not be linked", console.ToString());
 
-                // Form5 discovers a fixed remote URI, out of reach here: it only opens.
-                Open<gstreamer15.Form5>("btn_form5");
+                // Form5 discovers a fixed remote URI, out of reach here; its handler, given an audio-only file,
+                // prints the topology and stops where the video details would follow.
+                var form5 = Open<gstreamer15.Form5>("btn_form5");
+                string wav = Path.Combine(Path.GetTempPath(), "form5-tone.wav");
+                Process.Start("ffmpeg", "-y -loglevel error -f lavfi -i sine=duration=1 " + wav).WaitForExit();
+                var errors = new StringWriter();
+                TextWriter stderr = Console.Error;
+                Console.SetError(TextWriter.Synchronized(errors));
+                var discoverer = new Gst.PbUtils.Discoverer(5 * Gst.Constants.SECOND);
+                var finished = new ManualResetEventSlim();
+                discoverer.Discovered += form5.HandleDiscovered;
+                discoverer.Finished += (s, e) => finished.Set();
+                var loop = new GLib.MainLoop();
+                new Thread(loop.Run) { IsBackground = true }.Start();
+                discoverer.Start();
+                Assert.True(discoverer.DiscoverUriAsync(new Uri(wav).AbsoluteUri));
+                bool done = finished.Wait(30000);
+                loop.Quit();
+                discoverer.Stop();
+                Console.SetError(stderr);
+                Assert.True(done, "the discoverer finishes");
+                Assert.Contains("Stream information:", console.ToString());
+                Assert.DoesNotContain("Exception", errors.ToString());
 
                 // Form12: no sound card, no sound server: its error path.
                 var form12 = Open<gstreamer15.Form12>("btn_form12");
                 app.Ui(() => ((Button)form12.Controls["button1"]).PerformClick());
                 Assert.Contains("Unable to set the pipeline to the playing state", console.ToString());
+                // a second click stops the first click's pipeline and loop before it starts anew
+                App.Until(() => console.ToString().Contains("Error received from element"), "Form12's loop reports the source's error");
+                var firstLoop = (Thread)App.Field(form12, "_mainGlibThread");
+                var firstPipeline = App.Field(form12, "_pipeline");
+                app.Ui(() => ((Button)form12.Controls["button1"]).PerformClick());
+                App.Until(() => !firstLoop.IsAlive, "the first click's loop ends");
+                Assert.Equal(Gst.State.Null, State(firstPipeline));
 
                 // Form20 plays a test picture into its panel and swaps the effect every 5 s.
                 before = Children(IntPtr.Zero);
-                form20 = Open<gstreamer15.Form20>("btn_form20");
+                var form20 = Open<gstreamer15.Form20>("btn_form20");
                 var pipeline = (Gst.Bin)App.Field(form20, "_pipeline");
                 var first = (Gst.Object)App.Field(form20, "cur_effect");
                 App.Until(() => App.Field(form20, "cur_effect") != first, "Form20 swaps the effect");
@@ -127,6 +157,11 @@ namespace Form1Tests
                 Assert.NotNull(pipeline.GetByName(next));
                 Assert.Null(pipeline.GetByName(first.Name));
                 Assert.Equal(Gst.State.Playing, State(pipeline));
+                // closing it stops the pipeline and its loop
+                var form20Loop = (Thread)App.Field(form20, "_mainGlibThread");
+                app.Ui(() => form20.Close());
+                Assert.Equal(Gst.State.Null, State(pipeline));
+                App.Until(() => !form20Loop.IsAlive, "closing Form20 ends its loop");
 
                 // Online_Class: no camera, no microphone: empty lists and a pipeline that never starts.
                 var online = Open<gstreamer15.Online_Class>("btn_online");
@@ -141,8 +176,6 @@ namespace Form1Tests
                     foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != app.Form).ToArray())
                         f.Close();
                 });
-                // Form20 leaves its pipeline playing when it closes
-                if (form20 != null) ((Gst.Element)App.Field(form20, "_pipeline")).SetState(Gst.State.Null);
             }
         }
     }

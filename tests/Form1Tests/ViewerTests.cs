@@ -83,6 +83,26 @@ namespace Form1Tests
         static CellConfig Udp(int row, int col, int port) =>
             new CellConfig { Row = row, Column = col, srctype = "UDP", InputUrl = "udp://127.0.0.1:" + port, channelname = "Loop" + row + col, progid = "1" };
 
+        // A UDP tile's info overlay moved to another tile no longer follows the tile it left.
+        [Fact]
+        public void InfoOverlayMovedToAnotherTileLeavesTheOldTile()
+        {
+            bool same = app.Ui(() =>
+            {
+                using (var a = new Panel { Size = new Size(354, 200) })
+                using (var b = new Panel { Size = new Size(354, 200) })
+                using (var overlay = new gstreamer15.VideoInfoOverlay())
+                {
+                    a.Controls.Add(overlay);
+                    b.Controls.Add(overlay);
+                    object font = App.Field(overlay, "_textFont");
+                    a.Size = new Size(708, 400);
+                    return App.Field(overlay, "_textFont") == font;
+                }
+            });
+            Assert.True(same, "resizing the old tile leaves the overlay alone");
+        }
+
         [Fact]
         public void ViewerPlaysAUdpTileBesideClockLogAndImageTiles()
         {

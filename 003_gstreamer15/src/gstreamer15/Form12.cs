@@ -40,6 +40,11 @@ namespace gstreamer15
 
         private void InitGStreamerPipeline()
         {
+            // A second click replaces the pipeline and loop of the first: those are stopped first.
+            if (_pipeline != null)
+                _pipeline.SetState(Gst.State.Null);
+            if (_mainLoop != null)
+                _mainLoop.Quit();
             _mainLoop = new MainLoop();
             // MainLoop.Run blocks, so it gets its own thread; the bus watch is only dispatched
             // while this loop runs.
@@ -100,8 +105,9 @@ namespace gstreamer15
                             {
                                 this.peakmeterctrl.SetData(new int[2] { (int)rms0n, (int)rms1n }, 0 ,2);
                             }
-                            catch (System.Exception)
+                            catch (System.Exception ex)
                             {                                
+                                Utils.PrintErr(ex.Message);
                             }                            
                         }
 

@@ -133,6 +133,7 @@ namespace gstreamer15
             else
             {
                 this.Controls.Remove(mm);
+                string status = mm.readstatus(idx + 1, "io_status");
 
                 mm.Dispose();
 
@@ -147,6 +148,7 @@ namespace gstreamer15
                 prom2.isalarm = isalarm;
                 this.Controls.Add(prom2);
                 prom2.startviewreinit(path, cname, idx);
+                prom2.changesetting(idx + 1, "io_status", status);
                 if (isbeep) prom2.playerror();
 
             }
@@ -183,6 +185,7 @@ namespace gstreamer15
             else
             {
                 this.Controls.Remove(mm);
+                string status = mm.readstatus(idx + 1, "io_status");
 
                 mm.Dispose();
 
@@ -197,6 +200,7 @@ namespace gstreamer15
                 prom2.isalarm = isalarm;
                 this.Controls.Add(prom2);
                 prom2.startview(path, cname, idx);
+                prom2.changesetting(idx + 1, "io_status", status);
                 if (isbeep) prom2.playerror();
 
             }
@@ -780,7 +784,11 @@ namespace gstreamer15
                             customcntrol.custompanel prom2 = (customcntrol.custompanel)this.Controls.Find("vv" + i + j, true)[0];
                             if (prom2 != null) prom2.exitfullscreen();
                         }
-
+                        else if (srctype[count].ToUpper() == "AUDIO-UDP")
+                        {
+                            customcntrol.custompanelaudio prom2 = (customcntrol.custompanelaudio)this.Controls.Find("vv" + i + j, true)[0];
+                            if (prom2 != null) prom2.exitfullscreen();
+                        }
                         else if (srctype[count].ToUpper() == "RTMP")
                         {
                             customcntrol.custompanelrtmp prom2 = (customcntrol.custompanelrtmp)this.Controls.Find("vv" + i + j, true)[0];

@@ -209,6 +209,16 @@ namespace gstreamer15
             this._pipeline.SetState(Gst.State.Playing);
         }
 
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            // The pipeline goes down through Ready to Null before the loop is stopped.
+            _pipeline.SetState(Gst.State.Ready);
+            _pipeline.SetState(Gst.State.Null);
+            // Quit makes Run return, letting the loop thread finish.
+            _mainLoop.Quit();
+            base.OnFormClosing(e);
+        }
+
         /// <summary>
         /// Returning true keeps the bus watch installed.
         /// </summary>

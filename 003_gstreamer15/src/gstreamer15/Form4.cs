@@ -84,6 +84,9 @@ namespace gstreamer15
                     }
                     else
                     {
+                        // The tone stops after 250 buffers (about 6 s), so its EOS reaches both sinks
+                        // and ends the bus wait below.
+                        audiotestsrc["num-buffers"] = 250;
                         // Failure is only printed; the bus wait below still runs.
                         Gst.StateChangeReturn ret = pipeline.SetState(Gst.State.Playing);
                         if (ret == Gst.StateChangeReturn.Failure)

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using Gst.PbUtils;
 using Gst.Video;
@@ -239,7 +240,7 @@ namespace gstreamer15
 
                 // If we have a info, print its topology
                 PrintTopology(info, 1);
-               DiscovererStreamInfo videoInfo = discovererInfo.VideoStreams[0];
+               DiscovererStreamInfo videoInfo = discovererInfo.VideoStreams.FirstOrDefault();
                 if (null == videoInfo)
                     return;
 

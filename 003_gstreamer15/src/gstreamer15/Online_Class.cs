@@ -182,32 +182,42 @@ namespace gstreamer15
                 case MessageType.DeviceAdded:
                     {
                         var device = message.ParseDeviceAdded();
-                        _devices.Add(device.DisplayName);
-                        var cam = _pipeline.GetByName("camsource");
-                        System.Console.WriteLine(cam["device-name"]);
-                        // A null device-name means no camera has been assigned yet, so the first
-                        // camera that appears is used.
-                        if (cam["device-name"] as string == null)
-                            this.ShowCamera(device.DisplayName);
+                        // The monitor also reports microphones; only cameras go to the camera list.
+                        if (device.DeviceClass != "Video/Source")
+                            break;
+                        // The lists are bound to the combo boxes, so they change on the UI thread.
+                        this.BeginInvoke(new MethodInvoker(() =>
+                        {
+                            _devices.Add(device.DisplayName);
+                            var cam = _pipeline.GetByName("camsource");
+                            System.Console.WriteLine(cam["device-name"]);
+                            // A null device-name means no camera has been assigned yet, so the first
+                            // camera that appears is used.
+                            if (cam["device-name"] as string == null)
+                                this.ShowCamera(device.DisplayName);
+                        }));
 
 
                         break;
                     }
                 case MessageType.DeviceRemoved:
                     {
-                        var m = ddlcamera.SelectedItem as string;
                         var device = message.ParseDeviceRemoved();
-                        _devices.Remove(device.DisplayName);
-                        // When the last camera is gone the source is only stopped; passing null
-                        // skips assigning a new device.
-                        if (ddlcamera.Items.Count == 0)
-                            this.ShowCamera(null);
-                        else if (m == device.DisplayName)
+                        this.BeginInvoke(new MethodInvoker(() =>
                         {
-                            var device1 = _devMon.Devices.Where(d => d.DeviceClass == "Video/Source").FirstOrDefault();
-                            this.ShowCamera(device1.DisplayName);
+                            var m = ddlcamera.SelectedItem as string;
+                            _devices.Remove(device.DisplayName);
+                            // When the last camera is gone the source is only stopped; passing null
+                            // skips assigning a new device.
+                            if (ddlcamera.Items.Count == 0)
+                                this.ShowCamera(null);
+                            else if (m == device.DisplayName)
+                            {
+                                var device1 = _devMon.Devices.Where(d => d.DeviceClass == "Video/Source").FirstOrDefault();
+                                this.ShowCamera(device1.DisplayName);
 
-                        }
+                            }
+                        }));
                         break;
                     }
                 case MessageType.Element:
@@ -236,7 +246,7 @@ namespace gstreamer15
                             }
                             catch (Exception ex)
                             {
-
+                                Utils.PrintErr(ex.Message);
                             }
                         }
                     }
@@ -373,7 +383,7 @@ namespace gstreamer15
         {
             // SelectedItem is the display name added from the device monitor, which is what the
             // source's device-name property takes.
-            this.ShowCamera(ddlcamera.SelectedItem.ToString());
+            this.ShowCamera(ddlcamera.SelectedItem as string);
         }
 
         private void ddlmic_SelectedIndexChanged(object sender, EventArgs e)

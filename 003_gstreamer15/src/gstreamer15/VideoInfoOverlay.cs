@@ -21,6 +21,7 @@ namespace gstreamer15
         private const int Margin = 10;
 
         private Font _textFont;
+        private Control _parent;
         private Font _titleFont;
 
         public string ServiceName { get; set; }
@@ -55,14 +56,15 @@ namespace gstreamer15
         /// </summary>
         protected override void OnParentChanged(EventArgs e)
         {
-            if (Parent != null)
+            if (_parent != null)
             {
-                // Parent here is still the old parent, before base.OnParentChanged runs.
-                Parent.Resize -= Parent_Resize;
+                // Parent is already the new parent here, so the old one is the one kept in _parent.
+                _parent.Resize -= Parent_Resize;
             }
 
             base.OnParentChanged(e);
 
+            _parent = Parent;
             if (Parent != null)
             {
                 Parent.Resize += Parent_Resize;

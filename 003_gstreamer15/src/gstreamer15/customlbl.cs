@@ -43,6 +43,7 @@ internal class customlbl : System.Windows.Forms.Label
  // The string's top-left corner sits at the centre, so the text extends away from the middle
  // rather than being centred on it.
  e.Graphics.DrawString(NewText, this.Font, fontBrush, 0, 0); // use 0,0 because we translated the graphics object
+ fontBrush.Dispose();
  // The base class then paints the ordinary Text as well.
  base.OnPaint(e);
  }

@@ -160,11 +160,10 @@ namespace gstreamer15
             no = 136;
             ss[no - 1] = line;
 
-            // The same HLS values are also written to lines 173 and 175 of the file.
-            line = "hlsDisable: " + (ishls ? "no" : "yes");
+            line = "webrtcDisable: " + (iswebrtc ? "no" : "yes");
             no = 173;
             ss[no - 1] = line;
-            line = "hlsAddress: :" + hls_port;
+            line = "webrtcAddress: :" + webrtc_port;
             no = 175;
             ss[no - 1] = line;
 
@@ -227,9 +226,9 @@ namespace gstreamer15
                 proc.StartInfo = startInfo;
 
                 proc.Start();
-            }catch (Exception)
+            }catch (Exception ex)
             {
-               
+                MessageBox.Show(ex.Message, "Server Setting");
             }
 
         }
