@@ -146,6 +146,7 @@ namespace customcntrol
             {
                 pic.BackColor = clr.Color;
             }
+            clr.Dispose();
         }
         private void ToolStripComboBox2_SelectedIndexChanged(Object sender,EventArgs e)
         {
