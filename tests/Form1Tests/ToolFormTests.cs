@@ -89,7 +89,10 @@ namespace Form1Tests
         {
             var console = new StringWriter();
             TextWriter stdout = Console.Out;
-            Console.SetOut(TextWriter.Synchronized(console));
+            TextWriter synced = TextWriter.Synchronized(console);
+            Console.SetOut(synced);
+            // read under the writer's own lock: GStreamer's threads print while the test reads
+            Func<string> output = () => { lock (synced) return console.ToString(); };
             try
             {
                 // Form4: its button plays a test tone through a tee (sound branch, scope branch) and waits on the
@@ -97,8 +100,8 @@ namespace Form1Tests
                 var form4 = Open<gstreamer15.Form4>("btn_form4");
                 long[] before = Children(IntPtr.Zero);
                 app.Form.BeginInvoke(new Action(() => ((Button)form4.Controls["button1"]).PerformClick()));
-                App.Until(() => console.ToString().Contains("Obtained request pad src_1 for video branch."), "Form4 requests the tee's pads");
-                Assert.Contains("Obtained request pad src_0 for audio branch.", console.ToString());
+                App.Until(() => output().Contains("Obtained request pad src_1 for video branch."), "Form4 requests the tee's pads");
+                Assert.Contains("Obtained request pad src_0 for audio branch.", output());
                 long[] video = null;
                 App.Until(() => (video = Children(IntPtr.Zero).Except(before).ToArray()).Length > 0, "Form4's pipeline plays into a window of its own");
                 IAsyncResult ui = app.Form.BeginInvoke(new Action(() => { }));
@@ -106,7 +109,7 @@ namespace Form1Tests
                 bool ended = ui.AsyncWaitHandle.WaitOne(30000);
                 if (!ended) foreach (long w in video) CloseWindow(w);
                 Assert.True(ended, "the tone's end of stream ends the wait (pads released, pipeline stopped)");
-                Assert.DoesNotContain("Tee could not be linked", console.ToString());
+                Assert.DoesNotContain("Tee could not be linked", output());
 
                 // Form5 discovers a fixed remote URI, out of reach here; its handler, given an audio-only file,
                 // prints the topology and stops where the video details would follow.
@@ -129,15 +132,15 @@ namespace Form1Tests
                 discoverer.Stop();
                 Console.SetError(stderr);
                 Assert.True(done, "the discoverer finishes");
-                Assert.Contains("Stream information:", console.ToString());
+                Assert.Contains("Stream information:", output());
                 Assert.DoesNotContain("Exception", errors.ToString());
 
                 // Form12: no sound card, no sound server: its error path.
                 var form12 = Open<gstreamer15.Form12>("btn_form12");
                 app.Ui(() => ((Button)form12.Controls["button1"]).PerformClick());
-                Assert.Contains("Unable to set the pipeline to the playing state", console.ToString());
+                Assert.Contains("Unable to set the pipeline to the playing state", output());
                 // a second click stops the first click's pipeline and loop before it starts anew
-                App.Until(() => console.ToString().Contains("Error received from element"), "Form12's loop reports the source's error");
+                App.Until(() => output().Contains("Error received from element"), "Form12's loop reports the source's error");
                 var firstLoop = (Thread)App.Field(form12, "_mainGlibThread");
                 var firstPipeline = App.Field(form12, "_pipeline");
                 app.Ui(() => ((Button)form12.Controls["button1"]).PerformClick());
