@@ -42,10 +42,10 @@ namespace Form1Tests
             }
         }
 
-        // A TS with video and a 440 Hz tone, paced in real time, on 127.0.0.1:port.
-        static Process Feed(int port) =>
+        // A TS with video and a 440 Hz tone (stereo, or mono with channels 1), paced in real time, on 127.0.0.1:port.
+        static Process Feed(int port, int channels = 2) =>
             Process.Start(new ProcessStartInfo("ffmpeg", "-hide_banner -loglevel error -re -f lavfi -i testsrc=size=320x240:rate=25 " +
-                "-f lavfi -i sine=frequency=440:sample_rate=48000 -ac 2 -c:v libx264 -preset ultrafast -tune zerolatency -g 25 " +
+                "-f lavfi -i sine=frequency=440:sample_rate=48000 -ac " + channels + " -c:v libx264 -preset ultrafast -tune zerolatency -g 25 " +
                 "-c:a aac -f mpegts -t 90 udp://127.0.0.1:" + port + "?pkt_size=1316") { UseShellExecute = false, RedirectStandardError = true });
 
         static string TodayLog() => App.At("Log", DateTime.Now.ToString("dd-MM-yyyy") + "_alarmlog.txt");
@@ -210,7 +210,7 @@ namespace Form1Tests
         public void WebOpensAChannelInTheFullScreenPlayerOnTheSecondScreen()
         {
             int port = FreeUdpPort();
-            var feed = Feed(port);
+            var feed = Feed(port, 1);
             Open(2, Udp(0, 0, port));
             try
             {
@@ -227,6 +227,9 @@ namespace Form1Tests
                     ((Gst.Element)App.Field(panel, "_pipeline")).GetState(out Gst.State state, out _, 0);
                     return state == Gst.State.Playing && (bool)App.Field(panel, "isvideo") && (bool)App.Field(panel, "isaudio");
                 }), "the full-screen player plays the loopback TS");
+                // its meter shows the mono tone as one band
+                var meter = app.Ui(() => App.Field(panel, "audiometer"));
+                App.Until(() => app.Ui(() => App.Field(meter, "_values") is int[] v && v.Length == 1 && v[0] > 0), "the player's meter shows the mono tone");
                 app.Ui(() => player.Close());
             }
             finally
