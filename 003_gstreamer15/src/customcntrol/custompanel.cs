@@ -2655,13 +2655,16 @@ namespace customcntrol
 
 
 
+        // The menu of the last right click, disposed when the next one is built.
+        ContextMenuStrip lastmenu;
         private void videoPanel_CellMouseUp(object sender, MouseEventArgs e)
         {
 
 
             if (e.Button == System.Windows.Forms.MouseButtons.Right)
             {
-                ContextMenuStrip stripMenus = new ContextMenuStrip();
+                lastmenu?.Dispose();
+                ContextMenuStrip stripMenus = lastmenu = new ContextMenuStrip();
 
                 ToolStripMenuItem addItem = new ToolStripMenuItem();
                 addItem.Name = "addToolStripMenuItem1";
@@ -2717,8 +2720,6 @@ namespace customcntrol
                 // call decides where it appears.
                 stripMenus.Show(videoPanel, e.Location);
                 stripMenus.Show(System.Windows.Forms.Cursor.Position);
-                // Each right-click builds a new menu: it is released once it has closed.
-                stripMenus.Closed += (s, ev) => BeginInvoke((MethodInvoker)stripMenus.Dispose);
             }
 
 

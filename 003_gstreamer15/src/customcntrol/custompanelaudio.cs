@@ -1250,13 +1250,16 @@ namespace customcntrol
             {
             }
         }
+        // The menu of the last right click, disposed when the next one is built.
+        ContextMenuStrip lastmenu;
         private void videoPanel_CellMouseUp(object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Right)
             {
 
 
-                ContextMenuStrip m = new ContextMenuStrip();
+                lastmenu?.Dispose();
+                ContextMenuStrip m = lastmenu = new ContextMenuStrip();
                 ToolStripMenuItem a1 = new ToolStripMenuItem();
                 a1.Name = "addToolStripMenuItem1";
                 a1.Size = new System.Drawing.Size(175, 24);
@@ -1314,8 +1317,6 @@ namespace customcntrol
                 m.Show(this.videoPanel, e.Location);
 
                 m.Show(Cursor.Position);
-                // Each right-click builds a new menu: it is released once it has closed.
-                m.Closed += (s, ev) => BeginInvoke((MethodInvoker)m.Dispose);
 
 
             }

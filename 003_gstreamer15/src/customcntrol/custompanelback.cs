@@ -1817,11 +1817,14 @@ DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath
             {
             }
         }
+        // The menu of the last right click, disposed when the next one is built.
+        ContextMenuStrip lastmenu;
         private void videoPanel_CellMouseUp(object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Right)
             {
-                ContextMenuStrip m = new ContextMenuStrip();
+                lastmenu?.Dispose();
+                ContextMenuStrip m = lastmenu = new ContextMenuStrip();
                 ToolStripMenuItem c = new ToolStripMenuItem();
                 c.Name = "addToolStripMenuItem1";
                 c.Size = new System.Drawing.Size(175, 24);
@@ -1871,8 +1874,6 @@ DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath
                 m.Size = new System.Drawing.Size(176, 104);
                 m.Show(videoPanel, e.Location);
                 m.Show(Cursor.Position);
-                // Each right-click builds a new menu: it is released once it has closed.
-                m.Closed += (s, ev) => BeginInvoke((MethodInvoker)m.Dispose);
             }
         }
         /// <summary>
