@@ -73,37 +73,26 @@ namespace AppTests
             catch (SocketException) { return false; }
         }
 
-        [Fact]
-        public void AudioUdpTileShowsPatternWithMeterAndRaisesAudioLoss()
+        [Theory]
+        [InlineData(2)]
+        [InlineData(1)]
+        public void AudioUdpTileShowsPatternWithMeterAndRaisesAudioLoss(int channels)
         {
             int port = FreePort(SocketType.Dgram, ProtocolType.Udp);
             // 8 s of tone, then silence: the tile's audio alarm needs more than audio_time (5) seconds of it
             WithTile("custompanelaudio", (dir, procs) => procs.Add(Run("ffmpeg", "-hide_banner -loglevel error -re -f lavfi -i sine=frequency=440:sample_rate=48000:duration=8,apad " +
-                    "-ac 2 -c:a aac -f mpegts -t 40 udp://127.0.0.1:" + port + "?pkt_size=1316")),
+                    "-ac " + channels + " -c:a aac -f mpegts -t 40 udp://127.0.0.1:" + port + "?pkt_size=1316")),
                 tile => tile.GetType().GetMethod("startview").Invoke(tile, new object[] { "udp://127.0.0.1:" + port, "Radio", 1, "", "", 0, "smpte" }),
                 tile =>
                 {
                     Assert.True(Pump(() => State(tile) == Gst.State.Playing && Level(tile) != "" && Frames(tile) > 0, 30),
                         $"state {State(tile)}, level '{Level(tile)}', frames {Frames(tile)}");
                     Assert.InRange(double.Parse(Level(tile)), -60.0, 0.0);
+                    // a mono level has one channel: lbl2 shows "No Audio"
+                    if (channels == 1) Assert.True(Pump(() => Right(tile) == "No Audio", 5), $"lbl2 '{Right(tile)}'");
                     var loss = (Label)Field(tile, "llb1");
                     Assert.True(Pump(() => loss.Visible, 25), "no AUDIO LOSS after the tone stopped");
                     Assert.Equal(Color.Red, Field(tile, "cl"));
-                });
-        }
-
-        [Fact]
-        public void AudioUdpTileShowsMonoAudioLevel()
-        {
-            int port = FreePort(SocketType.Dgram, ProtocolType.Udp);
-            WithTile("custompanelaudio", (dir, procs) => procs.Add(Run("ffmpeg", "-hide_banner -loglevel error -re -f lavfi -i sine=frequency=440:sample_rate=48000 " +
-                    "-ac 1 -c:a aac -f mpegts -t 40 udp://127.0.0.1:" + port + "?pkt_size=1316")),
-                tile => tile.GetType().GetMethod("startview").Invoke(tile, new object[] { "udp://127.0.0.1:" + port, "Radio", 1, "", "", 0, "smpte" }),
-                tile =>
-                {
-                    Assert.True(Pump(() => Level(tile) != "", 20), $"state {State(tile)}, level '{Level(tile)}'");
-                    Assert.InRange(double.Parse(Level(tile)), -60.0, 0.0);
-                    Assert.Equal("No Audio", Right(tile));
                 });
         }
 

@@ -43,16 +43,8 @@ namespace AppTests
         [Fact]
         public void UdpTilePlaysLoopbackTsWithMeterAndServiceInfo()
         {
-            int port = FreePort(SocketType.Dgram, ProtocolType.Udp);
-            var sender = Run("ffmpeg", "-hide_banner -loglevel error -re -f lavfi -i testsrc=size=320x240:rate=25 " +
-                "-f lavfi -i sine=frequency=440:sample_rate=48000 -ac 2 -c:v libx264 -preset ultrafast -tune zerolatency -g 25 " +
-                "-c:a aac -f mpegts -metadata service_name=LoopService -t 60 udp://127.0.0.1:" + port + "?pkt_size=1316");
-            var form = new Form { Size = new Size(560, 400) };
-            try
+            UdpTile("-f lavfi -i testsrc=size=320x240:rate=25 -f lavfi -i sine=frequency=440:sample_rate=48000 -ac 2 -metadata service_name=LoopService", tile =>
             {
-                var tile = NewTile("custompanel", form);
-                form.Show();
-                tile.GetType().GetMethod("startview").Invoke(tile, new object[] { "udp://127.0.0.1:" + port, "Loop", 1, "", "", 0 });
                 var overlay = (gstreamer15.VideoInfoOverlay)Field(tile, "overlay");
 
                 Assert.True(Pump(() => State(tile) == Gst.State.Playing && Level(tile) != "" && overlay.ServiceName == "LoopService", 30),
@@ -67,13 +59,7 @@ namespace AppTests
                 overlay.Invalidated += seen;
                 Pump(() => false, 3);
                 Assert.Equal(new[] { "VideoInfoOverlay", "customlbl" }, redrawn.Keys.OrderBy(k => k, StringComparer.Ordinal));
-                tile.Dispose();
-            }
-            finally
-            {
-                form.Dispose();
-                if (!sender.HasExited) sender.Kill();
-            }
+            });
         }
 
         // Plays a loopback TS made by ffmpeg from the given inputs on a UDP tile, then check(tile).
