@@ -339,7 +339,7 @@ namespace webapi2.api
             try
             {
                 programs pg;
-                if (Convert.ToString(formVars.Form("ddl_srctype").ToString()) == "UDP")
+                if (formVars.Form("ddl_srctype").ToString() == "UDP")
                 {
                     pg = JsonConvert.DeserializeObject<programs>(formVars.Form("ddl_service").ToString());
 
@@ -348,7 +348,7 @@ namespace webapi2.api
                         return "{\"status\":false,\"message\":\"UDP Service not Selected\"}";
                     }
                 }
-                else if (Convert.ToString(formVars.Form("ddl_srctype").ToString()) == "RTMP")
+                else if (formVars.Form("ddl_srctype").ToString() == "RTMP")
                 {
                     pg = new programs();
                     pg.program_name = formVars.Form("chname").ToString();
@@ -356,7 +356,7 @@ namespace webapi2.api
                     pg.video_id = "0";
                     pg.audio_id = "0";
                 }
-                else if (Convert.ToString(formVars.Form("ddl_srctype").ToString()) == "HLS")
+                else if (formVars.Form("ddl_srctype").ToString() == "HLS")
                 {
                     pg = new programs();
                     pg.program_name = formVars.Form("chname").ToString();
@@ -364,7 +364,7 @@ namespace webapi2.api
                     pg.video_id = "0";
                     pg.audio_id = "0";
                 }
-                else if (Convert.ToString(formVars.Form("ddl_srctype").ToString()) == "SRT")
+                else if (formVars.Form("ddl_srctype").ToString() == "SRT")
                 {
                     pg = new programs();
                     pg.program_name = formVars.Form("chname").ToString();
@@ -372,7 +372,7 @@ namespace webapi2.api
                     pg.video_id = "0";
                     pg.audio_id = "0";
                 }
-                else if (Convert.ToString(formVars.Form("ddl_srctype").ToString()) == "CLOCK")
+                else if (formVars.Form("ddl_srctype").ToString() == "CLOCK")
                 {
                     pg = new programs();
                     pg.program_name = "CLOCK";
