@@ -219,7 +219,7 @@ namespace webapi2.api
         public string getsetting()
         {
             string sret = "{";
-            string id = "";
+            string json = "";
             string basePath = Server.MapPath("~");
             string parent = Path.GetFullPath(Path.Combine(basePath, @"..\"));
             string path = parent + @"config\config.xml";
@@ -229,17 +229,17 @@ namespace webapi2.api
                 XmlDocument xes = new XmlDocument();
                 xes.Load(path);
                 xes.SelectSingleNode("/configs/config/mail_password").InnerText = "";
-                id = JsonConvert.SerializeXmlNode(xes);
+                json = JsonConvert.SerializeXmlNode(xes);
             }
-            sret = sret + "\"setting\":" + id;
+            sret = sret + "\"setting\":" + json;
             List<networksi> item = getnetwork();
-            id = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(item);
-            sret = sret + ",\"networks\":" + id;
+            json = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(item);
+            sret = sret + ",\"networks\":" + json;
             List<int> wdw = new List<int> { 4, 6, 8, 9, 12, 16, 20, 25, 30, 36, 42, 48, 49, 56, 60, 64 };
             int maxst = licence.lic_Stream(parent + @"config\mv.lic");
             wdw.RemoveAll(s => s > maxst);
-            id = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(wdw);
-            sret = sret + ",\"window\":" + id;
+            json = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(wdw);
+            sret = sret + ",\"window\":" + json;
 
             sret = sret + "}";
             return sret;
