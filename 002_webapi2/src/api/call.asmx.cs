@@ -209,10 +209,8 @@ namespace webapi2.api
         [ScriptMethod(ResponseFormat = ResponseFormat.Json)]
         public string getinteface()
         {
-            string sret = "";
             List<networksi> item = getnetwork();
-            sret = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(item);
-            return sret;
+            return new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(item);
         }
         [WebMethod]
         [ScriptMethod(ResponseFormat = ResponseFormat.Json)]
@@ -335,7 +333,6 @@ namespace webapi2.api
         [WebMethod]
         public string SendRegistration(NameValue[] formVars)
         {
-            string snd = "";
             try
             {
                 programs pg;

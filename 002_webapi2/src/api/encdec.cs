@@ -37,7 +37,6 @@ namespace webapi2.api
                 desCrypto.Key = hashMD5Provider.ComputeHash(Encoding.ASCII.GetBytes(myKey));
                 desCrypto.Mode = CipherMode.ECB;
                 ICryptoTransform ictEncrpyto = desCrypto.CreateEncryptor();
-                ASCIIEncoding AE = new ASCIIEncoding();
                 byte[] bytesBuff = Encoding.UTF8.GetBytes(myString);
                 return Convert.ToBase64String(ictEncrpyto.TransformFinalBlock(bytesBuff, 0, bytesBuff.Length));
             }
