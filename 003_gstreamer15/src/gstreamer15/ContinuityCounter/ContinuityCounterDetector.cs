@@ -41,7 +41,7 @@ namespace gstreamer15.ContinuityCounter
             public double BitrateMbps;
             public DateTime LastBitrateUpdate = DateTime.UtcNow;
             public bool HasLastPacket;
-            public byte[] LastPacket = new byte[188];
+            public byte[] LastPacket = new byte[TSConstants.TS_PACKET_SIZE];
         }
 
         /// <summary>

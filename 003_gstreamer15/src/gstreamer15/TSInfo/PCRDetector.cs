@@ -34,7 +34,7 @@ namespace gstreamer15.TSInfo
             int pcrPID)
         {
             // Packets whose first byte is not the 0x47 sync byte are ignored.
-            if (packet[offset] != 0x47)
+            if (packet[offset] != TSConstants.SYNC_BYTE)
                 return;
 
             int pid =

@@ -70,7 +70,7 @@ namespace gstreamer15.TSInfo
                 payloadOffset += adaptationLength + 1;
             }
 
-            if (payloadOffset >= offset + 188)
+            if (payloadOffset >= offset + TSConstants.TS_PACKET_SIZE)
                 return;
 
             SectionBuffer sb = GetBuffer(pid);
@@ -103,7 +103,7 @@ namespace gstreamer15.TSInfo
             // COPY DATA
             // =====================================================
 
-            copyLength = (offset + 188) - payloadOffset;
+            copyLength = (offset + TSConstants.TS_PACKET_SIZE) - payloadOffset;
 
             copyLength = Math.Min(copyLength, sb.Buffer.Length - sb.Length);
 

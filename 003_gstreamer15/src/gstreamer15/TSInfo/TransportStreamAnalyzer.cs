@@ -108,9 +108,9 @@ namespace gstreamer15.TSInfo
 
             int end = offset + length;
 
-            for (int pos = offset; pos + 188 <= end; pos += 188)
+            for (int pos = offset; pos + TSConstants.TS_PACKET_SIZE <= end; pos += TSConstants.TS_PACKET_SIZE)
             {
-                if (buffer[pos] != 0x47)
+                if (buffer[pos] != TSConstants.SYNC_BYTE)
                 {
                     _statistics.SyncByteErrors++;
                     continue;
@@ -138,7 +138,7 @@ namespace gstreamer15.TSInfo
 
         private void ProcessPacket(byte[] packet, int offset)
         {
-            if (packet[offset] != 0x47)
+            if (packet[offset] != TSConstants.SYNC_BYTE)
             {
                 _statistics.SyncByteErrors++;
                 return;
@@ -165,7 +165,7 @@ namespace gstreamer15.TSInfo
             // =====================================================
 
             info.PacketCount++;
-            info.Bytes += 188;
+            info.Bytes += TSConstants.TS_PACKET_SIZE;
 
             _statistics.TotalPackets++;
 
@@ -195,11 +195,11 @@ namespace gstreamer15.TSInfo
 
             switch (pid)
             {
-                case 0:  // PAT
-                case 1:  // CAT
-                case 16: // NIT
-                case 17: // SDT
-                case 18: // EIT
+                case TSConstants.PAT_PID:
+                case TSConstants.CAT_PID:
+                case TSConstants.NIT_PID:
+                case TSConstants.SDT_PID:
+                case TSConstants.EIT_PID:
                     _sectionAssembler.ProcessPacket(packet, offset);
                     break;
 
@@ -245,7 +245,7 @@ namespace gstreamer15.TSInfo
             // PAT
             // =====================================================
 
-            if (pid == 0)
+            if (pid == TSConstants.PAT_PID)
             {
                 if (_pat.ParseSection(section, length, _serviceID))
                 {
@@ -270,8 +270,8 @@ namespace gstreamer15.TSInfo
                         _cc.AddMonitoredPid(x);
                     }
 
-                    _cc.AddMonitoredPid(0);   // PAT
-                    _cc.AddMonitoredPid(17);  // SDT
+                    _cc.AddMonitoredPid(TSConstants.PAT_PID);
+                    _cc.AddMonitoredPid(TSConstants.SDT_PID);
                 }
             }
 
@@ -279,7 +279,7 @@ namespace gstreamer15.TSInfo
             // SDT
             // =====================================================
 
-            else if (pid == 17)
+            else if (pid == TSConstants.SDT_PID)
             {
                 if (_sdt.ParseSection(section, length, _serviceID))
                 {
@@ -329,8 +329,8 @@ namespace gstreamer15.TSInfo
             _servicePids.Clear();
 
             // ROUTING
-            _servicePids.Add(0);
-            _servicePids.Add(17);
+            _servicePids.Add(TSConstants.PAT_PID);
+            _servicePids.Add(TSConstants.SDT_PID);
 
             // SERVICE
             _servicePids.Add(_info.PMTPID);
@@ -391,43 +391,43 @@ namespace gstreamer15.TSInfo
 
         private void UpdatePIDType(PIDInfo pid)
         {
-            if (pid.PID == 0)
+            if (pid.PID == TSConstants.PAT_PID)
             {
                 pid.Type = PIDType.PAT;
                 return;
             }
 
-            if (pid.PID == 1)
+            if (pid.PID == TSConstants.CAT_PID)
             {
                 pid.Type = PIDType.CAT;
                 return;
             }
 
-            if (pid.PID == 16)
+            if (pid.PID == TSConstants.NIT_PID)
             {
                 pid.Type = PIDType.NIT;
                 return;
             }
 
-            if (pid.PID == 17)
+            if (pid.PID == TSConstants.SDT_PID)
             {
                 pid.Type = PIDType.SDT;
                 return;
             }
 
-            if (pid.PID == 18)
+            if (pid.PID == TSConstants.EIT_PID)
             {
                 pid.Type = PIDType.EIT;
                 return;
             }
 
-            if (pid.PID == 20)
+            if (pid.PID == TSConstants.TDT_PID)
             {
                 pid.Type = PIDType.TDT;
                 return;
             }
 
-            if (pid.PID == 0x1FFF)
+            if (pid.PID == TSConstants.NULL_PID)
             {
                 pid.Type = PIDType.Null;
                 return;
