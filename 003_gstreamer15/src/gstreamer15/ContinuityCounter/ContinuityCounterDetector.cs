@@ -22,7 +22,7 @@ namespace gstreamer15.ContinuityCounter
         private int _carryLength = 0;
 
         // PID durumları
-        private class PIDInfo
+        private class PIDState
         {
             public bool Initialized;
             public byte LastCC;
@@ -48,14 +48,14 @@ namespace gstreamer15.ContinuityCounter
         /// Indexed directly by the 13-bit PID, so every value from 0 to 8191 has a slot and no
         /// lookup is needed.
         /// </summary>
-        private readonly PIDInfo[] _pid = new PIDInfo[8192];
+        private readonly PIDState[] _pid = new PIDState[8192];
         private readonly List<int> _monitoredPids = new List<int>();
         private readonly CCResult _result = new CCResult();
 
         public ContinuityCounterDetector()
         {
             for (int i = 0; i < _pid.Length; i++)
-                _pid[i] = new PIDInfo();
+                _pid[i] = new PIDState();
         }
 
         /// <summary>
@@ -219,7 +219,7 @@ namespace gstreamer15.ContinuityCounter
 
             if (!IsPIDMonitored(pid)) return;
 
-            PIDInfo st = _pid[pid];
+            PIDState st = _pid[pid];
             st.PacketCount++;
             st.Bytes += TSConstants.TS_PACKET_SIZE;
             st.IntervalBytes += TSConstants.TS_PACKET_SIZE;
@@ -466,7 +466,7 @@ namespace gstreamer15.ContinuityCounter
         public double GetPIDBitrate(int pid)
         {
             if (pid < 0 || pid >= 8192) return 0;
-            PIDInfo st = _pid[pid];
+            PIDState st = _pid[pid];
             // The bitrate is computed only when read. For example, 250,000 bytes over 2 s gives 1
             // Mbps. Each update clears IntervalBytes, so reads within a second return the previous
             // value.
@@ -521,7 +521,7 @@ namespace gstreamer15.ContinuityCounter
             if (pid < 0 || pid >= 8192) return;
             // Replaces the whole state object, so LastPacket, the filter-independent counters and
             // the bitrate timer all start fresh.
-            _pid[pid] = new PIDInfo();
+            _pid[pid] = new PIDState();
         }
 
         // Get all PID statistics
@@ -530,7 +530,7 @@ namespace gstreamer15.ContinuityCounter
             List<PIDStatistics> result = new List<PIDStatistics>();
             for (int i = 0; i < 8192; i++)
             {
-                PIDInfo st = _pid[i];
+                PIDState st = _pid[i];
                 // Only PIDs that have counted at least one non-null packet are reported.
                 if (st.PacketCount == 0) continue;
                 result.Add(new PIDStatistics
