@@ -806,10 +806,9 @@ namespace customcntrol
             // alarm_Click and the mute handlers; renaming them here breaks those lookups. The
             // videoanalyse element is named "alarm". The volume element starts muted, so no panel
             // plays sound until it is clicked.
-            var pipeline = (Pipeline)Parse.Launch("decklinkvideosrc  name=udp connection=auto mode=auto ! queue  "+trans+
+            return (Pipeline)Parse.Launch("decklinkvideosrc  name=udp connection=auto mode=auto ! queue  "+trans+
                 " ! videoconvert ! videoanalyse name=alarm "+alarmmsg+" ! textoverlay name=txt valignment=top halignment=left font-desc =\"Sans, 22\" shaded-background=yes text=t ! videoconvert "+bgstr+" ! d3dvideosink   "+
                  " decklinkaudiosrc name=udpa ! queue ! audioconvert  ! level message=true ! volume name=vol mute=true  ! audioresample ! autoaudiosink");
-            return pipeline;
         }
 
         /// <summary>
@@ -2127,7 +2126,7 @@ namespace customcntrol
             {
                 if (!isexit && procid != 0)
                 {
-                    Process pr = System.Diagnostics.Process.GetProcessById(Convert.ToInt32(procid));
+                    Process pr = System.Diagnostics.Process.GetProcessById(procid);
                     pr.Dispose();
                 }
             }

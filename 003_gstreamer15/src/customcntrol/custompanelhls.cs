@@ -804,8 +804,7 @@ namespace customcntrol
             // The element names udp, decoder, txt, videoanalyse and vol are looked up later with
             // GetByName, so renaming any of them breaks the lookups. The audio starts muted. The
             // first queue holds up to 5 s of data regardless of buffer or byte count.
-            var pipe = (Pipeline)Parse.Launch("souphttpsrc is-live=true name=udp  timeout=30 ! hlsdemux  async-handling=true ! queue max-size-buffers=0 max-size-bytes=0 max-size-time=5000000000 ! decodebin name=decoder ! queue " + trans + "  ! videoconvert ! videoanalyse name=videoanalyse message=" + alarm + "  ! textoverlay name=txt valignment=top halignment=left font-desc=\"Sans, 20\"  draw-outline=true " + deinter + " decoder. ! queue !  audioconvert ! level message=true ! volume name=vol mute=true  ! audioresample ! autoaudiosink");
-            return pipe;
+            return (Pipeline)Parse.Launch("souphttpsrc is-live=true name=udp  timeout=30 ! hlsdemux  async-handling=true ! queue max-size-buffers=0 max-size-bytes=0 max-size-time=5000000000 ! decodebin name=decoder ! queue " + trans + "  ! videoconvert ! videoanalyse name=videoanalyse message=" + alarm + "  ! textoverlay name=txt valignment=top halignment=left font-desc=\"Sans, 20\"  draw-outline=true " + deinter + " decoder. ! queue !  audioconvert ! level message=true ! volume name=vol mute=true  ! audioresample ! autoaudiosink");
         }
         public Pipeline CreatePipelinenew(string name)
         {
@@ -2234,7 +2233,7 @@ namespace customcntrol
                 // the Process handle and leaves the process itself running.
                 if (!isexit && procid != 0)
                 {
-                    Process prc = Process.GetProcessById(Convert.ToInt32(procid));
+                    Process prc = Process.GetProcessById(procid);
                     prc.Dispose();
                 }
 
@@ -2303,7 +2302,7 @@ namespace customcntrol
                     string json1 = System.IO.File.ReadAllText(pt);
                     dynamic jsonObj1 = Newtonsoft.Json.JsonConvert.DeserializeObject(json1);
                     jsonObj1[type] = status;
-                    string output = (string)Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj1, Newtonsoft.Json.Formatting.Indented);
+                    string output = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj1, Newtonsoft.Json.Formatting.Indented);
                     System.IO.File.WriteAllText(pt, output);
                 }
                 else
@@ -2331,7 +2330,7 @@ namespace customcntrol
                     jsonObj1["freeze_status"] = status;
                     jsonObj1["audio_status"] = status;
                     jsonObj1["io_status"] = status;
-                    string output = (string)Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj1, Newtonsoft.Json.Formatting.Indented);
+                    string output = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj1, Newtonsoft.Json.Formatting.Indented);
                     System.IO.File.WriteAllText(pt, output);
                 }
                 else

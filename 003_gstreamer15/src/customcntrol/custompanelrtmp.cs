@@ -691,8 +691,7 @@ namespace customcntrol
             {
                 deinter = " ! d3dvideosink ";
             }
-            var pipeline = (Gst.Pipeline)Gst.Parse.Launch("rtmpsrc do-timestamp=true timeout=12  name=udp   ! decodebin name=decoder ! queue " + trans + "   ! videoconvert ! videoanalyse name=videoanalyse message=" + metavalue + " ! textoverlay name=txt valignment=top halignment=left font-desc=\"Sans, 20\" draw-outline=true " + deinter + " sync=false decoder. ! queue !  audioconvert ! level message=true ! volume name=vol mute=true  ! audioresample ! autoaudiosink sync=false");
-            return pipeline;
+            return (Gst.Pipeline)Gst.Parse.Launch("rtmpsrc do-timestamp=true timeout=12  name=udp   ! decodebin name=decoder ! queue " + trans + "   ! videoconvert ! videoanalyse name=videoanalyse message=" + metavalue + " ! textoverlay name=txt valignment=top halignment=left font-desc=\"Sans, 20\" draw-outline=true " + deinter + " sync=false decoder. ! queue !  audioconvert ! level message=true ! volume name=vol mute=true  ! audioresample ! autoaudiosink sync=false");
         }
         public Gst.Pipeline CreatePipelinenew(string name)
         {
@@ -1269,7 +1268,7 @@ namespace customcntrol
         private void setFormLocation(Form form, Screen screen)
         {
             Rectangle rect = screen.Bounds;
-            form.SetBounds((int)rect.X, (int)rect.Y, rect.Width, rect.Height);
+            form.SetBounds(rect.X, rect.Y, rect.Width, rect.Height);
             form.StartPosition = FormStartPosition.Manual;
         }
         private void Form19_KeyDown(object sender, KeyEventArgs e)
@@ -1822,7 +1821,7 @@ namespace customcntrol
             {
                 if(!isexit&&procid!=0)
                 {
-                Process p = Process.GetProcessById(Convert.ToInt32(procid));
+                Process p = Process.GetProcessById(procid);
                 p.Dispose();
                 }
                 
