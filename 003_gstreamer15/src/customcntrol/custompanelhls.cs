@@ -184,8 +184,8 @@ namespace customcntrol
                                 changesetting(idx + 1, "io_status", "1");
                             }
                             _pipeline.SetState(State.Null);
-                            Form19 gg = this.Parent as Form19;
-                            gg.reinithls(this.Name, udppath, channelname,
+                            Form19 parent = this.Parent as Form19;
+                            parent.reinithls(this.Name, udppath, channelname,
                                     height, width, x, y, ledcount, true, idx);
                                
                         });
@@ -221,13 +221,13 @@ namespace customcntrol
                                     // that is silent on the right alone does not alarm.
                                     if (l < 1)
                                     {
-                                        ulong fd = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
+                                        ulong timestamp = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
                                         // The first quiet message stamps the start of the silence.
                                         // A loud message resets the stamp to 0, so only an
                                         // unbroken run of quiet messages counts.
                                         if (oldaudiotime == 0)
                                         {
-                                            oldaudiotime = fd;
+                                            oldaudiotime = timestamp;
                                         }
 
                                         // Timestamps are in nanoseconds. Integer division by 1e9
@@ -235,13 +235,13 @@ namespace customcntrol
                                         // audioktime = 5, a 5.9 s silence gives 5 and does not
                                         // alarm, while 6.0 s gives 6 and does. isaudioloss makes
                                         // the alarm fire only once per silent stretch.
-                                        if ((((fd - oldaudiotime) / 1000000000)) > audioktime && !isaudioloss)
+                                        if ((((timestamp - oldaudiotime) / 1000000000)) > audioktime && !isaudioloss)
                                         {
                                             isaudioloss = true;
                                             cl = Color.Red;
                                             this.Invalidate();
-                                            Thread kk = new Thread(PlayBeep);
-                                            kk.Start();
+                                            Thread beep = new Thread(PlayBeep);
+                                            beep.Start();
                                             if (islog == true)
                                             {
                                                 Thread logthread = new Thread(() => writelog("Audio Loss"));
@@ -302,20 +302,20 @@ namespace customcntrol
                                     audiometer.SetData(lvl, 0, lvl.Length);
                                     if (l < 1)
                                     {
-                                        ulong fd = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
+                                        ulong timestamp = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
                                         if (oldaudiotime == 0)
                                         {
-                                            oldaudiotime = fd;
+                                            oldaudiotime = timestamp;
                                         }
 
-                                        if ((((fd - oldaudiotime) / 1000000000)) > audioktime && !isaudioloss)
+                                        if ((((timestamp - oldaudiotime) / 1000000000)) > audioktime && !isaudioloss)
                                         {
 
                                             isaudioloss = true;
                                             cl = Color.Red;
                                             this.Invalidate();
-                                            Thread kk = new Thread(PlayBeep);
-                                            kk.Start();
+                                            Thread beep = new Thread(PlayBeep);
+                                            beep.Start();
                                             if (islog == true)
                                             {
                                                 Thread logthread = new Thread(() => writelog("Audio Loss"));
@@ -378,8 +378,8 @@ namespace customcntrol
                                     videocnt = 0;
                                     cl = Color.Red;
                                     this.Invalidate();
-                                    Thread kk = new Thread(PlayBeep);
-                                    kk.Start();
+                                    Thread beep = new Thread(PlayBeep);
+                                    beep.Start();
                                     if (islog == true)
                                     {
                                         Thread logthread = new Thread(() => writelog("IO Error"));
@@ -414,20 +414,20 @@ namespace customcntrol
                         if (l < 0.064m)
                         {
 
-                            ulong fd = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
+                            ulong timestamp = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
                             if (oldblacktime == 0)
                             {
-                                oldblacktime = fd;
+                                oldblacktime = timestamp;
                             }
 
                             // Same whole-second rule as the audio check. Black must last more than
                             // blacktime seconds, so 6 s or more with the default 5, before the
                             // beep, log, overlay label and status change.
-                            if ((((fd - oldblacktime) / 1000000000)) > blacktime && !isblack)
+                            if ((((timestamp - oldblacktime) / 1000000000)) > blacktime && !isblack)
                             {
                                 isblack = true;
-                                Thread kk = new Thread(PlayBeep);
-                                kk.Start();
+                                Thread beep = new Thread(PlayBeep);
+                                beep.Start();
                                 if (islog == true)
                                 {
                                     Thread logthread = new Thread(() => writelog("Black Start"));
@@ -513,20 +513,20 @@ namespace customcntrol
                         // exceeds 0.00003 in total.
                         if (lumaold == l || Math.Abs(l - lumaold) < 0.00003m)
                         {
-                            ulong fd = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
+                            ulong timestamp = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
                             if (oldlumatime == 0)
                             {
-                                oldlumatime = fd;
+                                oldlumatime = timestamp;
                             }
 
                             // Freeze needs more than freezektime whole seconds of near-constant
                             // luma. isfreeze keeps it to a single alarm until the picture changes
                             // again.
-                            if ((((fd - oldlumatime) / 1000000000)) > freezektime && !isfreeze)
+                            if ((((timestamp - oldlumatime) / 1000000000)) > freezektime && !isfreeze)
                             {
                                 isfreeze = true;
-                                Thread kk = new Thread(PlayBeep);
-                                kk.Start();
+                                Thread beep = new Thread(PlayBeep);
+                                beep.Start();
                                 if (islog == true)
                                 {
                                     Thread logthread = new Thread(() => writelog("Freeze Start"));
@@ -904,8 +904,8 @@ namespace customcntrol
                 if (!isaudio || !isvideo) {
                     cl = Color.Red;
                     this.Invalidate();
-                    Thread kk = new Thread(PlayBeeplong);
-                    kk.Start();
+                    Thread beep = new Thread(PlayBeeplong);
+                    beep.Start();
                     if (enable_mail == true)
                     {
                         if (!isaudio)
@@ -938,8 +938,8 @@ namespace customcntrol
                         isvideo = false;
                         cl = Color.Red;
                         this.Invalidate();
-                        Thread kk = new Thread(PlayBeeplong);
-                        kk.Start();
+                        Thread beep = new Thread(PlayBeeplong);
+                        beep.Start();
                         if (enable_mail == true)
                         {
                             Thread th = new Thread(() => sendmail("Input lost Vidio signal"));
@@ -952,8 +952,8 @@ namespace customcntrol
                         isaudio = false;
                         cl = Color.Red;
                         this.Invalidate();
-                        Thread kk = new Thread(PlayBeeplong);
-                        kk.Start();
+                        Thread beep = new Thread(PlayBeeplong);
+                        beep.Start();
                         if (enable_mail == true)
                         {
                             Thread th = new Thread(() => sendmail("Input lost audio signal "));
@@ -1227,8 +1227,8 @@ namespace customcntrol
                 {
                     cl = Color.Red;
                     this.Invalidate();
-                    Thread kk = new Thread(PlayBeeplong);
-                    kk.Start();
+                    Thread beep = new Thread(PlayBeeplong);
+                    beep.Start();
                     if (enable_mail == true)
                     {
                         if (!isaudio)
@@ -1259,8 +1259,8 @@ namespace customcntrol
                             isvideo = false;
                             cl = Color.Red;
                             this.Invalidate();
-                            Thread kk = new Thread(PlayBeeplong);
-                            kk.Start();
+                            Thread beep = new Thread(PlayBeeplong);
+                            beep.Start();
                             if (enable_mail == true)
                             {
                                 Thread th = new Thread(() => sendmail("Input lost Vidio signal"));
@@ -1272,8 +1272,8 @@ namespace customcntrol
                             isaudio = false;
                             cl = Color.Red;
                             this.Invalidate();
-                            Thread kk = new Thread(PlayBeeplong);
-                            kk.Start();
+                            Thread beep = new Thread(PlayBeeplong);
+                            beep.Start();
                             if (enable_mail == true)
                             {
                                 Thread th = new Thread(() => sendmail("Input lost audio signal "));
@@ -1356,8 +1356,8 @@ namespace customcntrol
                 {
                     cl = Color.Red;
                     this.Invalidate();
-                    Thread kk = new Thread(PlayBeeplong);
-                    kk.Start();
+                    Thread beep = new Thread(PlayBeeplong);
+                    beep.Start();
                     if (enable_mail == true)
                     {
                         if (!isaudio)
@@ -1388,8 +1388,8 @@ namespace customcntrol
                             isvideo = false;
                             cl = Color.Red;
                             this.Invalidate();
-                            Thread kk = new Thread(PlayBeeplong);
-                            kk.Start();
+                            Thread beep = new Thread(PlayBeeplong);
+                            beep.Start();
                             if (enable_mail == true)
                             {
                                 Thread th = new Thread(() => sendmail("Input lost Vidio signal"));
@@ -1401,8 +1401,8 @@ namespace customcntrol
                             isaudio = false;
                             cl = Color.Red;
                             this.Invalidate();
-                            Thread kk = new Thread(PlayBeeplong);
-                            kk.Start();
+                            Thread beep = new Thread(PlayBeeplong);
+                            beep.Start();
                             if (enable_mail == true)
                             {
                                 Thread th = new Thread(() => sendmail("Input lost audio signal "));
@@ -1483,10 +1483,10 @@ namespace customcntrol
         {
             try
             {
-                Form19 gg = this.Parent as Form19;
+                Form19 parent = this.Parent as Form19;
                 // The parent mutes every tile first, so at most one tile is heard, and then this
                 // tile is unmuted. The speaker icon shows which tile is audible.
-                gg.stopaudio();
+                parent.stopaudio();
                 var vol = _pipeline.GetByName("vol");
                 vol["mute"] = false;
                 pic.Visible = true;
@@ -1566,8 +1566,8 @@ namespace customcntrol
         {
             cl = Color.Red;
             this.Invalidate();
-            Thread kk = new Thread(PlayBeepmedium);
-            kk.Start();
+            Thread beep = new Thread(PlayBeepmedium);
+            beep.Start();
             if (enable_mail)
             {
                 Thread th = new Thread(() => sendmail("No Stream in this HLS url or network error"));
@@ -1906,8 +1906,8 @@ namespace customcntrol
                 // -1 marks a manual reload rather than a recovery.
                 _pipeline.SetState(State.Paused);
                 _pipeline.SetState(State.Null);
-                Form19 gg = this.Parent as Form19;
-                gg.reinithls(this.Name, udppath, channelname,
+                Form19 parent = this.Parent as Form19;
+                parent.reinithls(this.Name, udppath, channelname,
                         height, width, x, y, ledcount, false, -1);
             }
             catch (Exception ex)
@@ -2016,8 +2016,8 @@ namespace customcntrol
                 if (!isexit)
                 {
 
-                    Thread kk = new Thread(PlayBeep);
-                    kk.Start();
+                    Thread beep = new Thread(PlayBeep);
+                    beep.Start();
                     try
                     {
 
@@ -2095,8 +2095,8 @@ namespace customcntrol
                     blackcnt = 0;
                     if (!isexit)
                     {
-                        Thread kk = new Thread(PlayBeep);
-                        kk.Start();
+                        Thread beep = new Thread(PlayBeep);
+                        beep.Start();
                     }
 
                 }
@@ -2266,8 +2266,8 @@ namespace customcntrol
                     oldlumatime = 0;
                     isblack = false;
                     isfreeze = false;
-                    var source = _pipeline.GetByName("videoanalyse");
-                    source["message"] = false;
+                    var videoanalyse = _pipeline.GetByName("videoanalyse");
+                    videoanalyse["message"] = false;
                 }
                 else{
                     isalarm = true;
@@ -2275,8 +2275,8 @@ namespace customcntrol
                     oldlumatime = 0;
                     isblack = false;
                     isfreeze = false;
-                    var source = _pipeline.GetByName("videoanalyse");
-                    source["message"] = true;
+                    var videoanalyse = _pipeline.GetByName("videoanalyse");
+                    videoanalyse["message"] = true;
                 }
                   
             }
