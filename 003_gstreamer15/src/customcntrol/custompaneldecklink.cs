@@ -1413,8 +1413,8 @@ namespace customcntrol
         {
             try
             {
-                Form19 x = (Form19)this.Parent;
-                x.stopaudio();
+                Form19 parent = (Form19)this.Parent;
+                parent.stopaudio();
                 var vs = this._pipeline.GetByName("vol");
                 vs["mute"] = false;
                 pic.Visible = true;
@@ -1919,8 +1919,8 @@ namespace customcntrol
             {
                 this._pipeline.SetState(State.Paused);
                 this._pipeline.SetState(State.Null);
-                Form19 x = (Form19)this.Parent;
-                x.reinitdecklink(this.Name, udppath, channelname, height, width, this.x, this.y, ledcount, false, idx);
+                Form19 parent = (Form19)this.Parent;
+                parent.reinitdecklink(this.Name, udppath, channelname, height, width, this.x, this.y, ledcount, false, idx);
 
             }
             catch (Exception cx) { }
@@ -2150,8 +2150,8 @@ namespace customcntrol
                     oldlumatime = 0;
                     isblack = false;
                     isfreeze = false;
-                    var vx= this._pipeline.GetByName("alarm");
-                    vx["message"]= false;
+                    var analyse= this._pipeline.GetByName("alarm");
+                    analyse["message"]= false;
                 }
                 else
                 {
@@ -2160,8 +2160,8 @@ namespace customcntrol
                     oldlumatime = 0;
                     isblack = false;
                     isfreeze = false;
-                    var vx = this._pipeline.GetByName("alarm");
-                    vx["message"] = true;
+                    var analyse = this._pipeline.GetByName("alarm");
+                    analyse["message"] = true;
                 }
             }
             catch (Exception) { }
