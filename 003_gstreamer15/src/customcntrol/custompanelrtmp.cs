@@ -189,15 +189,15 @@ namespace customcntrol
                                 lbl1.NewText = ((GLib.Value)l[0]).Val.ToString();
                                 lbl2.NewText = ((GLib.Value)l[1]).Val.ToString();
                                 Debug.WriteLine(val.Val.ToString());
-                                double db = Math.Pow(10.0, (double)(((GLib.Value)l[0]).Val) / 20.0) * 100.0;
-                                double db1 = Math.Pow(10.0, (double)(((GLib.Value)l[1]).Val) / 20.0) * 100.0;
+                                double ch1 = Math.Pow(10.0, (double)(((GLib.Value)l[0]).Val) / 20.0) * 100.0;
+                                double ch2 = Math.Pow(10.0, (double)(((GLib.Value)l[1]).Val) / 20.0) * 100.0;
                                 int[] dataArray = new int[2];
-                                dataArray[0] = (int)db;
-                                dataArray[1] = (int)db1;
+                                dataArray[0] = (int)ch1;
+                                dataArray[1] = (int)ch2;
                                 try
                                 {
                                     audiometer.SetData(dataArray, 0, dataArray.Length);
-                                    if (db < 1)
+                                    if (ch1 < 1)
                                     {
                                         
                                         ulong tm1 = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
@@ -253,13 +253,13 @@ namespace customcntrol
                                 GLib.ValueArray l = (GLib.ValueArray)val.Val;
                                 lbl1.NewText = ((GLib.Value)l[0]).Val.ToString();
                                 lbl2.NewText = "No Audio";
-                                double db = Math.Pow(10.0, (double)(((GLib.Value)l[0]).Val) / 20.0) * 100.0;
+                                double ch1 = Math.Pow(10.0, (double)(((GLib.Value)l[0]).Val) / 20.0) * 100.0;
                                 int[] dataArray = new int[1];
-                                dataArray[0] = (int)db;
+                                dataArray[0] = (int)ch1;
                                 try
                                 {
                                     audiometer.SetData(dataArray, 0, dataArray.Length);
-                                    if (db < 1)
+                                    if (ch1 < 1)
                                     {
                                         ulong tm1 = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
                                         if (oldaudiotime == 0)
@@ -352,7 +352,7 @@ namespace customcntrol
                     {
                         Gst.Structure s = msg.Structure;
                         decimal lumaavg = Convert.ToDecimal(s.GetValue("luma-average").Val);
-                        decimal lumaavg1 = Convert.ToDecimal(s.GetValue("luma-variance").Val);
+                        decimal lumavariance = Convert.ToDecimal(s.GetValue("luma-variance").Val);
                         if (lumaavg < 0.064m)
                         {
 
@@ -1636,16 +1636,16 @@ namespace customcntrol
             ffmpegProcessInfo.UseShellExecute = false;
             ffmpegProcessInfo.Arguments = args;
             ffmpegProcessInfo.WindowStyle = ProcessWindowStyle.Hidden;
-            Process _playbackProcess = new Process();
-            _playbackProcess.EnableRaisingEvents = true;
-            _playbackProcess.ErrorDataReceived += new System.Diagnostics.DataReceivedEventHandler(ffmpeg_ErrorDataReceived);
-            _playbackProcess.Exited += new EventHandler(myProcess_Exited);
-            _playbackProcess.StartInfo = ffmpegProcessInfo;
+            Process ffmpegProcess = new Process();
+            ffmpegProcess.EnableRaisingEvents = true;
+            ffmpegProcess.ErrorDataReceived += new System.Diagnostics.DataReceivedEventHandler(ffmpeg_ErrorDataReceived);
+            ffmpegProcess.Exited += new EventHandler(myProcess_Exited);
+            ffmpegProcess.StartInfo = ffmpegProcessInfo;
 
-            _playbackProcess.Start();
+            ffmpegProcess.Start();
 
-            _playbackProcess.BeginErrorReadLine();
-            procid = _playbackProcess.Id;
+            ffmpegProcess.BeginErrorReadLine();
+            procid = ffmpegProcess.Id;
             
         }
         private void myProcess_Exited(object sender, EventArgs e)
