@@ -806,10 +806,9 @@ namespace customcntrol
             // alarm_Click and the mute handlers; renaming them here breaks those lookups. The
             // videoanalyse element is named "alarm". The volume element starts muted, so no panel
             // plays sound until it is clicked.
-            var pipeline = (Pipeline)Parse.Launch("decklinkvideosrc  name=udp connection=auto mode=auto ! queue  "+trans+
+            return (Pipeline)Parse.Launch("decklinkvideosrc  name=udp connection=auto mode=auto ! queue  "+trans+
                 " ! videoconvert ! videoanalyse name=alarm "+alarmmsg+" ! textoverlay name=txt valignment=top halignment=left font-desc =\"Sans, 22\" shaded-background=yes text=t ! videoconvert "+bgstr+" ! d3dvideosink   "+
                  " decklinkaudiosrc name=udpa ! queue ! audioconvert  ! level message=true ! volume name=vol mute=true  ! audioresample ! autoaudiosink");
-            return pipeline;
         }
 
         /// <summary>
@@ -1414,8 +1413,8 @@ namespace customcntrol
         {
             try
             {
-                Form19 x = (Form19)this.Parent;
-                x.stopaudio();
+                Form19 parent = (Form19)this.Parent;
+                parent.stopaudio();
                 var vs = this._pipeline.GetByName("vol");
                 vs["mute"] = false;
                 pic.Visible = true;
@@ -1920,8 +1919,8 @@ namespace customcntrol
             {
                 this._pipeline.SetState(State.Paused);
                 this._pipeline.SetState(State.Null);
-                Form19 x = (Form19)this.Parent;
-                x.reinitdecklink(this.Name, udppath, channelname, height, width, this.x, this.y, ledcount, false, idx);
+                Form19 parent = (Form19)this.Parent;
+                parent.reinitdecklink(this.Name, udppath, channelname, height, width, this.x, this.y, ledcount, false, idx);
 
             }
             catch (Exception cx) { }
@@ -2127,7 +2126,7 @@ namespace customcntrol
             {
                 if (!isexit && procid != 0)
                 {
-                    Process pr = System.Diagnostics.Process.GetProcessById(Convert.ToInt32(procid));
+                    Process pr = System.Diagnostics.Process.GetProcessById(procid);
                     pr.Dispose();
                 }
             }
@@ -2151,8 +2150,8 @@ namespace customcntrol
                     oldlumatime = 0;
                     isblack = false;
                     isfreeze = false;
-                    var vx= this._pipeline.GetByName("alarm");
-                    vx["message"]= false;
+                    var analyse= this._pipeline.GetByName("alarm");
+                    analyse["message"]= false;
                 }
                 else
                 {
@@ -2161,8 +2160,8 @@ namespace customcntrol
                     oldlumatime = 0;
                     isblack = false;
                     isfreeze = false;
-                    var vx = this._pipeline.GetByName("alarm");
-                    vx["message"] = true;
+                    var analyse = this._pipeline.GetByName("alarm");
+                    analyse["message"] = true;
                 }
             }
             catch (Exception) { }

@@ -184,8 +184,8 @@ namespace customcntrol
                                 changesetting(idx + 1, "io_status", "1");
                             }
                             _pipeline.SetState(State.Null);
-                            Form19 gg = this.Parent as Form19;
-                            gg.reinithls(this.Name, udppath, channelname,
+                            Form19 parent = this.Parent as Form19;
+                            parent.reinithls(this.Name, udppath, channelname,
                                     height, width, x, y, ledcount, true, idx);
                                
                         });
@@ -221,13 +221,13 @@ namespace customcntrol
                                     // that is silent on the right alone does not alarm.
                                     if (l < 1)
                                     {
-                                        ulong fd = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
+                                        ulong timestamp = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
                                         // The first quiet message stamps the start of the silence.
                                         // A loud message resets the stamp to 0, so only an
                                         // unbroken run of quiet messages counts.
                                         if (oldaudiotime == 0)
                                         {
-                                            oldaudiotime = fd;
+                                            oldaudiotime = timestamp;
                                         }
 
                                         // Timestamps are in nanoseconds. Integer division by 1e9
@@ -235,13 +235,13 @@ namespace customcntrol
                                         // audioktime = 5, a 5.9 s silence gives 5 and does not
                                         // alarm, while 6.0 s gives 6 and does. isaudioloss makes
                                         // the alarm fire only once per silent stretch.
-                                        if ((((fd - oldaudiotime) / 1000000000)) > audioktime && !isaudioloss)
+                                        if ((((timestamp - oldaudiotime) / 1000000000)) > audioktime && !isaudioloss)
                                         {
                                             isaudioloss = true;
                                             cl = Color.Red;
                                             this.Invalidate();
-                                            Thread kk = new Thread(PlayBeep);
-                                            kk.Start();
+                                            Thread beep = new Thread(PlayBeep);
+                                            beep.Start();
                                             if (islog == true)
                                             {
                                                 Thread logthread = new Thread(() => writelog("Audio Loss"));
@@ -302,20 +302,20 @@ namespace customcntrol
                                     audiometer.SetData(lvl, 0, lvl.Length);
                                     if (l < 1)
                                     {
-                                        ulong fd = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
+                                        ulong timestamp = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
                                         if (oldaudiotime == 0)
                                         {
-                                            oldaudiotime = fd;
+                                            oldaudiotime = timestamp;
                                         }
 
-                                        if ((((fd - oldaudiotime) / 1000000000)) > audioktime && !isaudioloss)
+                                        if ((((timestamp - oldaudiotime) / 1000000000)) > audioktime && !isaudioloss)
                                         {
 
                                             isaudioloss = true;
                                             cl = Color.Red;
                                             this.Invalidate();
-                                            Thread kk = new Thread(PlayBeep);
-                                            kk.Start();
+                                            Thread beep = new Thread(PlayBeep);
+                                            beep.Start();
                                             if (islog == true)
                                             {
                                                 Thread logthread = new Thread(() => writelog("Audio Loss"));
@@ -378,8 +378,8 @@ namespace customcntrol
                                     videocnt = 0;
                                     cl = Color.Red;
                                     this.Invalidate();
-                                    Thread kk = new Thread(PlayBeep);
-                                    kk.Start();
+                                    Thread beep = new Thread(PlayBeep);
+                                    beep.Start();
                                     if (islog == true)
                                     {
                                         Thread logthread = new Thread(() => writelog("IO Error"));
@@ -414,20 +414,20 @@ namespace customcntrol
                         if (l < 0.064m)
                         {
 
-                            ulong fd = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
+                            ulong timestamp = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
                             if (oldblacktime == 0)
                             {
-                                oldblacktime = fd;
+                                oldblacktime = timestamp;
                             }
 
                             // Same whole-second rule as the audio check. Black must last more than
                             // blacktime seconds, so 6 s or more with the default 5, before the
                             // beep, log, overlay label and status change.
-                            if ((((fd - oldblacktime) / 1000000000)) > blacktime && !isblack)
+                            if ((((timestamp - oldblacktime) / 1000000000)) > blacktime && !isblack)
                             {
                                 isblack = true;
-                                Thread kk = new Thread(PlayBeep);
-                                kk.Start();
+                                Thread beep = new Thread(PlayBeep);
+                                beep.Start();
                                 if (islog == true)
                                 {
                                     Thread logthread = new Thread(() => writelog("Black Start"));
@@ -513,20 +513,20 @@ namespace customcntrol
                         // exceeds 0.00003 in total.
                         if (lumaold == l || Math.Abs(l - lumaold) < 0.00003m)
                         {
-                            ulong fd = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
+                            ulong timestamp = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
                             if (oldlumatime == 0)
                             {
-                                oldlumatime = fd;
+                                oldlumatime = timestamp;
                             }
 
                             // Freeze needs more than freezektime whole seconds of near-constant
                             // luma. isfreeze keeps it to a single alarm until the picture changes
                             // again.
-                            if ((((fd - oldlumatime) / 1000000000)) > freezektime && !isfreeze)
+                            if ((((timestamp - oldlumatime) / 1000000000)) > freezektime && !isfreeze)
                             {
                                 isfreeze = true;
-                                Thread kk = new Thread(PlayBeep);
-                                kk.Start();
+                                Thread beep = new Thread(PlayBeep);
+                                beep.Start();
                                 if (islog == true)
                                 {
                                     Thread logthread = new Thread(() => writelog("Freeze Start"));
@@ -804,8 +804,7 @@ namespace customcntrol
             // The element names udp, decoder, txt, videoanalyse and vol are looked up later with
             // GetByName, so renaming any of them breaks the lookups. The audio starts muted. The
             // first queue holds up to 5 s of data regardless of buffer or byte count.
-            var pipe = (Pipeline)Parse.Launch("souphttpsrc is-live=true name=udp  timeout=30 ! hlsdemux  async-handling=true ! queue max-size-buffers=0 max-size-bytes=0 max-size-time=5000000000 ! decodebin name=decoder ! queue " + trans + "  ! videoconvert ! videoanalyse name=videoanalyse message=" + alarm + "  ! textoverlay name=txt valignment=top halignment=left font-desc=\"Sans, 20\"  draw-outline=true " + deinter + " decoder. ! queue !  audioconvert ! level message=true ! volume name=vol mute=true  ! audioresample ! autoaudiosink");
-            return pipe;
+            return (Pipeline)Parse.Launch("souphttpsrc is-live=true name=udp  timeout=30 ! hlsdemux  async-handling=true ! queue max-size-buffers=0 max-size-bytes=0 max-size-time=5000000000 ! decodebin name=decoder ! queue " + trans + "  ! videoconvert ! videoanalyse name=videoanalyse message=" + alarm + "  ! textoverlay name=txt valignment=top halignment=left font-desc=\"Sans, 20\"  draw-outline=true " + deinter + " decoder. ! queue !  audioconvert ! level message=true ! volume name=vol mute=true  ! audioresample ! autoaudiosink");
         }
         public Pipeline CreatePipelinenew(string name)
         {
@@ -905,8 +904,8 @@ namespace customcntrol
                 if (!isaudio || !isvideo) {
                     cl = Color.Red;
                     this.Invalidate();
-                    Thread kk = new Thread(PlayBeeplong);
-                    kk.Start();
+                    Thread beep = new Thread(PlayBeeplong);
+                    beep.Start();
                     if (enable_mail == true)
                     {
                         if (!isaudio)
@@ -939,8 +938,8 @@ namespace customcntrol
                         isvideo = false;
                         cl = Color.Red;
                         this.Invalidate();
-                        Thread kk = new Thread(PlayBeeplong);
-                        kk.Start();
+                        Thread beep = new Thread(PlayBeeplong);
+                        beep.Start();
                         if (enable_mail == true)
                         {
                             Thread th = new Thread(() => sendmail("Input lost Vidio signal"));
@@ -953,8 +952,8 @@ namespace customcntrol
                         isaudio = false;
                         cl = Color.Red;
                         this.Invalidate();
-                        Thread kk = new Thread(PlayBeeplong);
-                        kk.Start();
+                        Thread beep = new Thread(PlayBeeplong);
+                        beep.Start();
                         if (enable_mail == true)
                         {
                             Thread th = new Thread(() => sendmail("Input lost audio signal "));
@@ -1228,8 +1227,8 @@ namespace customcntrol
                 {
                     cl = Color.Red;
                     this.Invalidate();
-                    Thread kk = new Thread(PlayBeeplong);
-                    kk.Start();
+                    Thread beep = new Thread(PlayBeeplong);
+                    beep.Start();
                     if (enable_mail == true)
                     {
                         if (!isaudio)
@@ -1260,8 +1259,8 @@ namespace customcntrol
                             isvideo = false;
                             cl = Color.Red;
                             this.Invalidate();
-                            Thread kk = new Thread(PlayBeeplong);
-                            kk.Start();
+                            Thread beep = new Thread(PlayBeeplong);
+                            beep.Start();
                             if (enable_mail == true)
                             {
                                 Thread th = new Thread(() => sendmail("Input lost Vidio signal"));
@@ -1273,8 +1272,8 @@ namespace customcntrol
                             isaudio = false;
                             cl = Color.Red;
                             this.Invalidate();
-                            Thread kk = new Thread(PlayBeeplong);
-                            kk.Start();
+                            Thread beep = new Thread(PlayBeeplong);
+                            beep.Start();
                             if (enable_mail == true)
                             {
                                 Thread th = new Thread(() => sendmail("Input lost audio signal "));
@@ -1357,8 +1356,8 @@ namespace customcntrol
                 {
                     cl = Color.Red;
                     this.Invalidate();
-                    Thread kk = new Thread(PlayBeeplong);
-                    kk.Start();
+                    Thread beep = new Thread(PlayBeeplong);
+                    beep.Start();
                     if (enable_mail == true)
                     {
                         if (!isaudio)
@@ -1389,8 +1388,8 @@ namespace customcntrol
                             isvideo = false;
                             cl = Color.Red;
                             this.Invalidate();
-                            Thread kk = new Thread(PlayBeeplong);
-                            kk.Start();
+                            Thread beep = new Thread(PlayBeeplong);
+                            beep.Start();
                             if (enable_mail == true)
                             {
                                 Thread th = new Thread(() => sendmail("Input lost Vidio signal"));
@@ -1402,8 +1401,8 @@ namespace customcntrol
                             isaudio = false;
                             cl = Color.Red;
                             this.Invalidate();
-                            Thread kk = new Thread(PlayBeeplong);
-                            kk.Start();
+                            Thread beep = new Thread(PlayBeeplong);
+                            beep.Start();
                             if (enable_mail == true)
                             {
                                 Thread th = new Thread(() => sendmail("Input lost audio signal "));
@@ -1484,10 +1483,10 @@ namespace customcntrol
         {
             try
             {
-                Form19 gg = this.Parent as Form19;
+                Form19 parent = this.Parent as Form19;
                 // The parent mutes every tile first, so at most one tile is heard, and then this
                 // tile is unmuted. The speaker icon shows which tile is audible.
-                gg.stopaudio();
+                parent.stopaudio();
                 var vol = _pipeline.GetByName("vol");
                 vol["mute"] = false;
                 pic.Visible = true;
@@ -1567,8 +1566,8 @@ namespace customcntrol
         {
             cl = Color.Red;
             this.Invalidate();
-            Thread kk = new Thread(PlayBeepmedium);
-            kk.Start();
+            Thread beep = new Thread(PlayBeepmedium);
+            beep.Start();
             if (enable_mail)
             {
                 Thread th = new Thread(() => sendmail("No Stream in this HLS url or network error"));
@@ -1907,8 +1906,8 @@ namespace customcntrol
                 // -1 marks a manual reload rather than a recovery.
                 _pipeline.SetState(State.Paused);
                 _pipeline.SetState(State.Null);
-                Form19 gg = this.Parent as Form19;
-                gg.reinithls(this.Name, udppath, channelname,
+                Form19 parent = this.Parent as Form19;
+                parent.reinithls(this.Name, udppath, channelname,
                         height, width, x, y, ledcount, false, -1);
             }
             catch (Exception ex)
@@ -2017,8 +2016,8 @@ namespace customcntrol
                 if (!isexit)
                 {
 
-                    Thread kk = new Thread(PlayBeep);
-                    kk.Start();
+                    Thread beep = new Thread(PlayBeep);
+                    beep.Start();
                     try
                     {
 
@@ -2096,8 +2095,8 @@ namespace customcntrol
                     blackcnt = 0;
                     if (!isexit)
                     {
-                        Thread kk = new Thread(PlayBeep);
-                        kk.Start();
+                        Thread beep = new Thread(PlayBeep);
+                        beep.Start();
                     }
 
                 }
@@ -2234,7 +2233,7 @@ namespace customcntrol
                 // the Process handle and leaves the process itself running.
                 if (!isexit && procid != 0)
                 {
-                    Process prc = Process.GetProcessById(Convert.ToInt32(procid));
+                    Process prc = Process.GetProcessById(procid);
                     prc.Dispose();
                 }
 
@@ -2267,8 +2266,8 @@ namespace customcntrol
                     oldlumatime = 0;
                     isblack = false;
                     isfreeze = false;
-                    var source = _pipeline.GetByName("videoanalyse");
-                    source["message"] = false;
+                    var videoanalyse = _pipeline.GetByName("videoanalyse");
+                    videoanalyse["message"] = false;
                 }
                 else{
                     isalarm = true;
@@ -2276,8 +2275,8 @@ namespace customcntrol
                     oldlumatime = 0;
                     isblack = false;
                     isfreeze = false;
-                    var source = _pipeline.GetByName("videoanalyse");
-                    source["message"] = true;
+                    var videoanalyse = _pipeline.GetByName("videoanalyse");
+                    videoanalyse["message"] = true;
                 }
                   
             }
@@ -2303,7 +2302,7 @@ namespace customcntrol
                     string json1 = System.IO.File.ReadAllText(pt);
                     dynamic jsonObj1 = Newtonsoft.Json.JsonConvert.DeserializeObject(json1);
                     jsonObj1[type] = status;
-                    string output = (string)Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj1, Newtonsoft.Json.Formatting.Indented);
+                    string output = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj1, Newtonsoft.Json.Formatting.Indented);
                     System.IO.File.WriteAllText(pt, output);
                 }
                 else
@@ -2331,7 +2330,7 @@ namespace customcntrol
                     jsonObj1["freeze_status"] = status;
                     jsonObj1["audio_status"] = status;
                     jsonObj1["io_status"] = status;
-                    string output = (string)Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj1, Newtonsoft.Json.Formatting.Indented);
+                    string output = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj1, Newtonsoft.Json.Formatting.Indented);
                     System.IO.File.WriteAllText(pt, output);
                 }
                 else
