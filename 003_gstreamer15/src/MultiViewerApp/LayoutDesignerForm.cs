@@ -167,9 +167,8 @@ namespace MultiViewerApp
             // Drag and serial numbering both find a panel's CellConfig through Tag.
             // UpdateSerialNumbers matches it by reference, so it must be the same instance that is
             // held in cells.
-            p.Tag = cell; // VERY IMPORTANT
+            p.Tag = cell;
 
-            // ADD RESIZE HANDLE
             Panel handle = new Panel();
             handle.Size = new Size(12, 12);
             handle.BackColor = Color.Red;
@@ -231,7 +230,6 @@ namespace MultiViewerApp
             int newColSpan = Math.Max(1, resizeTarget.Width / cellWidth);
             int newRowSpan = Math.Max(1, resizeTarget.Height / cellHeight);
 
-            // BOUNDARY CLAMP
             if (cell.Column + newColSpan > layout.Columns)
                 newColSpan = layout.Columns - cell.Column;
 
@@ -240,7 +238,6 @@ namespace MultiViewerApp
             if (cell.Row + newRowSpan > layout.Rows)
                 newRowSpan = layout.Rows - cell.Row;
 
-            //  REMOVE OVERLAPS ONLY
             if (newRowSpan > oldRow || newColSpan > oldCol)
             {
                 // This only runs when the cell grows. It drops every other cell whose area
@@ -252,12 +249,10 @@ namespace MultiViewerApp
                 );
             }
 
-            // UPDATE
             cell.ColumnSpan = newColSpan;
             cell.RowSpan = newRowSpan;
 
           
-            // RE-FILL EMPTY CELLS
             if (newRowSpan < oldRow || newColSpan < oldCol)
             {
                 // This runs when the cell shrinks. It walks the old area, skips the part still
@@ -318,7 +313,6 @@ namespace MultiViewerApp
             // settings form in that state.
             var existing = cells.FirstOrDefault(cellitem => cellitem.Row == r && cellitem.Column == c);
 
-            // 🔥 OPEN SETTINGS FORM (instead of InputBox)
             var frm = new MultiViewerApp.Utilsd.setting(existing);
             frm.StartPosition = FormStartPosition.Manual;
             frm.FormBorderStyle = FormBorderStyle.FixedDialog;
@@ -356,14 +350,12 @@ namespace MultiViewerApp
 
             if (result == null) return;
 
-            // NEW CELL
             if (existing == null)
             {
                 existing = new CellConfig { Row = r, Column = c };
                 cells.Add(existing);
             }
 
-            // UPDATE ALL FIELDS
             existing.Title = result.channelname + " - " + result.InputUrl;
             existing.srctype = result.srctype;
             existing.InputUrl = result.InputUrl;
@@ -390,7 +382,6 @@ namespace MultiViewerApp
                 cell.ColumnSpan = 1;
                 cell.RowSpan = 1;
 
-                // RE-FILL affected cells
                 for (int row = r; row < r + oldRow; row++)
                 {
                     for (int col = c; col < c + oldCol; col++)
@@ -436,11 +427,9 @@ namespace MultiViewerApp
             if (parts.Length < 2 || !int.TryParse(parts[0], out colSpan) || !int.TryParse(parts[1], out rowSpan) || colSpan < 1 || rowSpan < 1)
                 return;
 
-            // OLD SPAN
             int oldRow = cell.RowSpan;
             int oldCol = cell.ColumnSpan;
 
-            // CASE 1: UNMERGE → FILL OPEN CELLS
             if (oldRow > 1 || oldCol > 1)
             {
                 int startRow = cell.Row;
@@ -480,7 +469,6 @@ namespace MultiViewerApp
                 return;
             }
 
-            // CASE 2: MERGE OPERATION
 
             // Boundary check
             if (c + colSpan > layout.Columns || r + rowSpan > layout.Rows)
@@ -529,7 +517,7 @@ namespace MultiViewerApp
                     panel.Controls.Remove(oldSerial);
 
                 Label lbl = new Label();
-                lbl.Tag = "SERIAL"; // VERY IMPORTANT
+                lbl.Tag = "SERIAL";
                 lbl.Text = serial.ToString();
                 lbl.Width = 30; lbl.Height = 20;
                 lbl.Location = new Point(2, 2);
