@@ -97,15 +97,15 @@ namespace AppTests
                     Assert.Equal(w + 2, tiles[2].Left);
 
                     // Delete asks first: No keeps the file, Yes removes it from disk and from the list
-                    Answer(() => Field<Button>(form, "btnRefresh").PerformClick(), Press(DialogResult.No));
+                    Answer(() => Field<Button>(form, "btnDelete").PerformClick(), Press(DialogResult.No));
                     Assert.NotNull(LayoutService.Load("preview-main"));
-                    Answer(() => Field<Button>(form, "btnRefresh").PerformClick(), Press(DialogResult.Yes));
+                    Answer(() => Field<Button>(form, "btnDelete").PerformClick(), Press(DialogResult.Yes));
                     Assert.Null(LayoutService.Load("preview-main"));
                     Assert.DoesNotContain("preview-main", list.Items.Cast<string>());
                     Assert.Contains("preview-other", LayoutService.GetLayouts());
 
                     // nothing picked: a message, nothing deleted
-                    Answer(() => Field<Button>(form, "btnRefresh").PerformClick(), Press(DialogResult.OK));
+                    Answer(() => Field<Button>(form, "btnDelete").PerformClick(), Press(DialogResult.OK));
                     Assert.Contains("preview-other", LayoutService.GetLayouts());
                     form.Close();
                 }

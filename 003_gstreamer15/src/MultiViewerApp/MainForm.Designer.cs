@@ -6,7 +6,7 @@ namespace MultiViewerApp
         private System.Windows.Forms.TableLayoutPanel tblViewer;
         private System.Windows.Forms.Button btnLoad;
         private System.Windows.Forms.Button btnDesign;
-        private System.Windows.Forms.Button btnRefresh;
+        private System.Windows.Forms.Button btnDelete;
         private System.Windows.Forms.Panel canvas;
         private System.Windows.Forms.ComboBox cmbLayouts;
 
@@ -41,7 +41,7 @@ namespace MultiViewerApp
             this.cmbLayouts = new System.Windows.Forms.ComboBox();
             this.btnLoad = new System.Windows.Forms.Button();
             this.btnDesign = new System.Windows.Forms.Button();
-            this.btnRefresh = new System.Windows.Forms.Button();
+            this.btnDelete = new System.Windows.Forms.Button();
             this.tblViewer = new System.Windows.Forms.TableLayoutPanel();
             this.canvas = new System.Windows.Forms.Panel();
             this.topPanel.SuspendLayout();
@@ -53,7 +53,7 @@ namespace MultiViewerApp
             this.topPanel.Controls.Add(this.cmbLayouts);
             this.topPanel.Controls.Add(this.btnLoad);
             this.topPanel.Controls.Add(this.btnDesign);
-            this.topPanel.Controls.Add(this.btnRefresh);
+            this.topPanel.Controls.Add(this.btnDelete);
             this.topPanel.Dock = System.Windows.Forms.DockStyle.Top;
             this.topPanel.Location = new System.Drawing.Point(0, 0);
             this.topPanel.Name = "topPanel";
@@ -87,14 +87,14 @@ namespace MultiViewerApp
             this.btnDesign.Text = "Create Layout";
             this.btnDesign.Click += new System.EventHandler(this.btnDesign_Click_1);
             // 
-            // btnRefresh
+            // btnDelete
             // 
-            this.btnRefresh.Location = new System.Drawing.Point(370, 9);
-            this.btnRefresh.Name = "btnRefresh";
-            this.btnRefresh.Size = new System.Drawing.Size(86, 22);
-            this.btnRefresh.TabIndex = 2;
-            this.btnRefresh.Text = "Delete";
-            this.btnRefresh.Click += new System.EventHandler(this.btnRefresh_Click_1);
+            this.btnDelete.Location = new System.Drawing.Point(370, 9);
+            this.btnDelete.Name = "btnDelete";
+            this.btnDelete.Size = new System.Drawing.Size(86, 22);
+            this.btnDelete.TabIndex = 2;
+            this.btnDelete.Text = "Delete";
+            this.btnDelete.Click += new System.EventHandler(this.btnDelete_Click);
             // 
             // tblViewer
             // 

@@ -199,7 +199,7 @@ namespace MultiViewerApp
             LoadLayout();
         }
 
-        private void btnRefresh_Click_1(object sender, EventArgs e)
+        private void btnDelete_Click(object sender, EventArgs e)
         {
             // An empty text means no layout is selected, because the list is a DropDownList and
             // cannot be typed into.
