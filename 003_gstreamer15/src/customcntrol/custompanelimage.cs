@@ -110,33 +110,33 @@ namespace customcntrol
             {
                 lastmenu?.Dispose();
                 ContextMenuStrip m = lastmenu = new ContextMenuStrip();
-                ToolStripComboBox cMemberDatabas = new ToolStripComboBox();
-                ToolStripMenuItem removeCellMenuItem = new ToolStripMenuItem();
-                removeCellMenuItem.DropDownItems.AddRange(new ToolStripItem[] { cMemberDatabas });
-                removeCellMenuItem.Name = "removeToolStripMenuItem1";
-                removeCellMenuItem.Size = new System.Drawing.Size(175, 24);
-                removeCellMenuItem.Text = "Scale Mode";
-                removeCellMenuItem.Image = gstreamer15.Properties.Resources.scale;
+                ToolStripComboBox toolStripComboBox2 = new ToolStripComboBox();
+                ToolStripMenuItem scaleModeToolStripMenuItem = new ToolStripMenuItem();
+                scaleModeToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] { toolStripComboBox2 });
+                scaleModeToolStripMenuItem.Name = "removeToolStripMenuItem1";
+                scaleModeToolStripMenuItem.Size = new System.Drawing.Size(175, 24);
+                scaleModeToolStripMenuItem.Text = "Scale Mode";
+                scaleModeToolStripMenuItem.Image = gstreamer15.Properties.Resources.scale;
                 // These strings must match the case labels in getmode exactly, or the mode
                 // silently becomes Normal.
-                cMemberDatabas.Items.AddRange(new object[] { "AutoSize", "CenterImage", "Normal", "StretchImage", "Zoom" });
-                cMemberDatabas.Size = new System.Drawing.Size(121, 28);
-                cMemberDatabas.Text = "Scale Mode";
-                cMemberDatabas.SelectedIndexChanged += new EventHandler(ToolStripComboBox2_SelectedIndexChanged);
-                ToolStripMenuItem muteToolStripMenuItem = new ToolStripMenuItem();
-                muteToolStripMenuItem.Name = "muteToolStripMenuItem1";
-                muteToolStripMenuItem.Size = new System.Drawing.Size(175, 24);
-                muteToolStripMenuItem.Text = "Background Color";
-                muteToolStripMenuItem.Image = gstreamer15.Properties.Resources.background;
-                muteToolStripMenuItem.Click += new EventHandler(this.MuteToolStripMenuItem_Click);
-                m.Items.AddRange(new ToolStripItem[] { removeCellMenuItem, muteToolStripMenuItem });
+                toolStripComboBox2.Items.AddRange(new object[] { "AutoSize", "CenterImage", "Normal", "StretchImage", "Zoom" });
+                toolStripComboBox2.Size = new System.Drawing.Size(121, 28);
+                toolStripComboBox2.Text = "Scale Mode";
+                toolStripComboBox2.SelectedIndexChanged += new EventHandler(ToolStripComboBox2_SelectedIndexChanged);
+                ToolStripMenuItem backgroundToolStripMenuItem = new ToolStripMenuItem();
+                backgroundToolStripMenuItem.Name = "muteToolStripMenuItem1";
+                backgroundToolStripMenuItem.Size = new System.Drawing.Size(175, 24);
+                backgroundToolStripMenuItem.Text = "Background Color";
+                backgroundToolStripMenuItem.Image = gstreamer15.Properties.Resources.background;
+                backgroundToolStripMenuItem.Click += new EventHandler(this.BackgroundToolStripMenuItem_Click);
+                m.Items.AddRange(new ToolStripItem[] { scaleModeToolStripMenuItem, backgroundToolStripMenuItem });
                 m.Name = "contextMenuStrip1";
                 m.Size = new System.Drawing.Size(176, 104);
                 m.Show(pic, e.Location);
                 m.Show(Cursor.Position);
             }
         }
-        private void MuteToolStripMenuItem_Click(Object sender,EventArgs e)
+        private void BackgroundToolStripMenuItem_Click(Object sender,EventArgs e)
         {
             ColorDialog clr = new ColorDialog();
             // The dialog always opens on red, not on the current colour; Cancel leaves the colour
