@@ -173,7 +173,7 @@ namespace customcntrol
             x = this.Location.X;
             y = this.Location.Y;
 
-            Element e = (_pipeline as Bin).GetByName("udp");
+            Element e = _pipeline.GetByName("udp");
             // The stream address goes into the udpsrc "uri" property before the pipeline starts
             // playing.
             e["uri"] = address;
@@ -230,9 +230,8 @@ namespace customcntrol
             {
                 Form19 fr = this.Parent as Form19;
                 fr.stopaudio();
-                Element e5 = (_pipeline as Bin).GetByName("vol");
-                Object vcsink5 = (Object)e5;
-                vcsink5["mute"] = false;
+                Element volume = _pipeline.GetByName("vol");
+                volume["mute"] = false;
 
             }
             catch (Exception)

@@ -100,9 +100,9 @@ GtkSharp.GstreamerSharp.ObjectManager.Initialize();
            if (_pipeline == null)
                Console.WriteLine("Pipeline could not be created");
 
-          ((Gst.Element)_pipeline).Bus.EnableSyncMessageEmission();
-          ((Gst.Element)_pipeline).Bus.SyncMessage += OnBusSyncMessage;
-          ((Gst.Element)_pipeline).Bus.AddWatch(OnBusMessage);
+          _pipeline.Bus.EnableSyncMessageEmission();
+          _pipeline.Bus.SyncMessage += OnBusSyncMessage;
+          _pipeline.Bus.AddWatch(OnBusMessage);
 
         }
         /// <summary>
@@ -239,7 +239,7 @@ GtkSharp.GstreamerSharp.ObjectManager.Initialize();
                 // The search starts from the whole pipeline rather than the message source,
                 // because autovideosink wraps the real sink inside a bin.
                 src = _pipeline;
-                var overlay = (((src as Gst.Bin)?.GetByInterface(Gst.Video.VideoOverlayAdapter.GType)) as Gst.Element);
+                var overlay = (src as Gst.Bin)?.GetByInterface(Gst.Video.VideoOverlayAdapter.GType);
                 if (overlay == null)
                     Console.WriteLine("Overlay is null");
                 var overlayAdapter = new Gst.Video.VideoOverlayAdapter(overlay.Handle);
@@ -323,8 +323,8 @@ GtkSharp.GstreamerSharp.ObjectManager.Initialize();
         private static Gst.Pipeline CreatePipelinenew(String name)
         {
             Gst.Element udpsrc = Gst.ElementFactory.Make("udpsrc", "udp");
-            ((Gst.Object)udpsrc)["timeout"] = 100000000;
-            ((Gst.Object)udpsrc)["buffer-size"] = 20000000;
+            udpsrc["timeout"] = 100000000;
+            udpsrc["buffer-size"] = 20000000;
             Gst.Element video_queue = Gst.ElementFactory.Make("queue", "video_queue");
             Gst.Element video_queue1 = Gst.ElementFactory.Make("queue", "video_queue1");
             Gst.Element video_deco = Gst.ElementFactory.Make("decodebin", "d");
@@ -338,25 +338,25 @@ GtkSharp.GstreamerSharp.ObjectManager.Initialize();
             Gst.Element audio_queue1 = Gst.ElementFactory.Make("queue", "audio_queue1");
             Gst.Element audio_convert = Gst.ElementFactory.Make("audioconvert", "acv");
             Gst.Element level = Gst.ElementFactory.Make("level", "lvl");
-            ((Gst.Object)level)["message"] = true;
+            level["message"] = true;
             Gst.Element volume = Gst.ElementFactory.Make("volume", "vol");
-            ((Gst.Object)volume)["mute"] = true;
+            volume["mute"] = true;
             Gst.Element aesample = Gst.ElementFactory.Make("audioresample", "aesample");
             Gst.Element audiosink = Gst.ElementFactory.Make("autoaudiosink", "as");
             // The capsfilter after videorate fixes the output at 15 frames per second.
             Gst.Caps caps = Gst.Caps.FromString("video/x-raw,framerate=15/1");
             Gst.Element cfilter = Gst.ElementFactory.Make("capsfilter", "filter");
-            ((Gst.Object)cfilter)["caps"] = caps;
+            cfilter["caps"] = caps;
             Gst.Element txt = Gst.ElementFactory.Make("textoverlay", "txt");
-            ((Gst.Object)txt)["valignment"] = 2;
-            ((Gst.Object)txt)["halignment"] = 0;
-            ((Gst.Object)txt)["font-desc"] = "Sans, 20";
-            ((Gst.Object)txt)["draw-outline"] = true;
+            txt["valignment"] = 2;
+            txt["halignment"] = 0;
+            txt["font-desc"] = "Sans, 20";
+            txt["draw-outline"] = true;
             Gst.Element txt1 = Gst.ElementFactory.Make("textoverlay", "txt1");
-            ((Gst.Object)txt1)["valignment"] = 2;
-            ((Gst.Object)txt1)["halignment"] = 2;
-            ((Gst.Object)txt1)["font-desc"] = "Sans, 20";
-            ((Gst.Object)txt1)["draw-outline"] = true;
+            txt1["valignment"] = 2;
+            txt1["halignment"] = 2;
+            txt1["font-desc"] = "Sans, 20";
+            txt1["draw-outline"] = true;
             Gst.Pipeline pipeline = new Gst.Pipeline("test-pipeline");
 
             if (udpsrc == null || video_queue1 == null || video_deco == null || v == null || cfilter == null || video_queue == null || tsdemux == null || video_convert == null || videosink == null || pipeline == null || txt == null || txt1 == null || audio_queue == null || audio_queue1 == null || audio_deco == null || audio_convert == null || level == null || volume == null || aesample == null || audiosink == null)
@@ -476,8 +476,8 @@ GtkSharp.GstreamerSharp.ObjectManager.Initialize();
         private static Gst.Pipeline CreatePipelinenew1(String name)
         {
             Gst.Element udpsrc = Gst.ElementFactory.Make("udpsrc", "udp");
-            ((Gst.Object)udpsrc)["timeout"] = 100000000;
-            ((Gst.Object)udpsrc)["buffer-size"] = 20000000;
+            udpsrc["timeout"] = 100000000;
+            udpsrc["buffer-size"] = 20000000;
             Gst.Element video_queue = Gst.ElementFactory.Make("queue2", "video_queue");
             Gst.Element video_deco = Gst.ElementFactory.Make("decodebin", "d");
             Gst.Element video_convert = Gst.ElementFactory.Make("videoconvert", "csp");
@@ -488,21 +488,21 @@ GtkSharp.GstreamerSharp.ObjectManager.Initialize();
             Gst.Element audio_deco = Gst.ElementFactory.Make("decodebin", "adec");
             Gst.Element audio_convert = Gst.ElementFactory.Make("audioconvert", "acv");
             Gst.Element level = Gst.ElementFactory.Make("level", "lvl");
-            ((Gst.Object)level)["message"] = true;
+            level["message"] = true;
             Gst.Element volume = Gst.ElementFactory.Make("volume", "vol");
-            ((Gst.Object)volume)["mute"] = true;
+            volume["mute"] = true;
             Gst.Element aesample = Gst.ElementFactory.Make("audioresample", "aesample");
             Gst.Element audiosink = Gst.ElementFactory.Make("autoaudiosink", "as");
             Gst.Element txt = Gst.ElementFactory.Make("textoverlay", "txt");
-            ((Gst.Object)txt)["valignment"] = 2;
-            ((Gst.Object)txt)["halignment"] = 0;
-            ((Gst.Object)txt)["font-desc"] = "Sans, 20";
-            ((Gst.Object)txt)["draw-outline"] = true;
+            txt["valignment"] = 2;
+            txt["halignment"] = 0;
+            txt["font-desc"] = "Sans, 20";
+            txt["draw-outline"] = true;
             Gst.Element txt1 = Gst.ElementFactory.Make("textoverlay", "txt1");
-            ((Gst.Object)txt1)["valignment"] = 2;
-            ((Gst.Object)txt1)["halignment"] = 2;
-            ((Gst.Object)txt1)["font-desc"] = "Sans, 20";
-            ((Gst.Object)txt1)["draw-outline"] = true;
+            txt1["valignment"] = 2;
+            txt1["halignment"] = 2;
+            txt1["font-desc"] = "Sans, 20";
+            txt1["draw-outline"] = true;
             Gst.Pipeline pipeline = new Gst.Pipeline("test-pipeline");
 
             if (udpsrc == null || video_deco == null || video_queue == null || video_convert == null || tsdemux == null || audio_queue == null || audio_deco == null || audio_convert == null || level == null || volume == null || aesample == null || audiosink == null || pipeline == null || txt == null || txt1 == null || videosink == null)
@@ -615,12 +615,12 @@ GtkSharp.GstreamerSharp.ObjectManager.Initialize();
             height = this.Height; width = this.Width;
             x = this.Location.X; y = this.Location.Y;
             ledcount = audiometer.LEDCount;
-            Gst.Element udp = ((Gst.Bin)_pipeline).GetByName("udp");
+            Gst.Element udp = _pipeline.GetByName("udp");
             // program-number picks which program of the multiplexed transport stream tsdemux
             // outputs. It and the uri must be set before the state change to Playing.
-            Gst.Element demux = ((Gst.Bin)_pipeline).GetByName("demux");
-            ((Gst.Object)demux)["program-number"] = prog;
-            ((Gst.Object)udp)["uri"] = address;
+            Gst.Element demux = _pipeline.GetByName("demux");
+            demux["program-number"] = prog;
+            udp["uri"] = address;
             
             var ret = _pipeline.SetState(State.Playing);
             if (ret == StateChangeReturn.Failure)
@@ -640,8 +640,8 @@ GtkSharp.GstreamerSharp.ObjectManager.Initialize();
             {
                 
 
-                Gst.Element volume = ((Gst.Bin)_pipeline).GetByName("vol");
-                ((Gst.Object)volume)["mute"] = true;
+                Gst.Element volume = _pipeline.GetByName("vol");
+                volume["mute"] = true;
             }
             catch (Exception ex) { }
         }
@@ -680,11 +680,11 @@ GtkSharp.GstreamerSharp.ObjectManager.Initialize();
         {
             try
             {
-                Form19 _this = this.Parent as Form19;
-                _this.stopaudio();
+                Form19 fr = this.Parent as Form19;
+                fr.stopaudio();
 
-                Gst.Element volume = ((Gst.Bin)_pipeline).GetByName("vol");
-                ((Gst.Object)volume)["mute"] = false;
+                Gst.Element volume = _pipeline.GetByName("vol");
+                volume["mute"] = false;
             }
             catch (Exception ex) { }
         }
