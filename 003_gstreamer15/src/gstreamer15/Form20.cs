@@ -76,12 +76,12 @@ namespace gstreamer15
 
 
             src = ElementFactory.Make("videotestsrc");
-            ((Gst.Object)src)["is-live"] = true;
+            src["is-live"] = true;
 
             filter1 = ElementFactory.Make("capsfilter");
 
 
-            Gst.Util.SetObjectArg((GLib.Object)filter1, "caps", "video/x-raw, width=320, height=240," +
+            Gst.Util.SetObjectArg(filter1, "caps", "video/x-raw, width=320, height=240," +
                 "format={ I420, YV12, YUY2, UYVY, AYUV, Y41B, Y42B,YVYU, Y444, v210, v216, NV12, NV21, UYVP, A420, YUV9, YVU9, IYU1 }");
 
             q1 = ElementFactory.Make("queue");
@@ -104,12 +104,12 @@ namespace gstreamer15
 
             filter2 = ElementFactory.Make("capsfilter");
 
-            Gst.Util.SetObjectArg((GLib.Object)filter2, "caps", "video/x-raw, width=320, height=240," +
+            Gst.Util.SetObjectArg(filter2, "caps", "video/x-raw, width=320, height=240," +
                 "format={ RGBx, BGRx, xRGB, xBGR, RGBA, BGRA, ARGB, ABGR, RGB, BGR }");
             sink = ElementFactory.Make("autovideosink");
 
 
-            ((Gst.Bin)this._pipeline).Add(src, filter1, q1, conv_before, effect, conv_after, q2, sink);
+            this._pipeline.Add(src, filter1, q1, conv_before, effect, conv_after, q2, sink);
 
             // The videoconverts on both sides stay fixed across swaps, so each effect can
             // negotiate its own formats; only the element between them changes.

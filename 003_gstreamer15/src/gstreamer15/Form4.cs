@@ -47,7 +47,7 @@ namespace gstreamer15
 
 
 
-            ((Gst.Bin)pipeline).Add(audiotestsrc, tee, audio_queue, audio_convert, audio_resample, audio_sink,
+            pipeline.Add(audiotestsrc, tee, audio_queue, audio_convert, audio_resample, audio_sink,
                     video_queue, visual, csp, video_sink);
                 // Only the source-to-tee link and the two branches are linked here; the tee's src
                 // pads are request pads and are linked below.

@@ -308,7 +308,7 @@ namespace gstreamer15
             if (name != null)
             {
                 var ret = camerasrc.GetState(out state, out pending, 100ul);
-                (camerasrc as Gst.Object)["device-name"] = name;
+                camerasrc["device-name"] = name;
                 camerasrc.SyncStateWithParent();
                 ret = camerasrc.GetState(out state, out pending, 100ul);
 
@@ -362,7 +362,7 @@ namespace gstreamer15
             if (name != null)
             {
                 var ret = micsrc.GetState(out state, out pending, 100ul);
-                (micsrc as Gst.Object)["device-name"] = name;
+                micsrc["device-name"] = name;
                 micsrc.SyncStateWithParent();
                 ret = micsrc.GetState(out state, out pending, 100ul);
 
