@@ -265,11 +265,11 @@ namespace gstreamer15
             Gst.Element overlay = (elm as Gst.Bin)?.GetByInterface(Gst.Video.VideoOverlayAdapter.GType);
             if (overlay == null)
                 Console.WriteLine("Overlay is null");
-            var x2 = new Gst.Video.VideoOverlayAdapter(overlay.Handle);
+            var adapter = new Gst.Video.VideoOverlayAdapter(overlay.Handle);
 
-            x2.WindowHandle = this._videoPanelHandle;
+            adapter.WindowHandle = this._videoPanelHandle;
             // Lets the sink handle the panel's window events, such as expose.
-            x2.HandleEvents(true);
+            adapter.HandleEvents(true);
 
         }
 

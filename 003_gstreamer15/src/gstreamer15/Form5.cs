@@ -44,7 +44,7 @@ namespace gstreamer15
             // The constructor's 5 * SECOND is the per-URI timeout. Past it, Discovered reports
             // DiscovererResult.Timeout.
             Discoverer.Discovered += new DiscoveredHandler(HandleDiscovered);
-            Discoverer.Finished += new EventHandler((object senderss, EventArgs eeee) => { 
+            Discoverer.Finished += new EventHandler((object s, EventArgs a) => { 
                     Console.WriteLine("Finished discovering");
                     // Makes MainLoop.Run below return, so the click handler can stop the
                     // discoverer.

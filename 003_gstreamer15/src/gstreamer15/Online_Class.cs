@@ -114,10 +114,10 @@ namespace gstreamer15
 
 
             _devMon = new Gst.DeviceMonitor();
-            var capsf = new Gst.Caps("video/x-raw");
-            var capsfa = new Gst.Caps("audio/x-raw");
-            var videoSrcId = _devMon.AddFilter("Video/Source", capsf);
-            var audioSrcId = _devMon.AddFilter("Audio/Source", capsfa);
+            var videoCaps = new Gst.Caps("video/x-raw");
+            var audioCaps = new Gst.Caps("audio/x-raw");
+            var videoSrcId = _devMon.AddFilter("Video/Source", videoCaps);
+            var audioSrcId = _devMon.AddFilter("Audio/Source", audioCaps);
 
 
             foreach (var device in _devMon.Devices)
@@ -205,13 +205,13 @@ namespace gstreamer15
                         var device = message.ParseDeviceRemoved();
                         this.BeginInvoke(new MethodInvoker(() =>
                         {
-                            var m = ddlcamera.SelectedItem as string;
+                            var selected = ddlcamera.SelectedItem as string;
                             _devices.Remove(device.DisplayName);
                             // When the last camera is gone the source is only stopped; passing null
                             // skips assigning a new device.
                             if (ddlcamera.Items.Count == 0)
                                 this.ShowCamera(null);
-                            else if (m == device.DisplayName)
+                            else if (selected == device.DisplayName)
                             {
                                 var device1 = _devMon.Devices.Where(d => d.DeviceClass == "Video/Source").FirstOrDefault();
                                 this.ShowCamera(device1.DisplayName);
