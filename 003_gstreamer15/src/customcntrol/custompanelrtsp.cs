@@ -2292,7 +2292,7 @@ namespace customcntrol
         {
           if (procid != 0)
           {
-            System.Diagnostics.Process pr = System.Diagnostics.Process.GetProcessById(Convert.ToInt32(procid));
+            System.Diagnostics.Process pr = System.Diagnostics.Process.GetProcessById(procid);
             pr.Dispose();
           }
         }

@@ -198,7 +198,7 @@ namespace customcntrol
                         {
                             Structure s = msg.Structure;
 
-                            GLib.Value gl = (s.GetValue("peak"));
+                            GLib.Value gl = s.GetValue("peak");
                             // A stereo (or multi-channel) stream yields a GLib.ValueArray of
                             // per-channel peaks. A one-channel (mono) array takes the
                             // single-channel path below.
@@ -409,7 +409,7 @@ namespace customcntrol
                         // An average luma under 0.064 counts as black. The black window is timed
                         // from message timestamps exactly like audio silence: with blacktime 5, at
                         // least 6 whole seconds are needed.
-                        if (luma < (decimal)0.064)
+                        if (luma < 0.064m)
                         {
                             ulong kd = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
                             if (oldblacktime == 0)
@@ -506,7 +506,7 @@ namespace customcntrol
                         // A frame counts as frozen when its average luma differs from the last
                         // changed value by less than 0.00003. lumaold is updated only when the
                         // picture changes, so slow drift below that step still reads as frozen.
-                        if (lumaold == luma || Math.Abs(luma - lumaold) < (decimal)0.00003)
+                        if (lumaold == luma || Math.Abs(luma - lumaold) < 0.00003m)
                         {
                             ulong kd = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
                             if (oldlumatime == 0)
@@ -1610,9 +1610,9 @@ namespace customcntrol
                 y = this.Location.Y;
                 ledcount = audiometer.LEDCount;
 
-                Element Source = ((Bin)_pipeline).GetByName("udp");
-                Element text = ((Bin)_pipeline).GetByName("txt");
-                Element decodebin = ((Bin)_pipeline).GetByName("decoder");
+                Element Source = _pipeline.GetByName("udp");
+                Element text = _pipeline.GetByName("txt");
+                Element decodebin = _pipeline.GetByName("decoder");
                 // The SRT address gets caller mode, a 1316-byte packet size (seven 188-byte TS
                 // packets) and 500 ms latency appended. The address must therefore carry no query
                 // string of its own.
@@ -1627,12 +1627,12 @@ namespace customcntrol
                 text["color"] = ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
 
 
-                text["draw-outline"] = (bool)ismviewoutline;
+                text["draw-outline"] = ismviewoutline;
                 text["outline-color"] = ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
-                text["shaded-background"] = (bool)ismviewbg;
+                text["shaded-background"] = ismviewbg;
                 // mviewbgalpha on a 0–10 scale maps to 0–255 shading: 5 gives 127, and 10 gives
                 // 255.
-                text["shading-value"] = (int)(mviewbgalpha * (double)25.5);
+                text["shading-value"] = (int)(mviewbgalpha * 25.5);
                 text["valignment"] = getvlighn(valign);
                 text["halignment"] = gethlighn(halign);
                 decodebin.PadAdded += delegate (object o, PadAddedArgs args)
@@ -1788,18 +1788,18 @@ namespace customcntrol
                 y = this.Location.Y;
                 ledcount = audiometer.LEDCount;
 
-                Element Source = ((Bin)_pipeline).GetByName("udp");
-                Element text = ((Bin)_pipeline).GetByName("txt");
-                Element decodebin = ((Bin)_pipeline).GetByName("decoder");
+                Element Source = _pipeline.GetByName("udp");
+                Element text = _pipeline.GetByName("txt");
+                Element decodebin = _pipeline.GetByName("decoder");
                 Source["uri"] = address + "?mode=caller";
                 text["text"] = chname.Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;");
 
                 text["font-desc"] = mviewfontfamily + ", " + fontdis;
                 text["color"] = ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
-                text["draw-outline"] = (bool)ismviewoutline;
+                text["draw-outline"] = ismviewoutline;
                 text["outline-color"] = ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
-                text["shaded-background"] = (bool)ismviewbg;
-                text["shading-value"] = (int)(mviewbgalpha * (double)25.5);
+                text["shaded-background"] = ismviewbg;
+                text["shading-value"] = (int)(mviewbgalpha * 25.5);
                 text["valignment"] = getvlighn(valign);
                 text["halignment"] = gethlighn(halign);
                 decodebin.PadAdded += delegate (object o, PadAddedArgs args)
@@ -1926,7 +1926,7 @@ namespace customcntrol
         {
             try
             {
-                Element vol = ((Bin)_pipeline).GetByName("vol");
+                Element vol = _pipeline.GetByName("vol");
                 vol["mute"] = true;
                 pic.Visible = false;
 
@@ -2005,7 +2005,7 @@ namespace customcntrol
                 // then this one is unmuted and shows the speaker icon.
                 Form19 m1 = this.Parent as Form19;
                 m1.stopaudio();
-                Element vol = ((Bin)_pipeline).GetByName("vol");
+                Element vol = _pipeline.GetByName("vol");
                 vol["mute"] = false;
 
                 pic.Visible = true;
@@ -2022,7 +2022,7 @@ namespace customcntrol
         {
             try
             {
-                Element vol = ((Bin)_pipeline).GetByName("vol");
+                Element vol = _pipeline.GetByName("vol");
                 vol["mute"] = true;
 
                 pic.Visible = false;
@@ -2473,7 +2473,7 @@ namespace customcntrol
                 // nothing before that.
                 if (!isexit && procid != 0)
                 {
-                    Diag.Process mvc = Diag.Process.GetProcessById(Convert.ToInt32(procid));
+                    Diag.Process mvc = Diag.Process.GetProcessById(procid);
                     mvc.Dispose();
                 }
             }
@@ -2499,7 +2499,7 @@ namespace customcntrol
                     oldlumatime = 0;
                     isblack = false;
                     isfreeze = false;
-                    Element analyse = ((Bin)_pipeline).GetByName("videoanalyse");
+                    Element analyse = _pipeline.GetByName("videoanalyse");
                     analyse["message"] = false;
                 }
                 else
@@ -2509,7 +2509,7 @@ namespace customcntrol
                     oldlumatime = 0;
                     isblack = false;
                     isfreeze = false;
-                    Element analyse = ((Bin)_pipeline).GetByName("videoanalyse");
+                    Element analyse = _pipeline.GetByName("videoanalyse");
                     analyse["message"] = true;
                 }
             }
