@@ -804,9 +804,8 @@ namespace customcntrol
       // rtspsrc over TCP with 100 ms latency, dropping late packets, and a 2 s timeout in
       // microseconds. Its video and audio RTP pads split on media type. Audio is measured by level
       // and then muted by "vol" until the panel is clicked.
-      Pipeline pl = (Pipeline)Parse.Launch("rtspsrc latency=100 protocols=tcp drop-on-latency=true timeout=2000000  name=udp udp. ! queue  ! application/x-rtp,media=video  ! decodebin name=decoder ! queue " + trans + "   ! videoconvert ! videoanalyse name=videoanalyse message=" + alevel + " ! textoverlay name=txt valignment=top halignment=left font-desc=\"Sans, 20\" draw-outline=true " + deinter  + 
+      return (Pipeline)Parse.Launch("rtspsrc latency=100 protocols=tcp drop-on-latency=true timeout=2000000  name=udp udp. ! queue  ! application/x-rtp,media=video  ! decodebin name=decoder ! queue " + trans + "   ! videoconvert ! videoanalyse name=videoanalyse message=" + alevel + " ! textoverlay name=txt valignment=top halignment=left font-desc=\"Sans, 20\" draw-outline=true " + deinter  + 
         " udp. ! queue ! application/x-rtp,media=audio  ! decodebin name=decodera !  audioconvert ! level message=true ! volume name=vol mute=true  ! audioresample ! autoaudiosink ");
-      return pl;
     }
 
     /// <summary>

@@ -1179,9 +1179,7 @@ namespace customcntrol
             // videoanalyse follows isalarm, so black and freeze checks only receive data while the
             // alarm is on. The audio branch starts muted; clicking the video unmutes it. Both
             // sinks use sync=false to show frames as they arrive.
-            Gst.Pipeline pipeline = (Gst.Pipeline)Gst.Parse.Launch(" srtsrc   name=udp  do-timestamp=true      ! decodebin name=decoder ! queue2 " + trans + "  ! videoconvert ! videoanalyse name=videoanalyse message=" + a + " !  textoverlay name=txt valignment=top halignment=left font-desc=\"Sans, 20\"  draw-outline=true " + deinter + " sync=false decoder. ! queue2 !  audioconvert ! level message=true ! volume name=vol mute=true  ! audioresample ! autoaudiosink sync=false");
-
-            return pipeline;
+            return (Gst.Pipeline)Gst.Parse.Launch(" srtsrc   name=udp  do-timestamp=true      ! decodebin name=decoder ! queue2 " + trans + "  ! videoconvert ! videoanalyse name=videoanalyse message=" + a + " !  textoverlay name=txt valignment=top halignment=left font-desc=\"Sans, 20\"  draw-outline=true " + deinter + " sync=false decoder. ! queue2 !  audioconvert ! level message=true ! volume name=vol mute=true  ! audioresample ! autoaudiosink sync=false");
         }
         /// <summary>
         /// Builds an HTTP and HLS variant of the pipeline, with video reduced to 13 fps at 480x270.

@@ -76,8 +76,7 @@ namespace gstreamer15
 
         private static Pipeline CreatePipeline(string name)
         {
-            Pipeline pipeline = (Pipeline)Parse.Launch("udpsrc  name=udp timeout=100000000 buffer-size =20000000 ! tsdemux   name=demux   demux. ! queue2 ! decodebin ! queue2 ! videorate ! video/x-raw,framerate=10/1 ! videoconvert ! textoverlay name=txt valignment=top halignment=left font-desc=\"Sans, 22\" shaded-background=yes ! textoverlay name=txt1 valignment=top halignment=right font-desc=\"Sans, 22\" shaded-background=yes ! autovideosink   demux. ! queue2 ! decodebin   ! audioconvert  ! level message=true ! volume name=vol mute=true  ! audioresample ! autoaudiosink");
-            return pipeline;
+            return (Pipeline)Parse.Launch("udpsrc  name=udp timeout=100000000 buffer-size =20000000 ! tsdemux   name=demux   demux. ! queue2 ! decodebin ! queue2 ! videorate ! video/x-raw,framerate=10/1 ! videoconvert ! textoverlay name=txt valignment=top halignment=left font-desc=\"Sans, 22\" shaded-background=yes ! textoverlay name=txt1 valignment=top halignment=right font-desc=\"Sans, 22\" shaded-background=yes ! autovideosink   demux. ! queue2 ! decodebin   ! audioconvert  ! level message=true ! volume name=vol mute=true  ! audioresample ! autoaudiosink");
         }
         
         private static Pipeline CreatePipelinenew(string name)
@@ -572,12 +571,10 @@ namespace gstreamer15
                             if (peakVal.Val.GetType() == typeof(GLib.ValueArray) && ((GLib.ValueArray)peakVal.Val).Count > 1)
                             {
                                 GLib.ValueArray peaks = (GLib.ValueArray)peakVal.Val;
-                                var peakDbChannels0 = ((GLib.Value)peaks[0]).Val;
-                                double peakDbChannel0 = Math.Pow(10, (double)peakDbChannels0 / 20.0) * 100;
+                                double peakDbChannel0 = Math.Pow(10, (double)((GLib.Value)peaks[0]).Val / 20.0) * 100;
 
 
-                                var peakDbChannels1 = ((GLib.Value)peaks[1]).Val;
-                                double peakDbChannel1 = Math.Pow(10, (double)peakDbChannels1 / 20.0) * 100;
+                                double peakDbChannel1 = Math.Pow(10, (double)((GLib.Value)peaks[1]).Val / 20.0) * 100;
 
                                 int[] data = new int[2];
                                 data[0] = (int)peakDbChannel0;
