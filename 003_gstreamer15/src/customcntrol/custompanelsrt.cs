@@ -198,21 +198,21 @@ namespace customcntrol
                         {
                             Structure s = msg.Structure;
 
-                            GLib.Value gl = s.GetValue("peak");
+                            GLib.Value peakvalue = s.GetValue("peak");
                             // A stereo (or multi-channel) stream yields a GLib.ValueArray of
                             // per-channel peaks. A one-channel (mono) array takes the
                             // single-channel path below.
-                            if (gl.Val.GetType() == typeof(GLib.ValueArray) && ((GLib.ValueArray)gl.Val).Count > 1)
+                            if (peakvalue.Val.GetType() == typeof(GLib.ValueArray) && ((GLib.ValueArray)peakvalue.Val).Count > 1)
                             {
-                                GLib.ValueArray val = (GLib.ValueArray)gl.Val;
-                                lbl1.NewText = ((GLib.Value)val[0]).Val.ToString();
-                                lbl2.NewText = ((GLib.Value)val[1]).Val.ToString();
+                                GLib.ValueArray peakarr = (GLib.ValueArray)peakvalue.Val;
+                                lbl1.NewText = ((GLib.Value)peakarr[0]).Val.ToString();
+                                lbl2.NewText = ((GLib.Value)peakarr[1]).Val.ToString();
                                 // The level element reports the peak in dB. The value
                                 // 10^(dB/20)*100 turns it into a 0–100 linear percent for the
                                 // meter: 0 dB gives 100, -20 dB gives 10, and -40 dB gives 1.
-                                double s1 = Math.Pow(10, (double)((GLib.Value)val[0]).Val / 20) * 100.0;
-                                double s2 = Math.Pow(10, (double)((GLib.Value)val[1]).Val / 20) * 100.0;
-                                int[] data = { (int)(s1), (int)(s2) };
+                                double leftlevel = Math.Pow(10, (double)((GLib.Value)peakarr[0]).Val / 20) * 100.0;
+                                double rightlevel = Math.Pow(10, (double)((GLib.Value)peakarr[1]).Val / 20) * 100.0;
+                                int[] data = { (int)(leftlevel), (int)(rightlevel) };
 
 
 
@@ -222,23 +222,23 @@ namespace customcntrol
                                     // Under 1 percent means a left-channel peak below -40 dB. Only
                                     // channel 0 decides silence; channel 1 is shown on the meter
                                     // but never tested.
-                                    if (s1 < 1)
+                                    if (leftlevel < 1)
                                     {
                                         // The timestamp field of the level message is read in
                                         // nanoseconds, and the first silent message starts the
                                         // silence window.
-                                        ulong kd = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
+                                        ulong timestamp = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
                                         // Zero means "no silence window open". It is reset to zero
                                         // as soon as a louder message arrives, so the window
                                         // restarts from the next silent message.
                                         if (oldaudiotime == 0)
                                         {
-                                            oldaudiotime = kd;
+                                            oldaudiotime = timestamp;
                                         }
-                                        // Unsigned subtraction: kd is expected to be at least
+                                        // Unsigned subtraction: timestamp is expected to be at least
                                         // oldaudiotime, since both come from the same running
                                         // pipeline clock.
-                                        if ((kd - oldaudiotime) / 1000000000 > audioktime && !isaudioloss)
+                                        if ((timestamp - oldaudiotime) / 1000000000 > audioktime && !isaudioloss)
                                         {
                                             isaudioloss = true;
                                             cl = Color.Red;
@@ -292,26 +292,26 @@ namespace customcntrol
                             }
                             else
                             {
-                                GLib.ValueArray val = (GLib.ValueArray)gl.Val;
-                                lbl1.NewText = ((GLib.Value)val[0]).Val.ToString();
+                                GLib.ValueArray peakarr = (GLib.ValueArray)peakvalue.Val;
+                                lbl1.NewText = ((GLib.Value)peakarr[0]).Val.ToString();
                                 lbl2.NewText = "No Audio";
 
                                 // Single-channel path: the same dB-to-percent conversion on the
                                 // lone value, sent as a one-band array to the meter.
-                                double s1 = Math.Pow(10, (double)((GLib.Value)val[0]).Val / 20) * 100.0;
-                                int[] data = { (int)(s1) };
+                                double leftlevel = Math.Pow(10, (double)((GLib.Value)peakarr[0]).Val / 20) * 100.0;
+                                int[] data = { (int)(leftlevel) };
                                 try
                                 {
 
                                     audiometer.SetData(data, 0, data.Length);
-                                    if (s1 < 1)
+                                    if (leftlevel < 1)
                                     {
-                                        ulong kd = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
+                                        ulong timestamp = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
                                         if (oldaudiotime == 0)
                                         {
-                                            oldaudiotime = kd;
+                                            oldaudiotime = timestamp;
                                         }
-                                        if ((kd - oldaudiotime) / 1000000000 > audioktime && !isaudioloss)
+                                        if ((timestamp - oldaudiotime) / 1000000000 > audioktime && !isaudioloss)
                                         {
                                             isaudioloss = true;
                                             cl = Color.Red;
@@ -404,22 +404,22 @@ namespace customcntrol
                     {
                         Structure s = msg.Structure;
                         decimal luma = Convert.ToDecimal(s.GetValue("luma-average").Val);
-                        decimal luma1 = Convert.ToDecimal(s.GetValue("luma-variance").Val);
+                        decimal variance = Convert.ToDecimal(s.GetValue("luma-variance").Val);
 
                         // An average luma under 0.064 counts as black. The black window is timed
                         // from message timestamps exactly like audio silence: with blacktime 5, at
                         // least 6 whole seconds are needed.
                         if (luma < 0.064m)
                         {
-                            ulong kd = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
+                            ulong timestamp = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
                             if (oldblacktime == 0)
                             {
-                                oldblacktime = kd;
+                                oldblacktime = timestamp;
                             }
                             // isblack latches the alarm so beep, log and dashboard update happen
                             // once per black episode. The matching "Black End" needs both an open
                             // window and the latch.
-                            if ((kd - oldblacktime) / 1000000000 > blacktime && !isblack)
+                            if ((timestamp - oldblacktime) / 1000000000 > blacktime && !isblack)
                             {
                                 isblack = true;
                                 Thread t = new Thread(PlayBeep);
@@ -508,14 +508,14 @@ namespace customcntrol
                         // picture changes, so slow drift below that step still reads as frozen.
                         if (lumaold == luma || Math.Abs(luma - lumaold) < 0.00003m)
                         {
-                            ulong kd = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
+                            ulong timestamp = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
                             if (oldlumatime == 0)
                             {
-                                oldlumatime = kd;
+                                oldlumatime = timestamp;
                             }
                             // Same whole-second rule as black: with freezektime 5, "Freeze Start"
                             // needs at least 6 s of unchanged luma.
-                            if ((kd - oldlumatime) / 1000000000 > freezektime && !isfreeze)
+                            if ((timestamp - oldlumatime) / 1000000000 > freezektime && !isfreeze)
                             {
                                 isfreeze = true;
                                 Thread t = new Thread(PlayBeep);
@@ -859,12 +859,12 @@ namespace customcntrol
                 }
                 fullscreen.Click += videoPanel_doubleClick;
 
-                ToolStripMenuItem removemvitem = new ToolStripMenuItem();
-                removemvitem.Name = "removeToolStripMenuItem1";
-                removemvitem.Size = new System.Drawing.Size(175, 24);
-                removemvitem.Text = "Reload";
-                removemvitem.Image = gstreamer15.Properties.Resources.reload;
-                removemvitem.Click += reloadpanel;
+                ToolStripMenuItem reload = new ToolStripMenuItem();
+                reload.Name = "removeToolStripMenuItem1";
+                reload.Size = new System.Drawing.Size(175, 24);
+                reload.Text = "Reload";
+                reload.Image = gstreamer15.Properties.Resources.reload;
+                reload.Click += reloadpanel;
                 ToolStripMenuItem mute = new ToolStripMenuItem();
                 mute.Name = "muteToolStripMenuItem1";
                 mute.Size = new System.Drawing.Size(175, 24);
@@ -889,7 +889,7 @@ namespace customcntrol
                 alarm.Click += alarm_Click;
 
                 m.Items.AddRange(new ToolStripItem[] {
-            fullscreen,removemvitem,mute,alarm});
+            fullscreen,reload,mute,alarm});
                 m.Name = "contextMenuStrip1";
                 m.Size = new System.Drawing.Size(176, 104);
 
@@ -1145,14 +1145,14 @@ namespace customcntrol
         /// </summary>
         public Pipeline CreatePipeline(string name)
         {
-            string a = "false";
+            string alarm = "false";
             if (isalarm)
             {
-                a = "true";
+                alarm = "true";
             }
             else
             {
-                a = "false";
+                alarm = "false";
             }
             deinter = "";
             // A background shade or deinterlace needs an explicit BGRA conversion before
@@ -1179,17 +1179,17 @@ namespace customcntrol
             // videoanalyse follows isalarm, so black and freeze checks only receive data while the
             // alarm is on. The audio branch starts muted; clicking the video unmutes it. Both
             // sinks use sync=false to show frames as they arrive.
-            return (Gst.Pipeline)Gst.Parse.Launch(" srtsrc   name=udp  do-timestamp=true      ! decodebin name=decoder ! queue2 " + trans + "  ! videoconvert ! videoanalyse name=videoanalyse message=" + a + " !  textoverlay name=txt valignment=top halignment=left font-desc=\"Sans, 20\"  draw-outline=true " + deinter + " sync=false decoder. ! queue2 !  audioconvert ! level message=true ! volume name=vol mute=true  ! audioresample ! autoaudiosink sync=false");
+            return (Gst.Pipeline)Gst.Parse.Launch(" srtsrc   name=udp  do-timestamp=true      ! decodebin name=decoder ! queue2 " + trans + "  ! videoconvert ! videoanalyse name=videoanalyse message=" + alarm + " !  textoverlay name=txt valignment=top halignment=left font-desc=\"Sans, 20\"  draw-outline=true " + deinter + " sync=false decoder. ! queue2 !  audioconvert ! level message=true ! volume name=vol mute=true  ! audioresample ! autoaudiosink sync=false");
         }
         /// <summary>
         /// Builds an HTTP and HLS variant of the pipeline, with video reduced to 13 fps at 480x270.
         /// </summary>
         public Pipeline CreatePipelinenew(string name)
         {
-            Element webcamSrcElement = ElementFactory.Make("souphttpsrc", "udp");
-            webcamSrcElement["is-live"] = true;
-            webcamSrcElement["retries"] = -1;
-            webcamSrcElement["keep-alive"] = true;
+            Element srcElement = ElementFactory.Make("souphttpsrc", "udp");
+            srcElement["is-live"] = true;
+            srcElement["retries"] = -1;
+            srcElement["keep-alive"] = true;
             Element videoQueue = ElementFactory.Make("queue", "video_queue");
             Element videoQueue1 = ElementFactory.Make("queue", "video_queue1");
 
@@ -1240,15 +1240,15 @@ namespace customcntrol
             osd["draw-outline"] = true;
             Pipeline pipeline = new Pipeline("test-pipeline");
 
-            if (webcamSrcElement == null || videoQueue1 == null || decoderElement == null || videoRate == null || videoScaleFilter == null || videoScale == null || videoRateFilter == null || videoQueue == null || demux == null || videoConvert == null || videoSink == null || pipeline == null || osd == null || audioQueue == null || audioQueue1 == null || audioDecoderElement == null || audioConvert == null || level == null || volume == null || audioresample == null || audioSink == null)
+            if (srcElement == null || videoQueue1 == null || decoderElement == null || videoRate == null || videoScaleFilter == null || videoScale == null || videoRateFilter == null || videoQueue == null || demux == null || videoConvert == null || videoSink == null || pipeline == null || osd == null || audioQueue == null || audioQueue1 == null || audioDecoderElement == null || audioConvert == null || level == null || volume == null || audioresample == null || audioSink == null)
             {
                 Console.WriteLine("Not all elements could be created.");
                 return null;
             }
 
-            pipeline.Add(webcamSrcElement, decoderElement, videoConvert, videoQueue1, videoQueue, demux, videoSink, osd, videoRate, videoRateFilter, videoScale, videoScaleFilter);
+            pipeline.Add(srcElement, decoderElement, videoConvert, videoQueue1, videoQueue, demux, videoSink, osd, videoRate, videoRateFilter, videoScale, videoScaleFilter);
             pipeline.Add(audioQueue1, audioConvert, level, volume, audioSink);
-            if (webcamSrcElement.Link(demux) == false)
+            if (srcElement.Link(demux) == false)
             {
                 Console.WriteLine("Elements could not be linked.");
                 return null;
@@ -1433,11 +1433,11 @@ namespace customcntrol
         private static Pipeline CreatePipelinenew1(string name)
         {
            
-            Element webcamSrcElement = ElementFactory.Make("udpsrc", "udp");
+            Element srcElement = ElementFactory.Make("udpsrc", "udp");
             // The udpsrc timeout is in nanoseconds, here 0.1 s. It produces the GstUDPSrcTimeout
             // element messages handled in OnBusMessage.
-            webcamSrcElement["timeout"] = 100000000;
-            webcamSrcElement["buffer-size"] = 20000000;
+            srcElement["timeout"] = 100000000;
+            srcElement["buffer-size"] = 20000000;
             Element videoQueue = ElementFactory.Make("queue2", "video_queue");
 
             Element decoderElement = ElementFactory.Make("decodebin", "d");
@@ -1479,16 +1479,16 @@ namespace customcntrol
 
             Pipeline pipeline = new Pipeline("test-pipeline");
 
-            if (webcamSrcElement == null || decoderElement == null || videoQueue == null || demux == null || videoConvert == null || videoSink == null || pipeline == null || osd == null || osd1 == null || audioQueue == null || audioDecoderElement == null || audioConvert == null || level == null || volume == null || audioresample == null || audioSink == null)
+            if (srcElement == null || decoderElement == null || videoQueue == null || demux == null || videoConvert == null || videoSink == null || pipeline == null || osd == null || osd1 == null || audioQueue == null || audioDecoderElement == null || audioConvert == null || level == null || volume == null || audioresample == null || audioSink == null)
             {
                 Console.WriteLine("Not all elements could be created.");
                 return null;
             }
 
-            pipeline.Add(webcamSrcElement, decoderElement, videoConvert, videoQueue, demux, videoSink, osd, osd1);
+            pipeline.Add(srcElement, decoderElement, videoConvert, videoQueue, demux, videoSink, osd, osd1);
             pipeline.Add(audioQueue, audioDecoderElement, audioConvert, level, volume, audioresample, audioSink);
 
-            if (webcamSrcElement.Link(demux) == false)
+            if (srcElement.Link(demux) == false)
             {
                 Console.WriteLine("Elements could not be linked.");
                 return null;
@@ -2278,9 +2278,9 @@ namespace customcntrol
                 // ends the load there and leaves the remaining fields at their defaults.
                 if (File.Exists(AppDomain.CurrentDomain.BaseDirectory + @"config\config.xml"))
                 {
-                    string uploadstatus = AppDomain.CurrentDomain.BaseDirectory + @"config\config.xml";
+                    string configfile = AppDomain.CurrentDomain.BaseDirectory + @"config\config.xml";
                     DataSet ds = new DataSet();
-                    ds.ReadXml(uploadstatus);
+                    ds.ReadXml(configfile);
                     enable_mail = Convert.ToBoolean(ds.Tables[0].Rows[0][3].ToString());
                     mail_from = ds.Tables[0].Rows[0][4].ToString();
                     // The stored password is decrypted on load, so config.xml must hold the value
