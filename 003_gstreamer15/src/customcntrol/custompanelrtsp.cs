@@ -821,7 +821,7 @@ namespace customcntrol
       Element videoQueue = Gst.ElementFactory.Make("queue", "video_queue");
       Element videoQueue1 = Gst.ElementFactory.Make("queue", "video_queue1");
       Element decodebin = Gst.ElementFactory.Make("decodebin", "dv");
-      Element fr = Gst.ElementFactory.Make("videorate", "vr");
+      Element videorate = Gst.ElementFactory.Make("videorate", "vr");
       Element csp = Gst.ElementFactory.Make("videoconvert", "csp");
       Element demux = Gst.ElementFactory.Make("flvdemux", "demux");
       Element videosink = Gst.ElementFactory.Make("d3dvideosink", "autovideosink");
@@ -838,12 +838,12 @@ namespace customcntrol
       Element resample = Gst.ElementFactory.Make("audioresample", "aesample");
       Element auOut = Gst.ElementFactory.Make("autoaudiosink", "as");
       auOut["sync"] = false;
-      Caps cps = Gst.Caps.FromString("video/x-raw,framerate=15/1");
-      Element vsrc = Gst.ElementFactory.Make("capsfilter", "filter");
-      vsrc["caps"] = cps;
-      Caps scps = Gst.Caps.FromString("video/x-raw,width=480,height=270");
-      Element vssrc = Gst.ElementFactory.Make("capsfilter", "filtervs");
-      vssrc["caps"] = scps;
+      Caps rateCaps = Gst.Caps.FromString("video/x-raw,framerate=15/1");
+      Element rateFilter = Gst.ElementFactory.Make("capsfilter", "filter");
+      rateFilter["caps"] = rateCaps;
+      Caps scaleCaps = Gst.Caps.FromString("video/x-raw,width=480,height=270");
+      Element scaleFilter = Gst.ElementFactory.Make("capsfilter", "filtervs");
+      scaleFilter["caps"] = scaleCaps;
       Element txt = Gst.ElementFactory.Make("textoverlay", "txt");
       // The textoverlay enums match getvlighn and gethlighn: valignment 2 is top and halignment 0
       // is left.
@@ -852,14 +852,14 @@ namespace customcntrol
       txt["font-desc"] = "Sans, 20";
       txt["draw-outline"] = true;
       Gst.Pipeline camera_pipeline = new Gst.Pipeline("test-pipeline");
-      if (src == null || videoQueue1 == null || decodebin == null || fr == null || vsrc == null || videoscale == null || vssrc == null
+      if (src == null || videoQueue1 == null || decodebin == null || videorate == null || rateFilter == null || videoscale == null || scaleFilter == null
           || videoQueue == null || demux == null || csp == null || videosink == null || camera_pipeline == null || txt == null
           || audioQueue == null || audioQueue1 == null || adec == null || aconv == null || audiolevel == null || vol == null || resample == null || auOut == null)
       {
         Console.WriteLine("Not all elements could be created.");
         return null;
       }
-      camera_pipeline.Add(src, decodebin, csp, videoQueue1, videoQueue, demux, videosink, txt, fr, vsrc, videoscale, vssrc);
+      camera_pipeline.Add(src, decodebin, csp, videoQueue1, videoQueue, demux, videosink, txt, videorate, rateFilter, videoscale, scaleFilter);
       camera_pipeline.Add(audioQueue1, aconv, audiolevel, vol, auOut);
       decodebin.PadAdded += (object o, Gst.PadAddedArgs args) =>
      {
@@ -983,28 +983,28 @@ namespace customcntrol
         return null;
       }
 
-      if (!videoQueue1.Link(fr))
+      if (!videoQueue1.Link(videorate))
       {
         Console.WriteLine("Elements could not be linked.");
         return null;
       }
-      if (!fr.Link(vsrc))
+      if (!videorate.Link(rateFilter))
       {
         Console.WriteLine("Elements could not be linked.");
         return null;
       }
-      if (!vsrc.Link(videoscale))
+      if (!rateFilter.Link(videoscale))
       {
         Console.WriteLine("Elements could not be linked.");
         return null;
       }
-      if (!videoscale.Link(vssrc))
+      if (!videoscale.Link(scaleFilter))
       {
         Console.WriteLine("Elements could not be linked.");
         return null;
       }
 
-      if (!vssrc.Link(csp))
+      if (!scaleFilter.Link(csp))
       {
         Console.WriteLine("Elements could not be linked.");
         return null;
