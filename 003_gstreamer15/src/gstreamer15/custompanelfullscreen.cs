@@ -143,12 +143,12 @@ namespace gstreamer15
 
             decodeBin.PadAdded += (o, args) =>
               {
-                  Caps c = args.NewPad.QueryCaps();
-                  if (c == null)
+                  Caps padCaps = args.NewPad.QueryCaps();
+                  if (padCaps == null)
                       return;
 
-                  var x = c[0];
-                  if (x.Name.Contains("video"))
+                  var structure = padCaps[0];
+                  if (structure.Name.Contains("video"))
                   {
                       var videosinkpad = videoQueue1.GetStaticPad("sink");
                       if (videosinkpad.IsLinked)
@@ -163,12 +163,12 @@ namespace gstreamer15
 
             audiodecodeBin.PadAdded += (o, args) =>
               {
-                  Caps d = args.NewPad.QueryCaps();
-                  if (d == null)
+                  Caps padCaps = args.NewPad.QueryCaps();
+                  if (padCaps == null)
                       return;
 
-                  var y = d[0];
-                  if (y.Name.Contains("audio"))
+                  var structure = padCaps[0];
+                  if (structure.Name.Contains("audio"))
                   {
                       var audiosinkpad = audioQueue1.GetStaticPad("sink");
                       if (audiosinkpad.IsLinked)
@@ -311,12 +311,12 @@ namespace gstreamer15
 
             decodeBin.PadAdded += (o, args) =>
             {
-                Caps c = args.NewPad.QueryCaps();
-                if (c == null)
+                Caps padCaps = args.NewPad.QueryCaps();
+                if (padCaps == null)
                     return;
 
-                var x = c[0];
-                if (x.Name.Contains("video"))
+                var structure = padCaps[0];
+                if (structure.Name.Contains("video"))
                 {
                     var videosinkpad = videoConvert.GetStaticPad("sink");
                     if (videosinkpad.IsLinked)
@@ -331,12 +331,12 @@ namespace gstreamer15
 
             audiodecodeBin.PadAdded += (o, args) =>
             {
-                Caps d = args.NewPad.QueryCaps();
-                if (d == null)
+                Caps padCaps = args.NewPad.QueryCaps();
+                if (padCaps == null)
                     return;
 
-                var y = d[0];
-                if (y.Name.Contains("audio"))
+                var structure = padCaps[0];
+                if (structure.Name.Contains("audio"))
                 {
                     var audiosinkpad = audioConvert.GetStaticPad("sink");
                     if (audiosinkpad.IsLinked)
@@ -428,12 +428,12 @@ namespace gstreamer15
 
             demuxerelement.PadAdded += (o, args) =>
             {
-                Caps ca = args.NewPad.QueryCaps();
-                if (ca == null)
+                Caps padCaps = args.NewPad.QueryCaps();
+                if (padCaps == null)
                     return;
 
-                var ab = ca[0];
-                if (ab.Name.Contains("video"))
+                var structure = padCaps[0];
+                if (structure.Name.Contains("video"))
                 {
                     isvideo = true;
                     var videosinkpad = videoQueue.GetStaticPad("sink");
@@ -444,7 +444,7 @@ namespace gstreamer15
                     args.NewPad.Link(videosinkpad);
 
                 }
-                else if (ab.Name.Contains("audio"))
+                else if (structure.Name.Contains("audio"))
                 {
                     isaudio = true;
 
@@ -571,14 +571,14 @@ namespace gstreamer15
                             if (peakVal.Val.GetType() == typeof(GLib.ValueArray) && ((GLib.ValueArray)peakVal.Val).Count > 1)
                             {
                                 GLib.ValueArray peaks = (GLib.ValueArray)peakVal.Val;
-                                double peakDbChannel0 = Math.Pow(10, (double)((GLib.Value)peaks[0]).Val / 20.0) * 100;
+                                double leftaudiolevel = Math.Pow(10, (double)((GLib.Value)peaks[0]).Val / 20.0) * 100;
 
 
-                                double peakDbChannel1 = Math.Pow(10, (double)((GLib.Value)peaks[1]).Val / 20.0) * 100;
+                                double rightaudiolevel = Math.Pow(10, (double)((GLib.Value)peaks[1]).Val / 20.0) * 100;
 
                                 int[] data = new int[2];
-                                data[0] = (int)peakDbChannel0;
-                                data[1] = (int)peakDbChannel1;
+                                data[0] = (int)leftaudiolevel;
+                                data[1] = (int)rightaudiolevel;
 
 
                                 try
@@ -593,10 +593,10 @@ namespace gstreamer15
                             else
                             {
                                  GLib.ValueArray peaks = (GLib.ValueArray)peakVal.Val;
-                                double peakDbChannel0 = Math.Pow(10, (double)((GLib.Value)peaks[0]).Val / 20.0) * 100;
+                                double leftaudiolevel = Math.Pow(10, (double)((GLib.Value)peaks[0]).Val / 20.0) * 100;
 
                                 int[] data = new int[1];
-                                data[0] = (int)peakDbChannel0;
+                                data[0] = (int)leftaudiolevel;
                               
 
 
