@@ -146,7 +146,7 @@ namespace customcntrol
         /// Sized for one 320x240 single-byte-per-pixel frame: 320 * 240 = 76800.
         /// </summary>
         private byte[] _smallFrame = new byte[76800];
-        private gstreamer15.PixelizationResult r = new gstreamer15.PixelizationResult();
+        private gstreamer15.PixelizationResult pixelResult = new gstreamer15.PixelizationResult();
         private bool isinfovisible = true;
         private bool videoDecodePadFound;
         private bool audioDecodePadFound;
@@ -298,40 +298,40 @@ namespace customcntrol
 
 
                                     // Converts dB to a 0–100 meter scale: 10^(dB/20) * 100. For
-                                    // example, -20 dB gives 10 and 0 dB gives 100. y < 1 therefore
+                                    // example, -20 dB gives 10 and 0 dB gives 100. peakL < 1 therefore
                                     // means the peak is below -40 dB.
-                                    var y = Math.Pow(10, (double)((GLib.Value)v[0]).Val / 20) * 100;
-                                    var y1 = Math.Pow(10, (double)((GLib.Value)v[1]).Val / 20) * 100;
+                                    var peakL = Math.Pow(10, (double)((GLib.Value)v[0]).Val / 20) * 100;
+                                    var peakR = Math.Pow(10, (double)((GLib.Value)v[1]).Val / 20) * 100;
 
 
 
-                                    int[] channels = { (int)y, (int)y1 };
+                                    int[] channels = { (int)peakL, (int)peakR };
 
                                     try
                                     {
                                         audiometer.SetData(channels, 0, channels.Length);
 
-                                        // Silence is judged on the first channel only. y1 drives
+                                        // Silence is judged on the first channel only. peakR drives
                                         // the meter but never the alarm.
-                                        if (y < 1)
+                                        if (peakL < 1)
                                         {
 
                                             // The level timestamp is in nanoseconds. The first
                                             // silent message stores the start of the silence in
                                             // oldaudiotime.
-                                            UInt64 x1 = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
+                                            UInt64 timestamp = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
 
                                             if (oldaudiotime == 0)
                                             {
-                                                oldaudiotime = x1;
+                                                oldaudiotime = timestamp;
                                             }
 
                                             // Uses integer division to whole seconds, so with
                                             // audioktime 5 the alarm fires only once 6 s of
-                                            // silence have passed. If x1 were ever smaller than
+                                            // silence have passed. If timestamp were ever smaller than
                                             // oldaudiotime, the unsigned subtraction would wrap to
                                             // a huge value and fire at once.
-                                            if (((x1 - oldaudiotime) / 1000000000) > audioktime)
+                                            if (((timestamp - oldaudiotime) / 1000000000) > audioktime)
                                             {
                                                 // isaudioloss latches the alarm so that the beep,
                                                 // log and mail happen once per silence, not on every
@@ -400,24 +400,24 @@ namespace customcntrol
                                     lbl2.NewText = "No Audio";
 
 
-                                    var y = Math.Pow(10, (double)((GLib.Value)v[0]).Val / 20) * 100;
-                                    int[] channels = { (int)y };
+                                    var peakL = Math.Pow(10, (double)((GLib.Value)v[0]).Val / 20) * 100;
+                                    int[] channels = { (int)peakL };
 
                                     try
                                     {
                                         audiometer.SetData(channels, 0, channels.Length);
 
-                                        if (y < 1)
+                                        if (peakL < 1)
                                         {
 
-                                            UInt64 x1 = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
+                                            UInt64 timestamp = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
 
                                             if (oldaudiotime == 0)
                                             {
-                                                oldaudiotime = x1;
+                                                oldaudiotime = timestamp;
                                             }
 
-                                            if (((x1 - oldaudiotime) / 1000000000) > audioktime)
+                                            if (((timestamp - oldaudiotime) / 1000000000) > audioktime)
                                             {
                                                 if (!isaudioloss)
                                                 {
@@ -536,9 +536,9 @@ namespace customcntrol
             Element imagesink = (pipeline as Bin).GetByInterface(VideoOverlayAdapter.GType);
             if (imagesink == null) Console.WriteLine("Overlay is null");
 
-            VideoOverlayAdapter overlay = new VideoOverlayAdapter(imagesink.Handle);
-            overlay.WindowHandle = _videoPanelHandle;
-            overlay.HandleEvents(true);
+            VideoOverlayAdapter overlayAdapter = new VideoOverlayAdapter(imagesink.Handle);
+            overlayAdapter.WindowHandle = _videoPanelHandle;
+            overlayAdapter.HandleEvents(true);
         }
 
 
@@ -832,15 +832,15 @@ namespace customcntrol
        _videoHeight);
 
 
-            // Pixelization is the costly check, so it runs on every fifth frame. Between runs, r
-            // keeps the last result, so the P flag persists until the next run.
+            // Pixelization is the costly check, so it runs on every fifth frame. Between runs,
+            // pixelResult keeps the last result, so the P flag persists until the next run.
             if (_pixelFrameCounter >= 5)
             {
                 _pixelFrameCounter = 0;
 
 
                
-                     r = pixelDetector.Process(
+                     pixelResult = pixelDetector.Process(
                     map.Data,
                     _videoWidth,
                     _videoHeight);
@@ -879,7 +879,7 @@ namespace customcntrol
             // Each detector follows the same edge pattern: the first true result raises beep, log,
             // label and dashboard status, and the first false result clears them. The bool latch
             // keeps repeated frames from re-alerting.
-            if (r.Pixelized)
+            if (pixelResult.Pixelized)
             {
                 filters.Add("P");
                 if (!ispixeleted)
@@ -1164,7 +1164,7 @@ namespace customcntrol
             Element video_queue1 = ElementFactory.Make("queue", "video_queue1");
 
 
-            Element _decoderA = ElementFactory.Make("decodebin", "d");
+            Element _videoDecoder = ElementFactory.Make("decodebin", "d");
 
 
 
@@ -1224,7 +1224,7 @@ namespace customcntrol
 
             // audio queue
             Element audio_queue = ElementFactory.Make("queue", "audio_queue");
-            Element _decoderA1 = ElementFactory.Make("decodebin", "adec");
+            Element _audioDecoder = ElementFactory.Make("decodebin", "adec");
             Element audio_queue1 = ElementFactory.Make("queue", "audio_queue1");
 
             Element audioConvert = ElementFactory.Make("audioconvert", "acv");
@@ -1303,10 +1303,10 @@ namespace customcntrol
             Pipeline pipeline = new Pipeline("test-pipeline");
             // The null check runs after several properties have already been set on these
             // elements, so a missing plugin would throw earlier rather than reach this message.
-            if (source == null || mainqueue == null || video_queue1 == null || _decoderA == null || videorate == null
+            if (source == null || mainqueue == null || video_queue1 == null || _videoDecoder == null || videorate == null
                 || capsfilter == null || videoscale == null || filtervs == null || video_queue == null || _demux == null
                 || csp == null || _videoSink == null || pipeline == null || txt == null || audio_queue == null || audio_queue1 == null ||
-                _decoderA1 == null || audioConvert == null || level == null || volume == null || audioresample == null
+                _audioDecoder == null || audioConvert == null || level == null || volume == null || audioresample == null
                 || autoaudiosink == null || filterrgb == null || csp2 == null || deinterlace == null)
 
             {
@@ -1315,12 +1315,12 @@ namespace customcntrol
             }
 
 
-            ((Bin)pipeline).Add(source, mainqueue, _decoderA, csp, video_queue1, video_queue, _demux, _videoSink
+            ((Bin)pipeline).Add(source, mainqueue, _videoDecoder, csp, video_queue1, video_queue, _demux, _videoSink
                 , txt, videorate, capsfilter, videoscale, filtervs, filterrgb, csp2, deinterlace);
 
 
 
-            ((Bin)pipeline).Add(audio_queue, audio_queue1, _decoderA1, audioConvert, level, volume, audioresample, autoaudiosink);
+            ((Bin)pipeline).Add(audio_queue, audio_queue1, _audioDecoder, audioConvert, level, volume, audioresample, autoaudiosink);
             ((Bin)pipeline).Add(videotee);
             ((Bin)pipeline).Add(previewQueue);
             ((Bin)pipeline).Add(analysisQueue);
@@ -1348,7 +1348,7 @@ namespace customcntrol
 
             // decodebin exposes pads only after it has typefound the stream, so linking happens
             // here. The IsLinked check keeps a second video pad from replacing the first.
-            _decoderA.PadAdded += (o, args) =>
+            _videoDecoder.PadAdded += (o, args) =>
             {
                 Caps pr = args.NewPad.QueryCaps();
                 if (pr == null)
@@ -1382,7 +1382,7 @@ namespace customcntrol
 
             };
 
-            _decoderA1.PadAdded += (o, args) =>
+            _audioDecoder.PadAdded += (o, args) =>
             {
                 Caps pr = args.NewPad.QueryCaps();
                 if (pr == null)
@@ -1410,13 +1410,13 @@ namespace customcntrol
 
 
 
-            if (!video_queue.Link(_decoderA))
+            if (!video_queue.Link(_videoDecoder))
             {
                 Console.WriteLine("Elements could not be linked.");
                 return null;
             }
 
-            if (!audio_queue.Link(_decoderA1))
+            if (!audio_queue.Link(_audioDecoder))
             {
                 Console.WriteLine("Elements could not be linked.");
                 return null;
@@ -1602,7 +1602,7 @@ namespace customcntrol
             source["buffer-size"] = 20000000;
 
             Element video_queue = ElementFactory.Make("queue2", "video_queue");
-            Element _decoderA = ElementFactory.Make("decodebin", "d");
+            Element _videoDecoder = ElementFactory.Make("decodebin", "d");
             Element videoConvert = ElementFactory.Make("videoconvert", "csp");
             Element _demux = ElementFactory.Make("tsdemux", "demux");
             Element _videoSink = ElementFactory.Make("autovideosink", "autovideosink");
@@ -1610,7 +1610,7 @@ namespace customcntrol
             // audio section //
 
             Element audio_queue = ElementFactory.Make("queue2", "audio_queue");
-            Element _decoderA1 = ElementFactory.Make("decodebin", "adec");
+            Element _audioDecoder = ElementFactory.Make("decodebin", "adec");
             Element audioConvert = ElementFactory.Make("audioconvert", "acv");
             Element level = ElementFactory.Make("level", "lvl");
             level["message"] = true;
@@ -1646,9 +1646,9 @@ namespace customcntrol
             txt1["draw-outline"] = true;
 
             Pipeline pipeline = new Pipeline("test-pipeline");
-            if (source == null || video_queue == null || _decoderA == null
+            if (source == null || video_queue == null || _videoDecoder == null
                 || _demux == null || videoConvert == null || _videoSink == null || pipeline == null || txt == null ||
-                txt1 == null || audio_queue == null || _decoderA1 == null || audioConvert == null || level == null ||
+                txt1 == null || audio_queue == null || _audioDecoder == null || audioConvert == null || level == null ||
                 volume == null || audioresample == null || autoaudiosink == null)
             {
                 Console.WriteLine("Not all elements could be created.");
@@ -1657,8 +1657,8 @@ namespace customcntrol
 
 
 
-            ((Bin)pipeline).Add(source, _decoderA, videoConvert, video_queue, _demux, _videoSink, txt, txt1);
-            ((Bin)pipeline).Add(audio_queue, _decoderA1, audioConvert, level, volume, audioresample, autoaudiosink);
+            ((Bin)pipeline).Add(source, _videoDecoder, videoConvert, video_queue, _demux, _videoSink, txt, txt1);
+            ((Bin)pipeline).Add(audio_queue, _audioDecoder, audioConvert, level, volume, audioresample, autoaudiosink);
 
             if (!source.Link(_demux))
             {
@@ -1666,7 +1666,7 @@ namespace customcntrol
                 return null;
             }
 
-            _decoderA.PadAdded += (o, args) =>
+            _videoDecoder.PadAdded += (o, args) =>
             {
                 Caps pr = args.NewPad.QueryCaps();
                 if (pr == null)
@@ -1688,7 +1688,7 @@ namespace customcntrol
 
             };
 
-            _decoderA1.PadAdded += (o, args) =>
+            _audioDecoder.PadAdded += (o, args) =>
             {
                 Caps po = args.NewPad.QueryCaps();
                 if (po == null)
@@ -1710,13 +1710,13 @@ namespace customcntrol
 
             };
 
-            if (!video_queue.Link(_decoderA))
+            if (!video_queue.Link(_videoDecoder))
             {
                 Console.WriteLine("Elements could not be linked.");
                 return null;
             }
 
-            if (!audio_queue.Link(_decoderA1))
+            if (!audio_queue.Link(_audioDecoder))
             {
                 Console.WriteLine("Elements could not be linked.");
                 return null;
@@ -2666,36 +2666,36 @@ namespace customcntrol
                 lastmenu?.Dispose();
                 ContextMenuStrip stripMenus = lastmenu = new ContextMenuStrip();
 
-                ToolStripMenuItem addItem = new ToolStripMenuItem();
-                addItem.Name = "addToolStripMenuItem1";
-                addItem.Size = new Size(175, 24);
+                ToolStripMenuItem fullscreenItem = new ToolStripMenuItem();
+                fullscreenItem.Name = "addToolStripMenuItem1";
+                fullscreenItem.Size = new Size(175, 24);
                 if (isfullscreen)
                 {
-                    addItem.Text = "Exit FullScreen";
-                    addItem.Image = global::gstreamer15.Properties.Resources.collase;
+                    fullscreenItem.Text = "Exit FullScreen";
+                    fullscreenItem.Image = global::gstreamer15.Properties.Resources.collase;
                 }
                 else
                 {
-                    addItem.Text = "FullScreen";
-                    addItem.Image = global::gstreamer15.Properties.Resources.fullscreen;
+                    fullscreenItem.Text = "FullScreen";
+                    fullscreenItem.Image = global::gstreamer15.Properties.Resources.fullscreen;
                 }
-                addItem.Click += new EventHandler(videoPanel_doubleClick);
+                fullscreenItem.Click += new EventHandler(videoPanel_doubleClick);
 
 
-                ToolStripMenuItem removeItem = new ToolStripMenuItem();
-                removeItem.Name = "removeToolStripMenuItem1";
-                removeItem.Size = new Size(175, 24);
-                removeItem.Text = "Reload";
-                removeItem.Image = global::gstreamer15.Properties.Resources.reload;
-                removeItem.Click += new EventHandler(reloadpanel);
+                ToolStripMenuItem reloadItem = new ToolStripMenuItem();
+                reloadItem.Name = "removeToolStripMenuItem1";
+                reloadItem.Size = new Size(175, 24);
+                reloadItem.Text = "Reload";
+                reloadItem.Image = global::gstreamer15.Properties.Resources.reload;
+                reloadItem.Click += new EventHandler(reloadpanel);
 
 
-                ToolStripMenuItem clearItem = new ToolStripMenuItem();
-                clearItem.Name = "muteToolStripMenuItem1";
-                clearItem.Size = new Size(175, 24);
-                clearItem.Text = "Mute";
-                clearItem.Image = global::gstreamer15.Properties.Resources.mute;
-                clearItem.Click += new EventHandler(pic_Click);
+                ToolStripMenuItem muteItem = new ToolStripMenuItem();
+                muteItem.Name = "muteToolStripMenuItem1";
+                muteItem.Size = new Size(175, 24);
+                muteItem.Text = "Mute";
+                muteItem.Image = global::gstreamer15.Properties.Resources.mute;
+                muteItem.Click += new EventHandler(pic_Click);
 
 
                 ToolStripMenuItem alarmItem = new ToolStripMenuItem();
@@ -2713,7 +2713,7 @@ namespace customcntrol
                 }
                 alarmItem.Click += new EventHandler(alarm_Click);
 
-                stripMenus.Items.AddRange(new ToolStripItem[] { addItem, removeItem, clearItem, alarmItem });
+                stripMenus.Items.AddRange(new ToolStripItem[] { fullscreenItem, reloadItem, muteItem, alarmItem });
                 stripMenus.Name = "contextMenuStrip1";
                 stripMenus.Size = new Size(176, 104);
                 // Shows the menu twice, the second time at the cursor's screen position. The later
