@@ -221,18 +221,18 @@ namespace customcntrol
                                         // The level timestamp is in nanoseconds. The first silent
                                         // message stores the start of the silent run in
                                         // oldaudiotime, and zero means "not currently silent".
-                                        ulong timeout = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
+                                        ulong timestamp = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
 
                                         if (oldaudiotime == 0)
                                         {
-                                            oldaudiotime = timeout;
+                                            oldaudiotime = timestamp;
                                         }
                                         // Integer division truncates to whole seconds, so with
                                         // audioktime = 5 the alarm fires only once 6 whole seconds
                                         // of silence have passed (for example, 6 000 000 000 ns
                                         // gives 6 > 5). The isaudioloss latch makes the beep, log,
                                         // mail and status write happen once per silent run.
-                                        if ((timeout - oldaudiotime) / 1000000000 > audioktime)
+                                        if ((timestamp - oldaudiotime) / 1000000000 > audioktime)
 
                                             if (!isaudioloss)
                                             {
@@ -304,13 +304,13 @@ namespace customcntrol
                                     audiometer.SetData(data, 0, data.Length);
                                     if (currentL < 1)
                                     {
-                                        ulong timeout = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
+                                        ulong timestamp = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
 
                                         if (oldaudiotime == 0)
                                         {
-                                            oldaudiotime = timeout;
+                                            oldaudiotime = timestamp;
                                         }
-                                        if ((timeout - oldaudiotime) / 1000000000 > audioktime)
+                                        if ((timestamp - oldaudiotime) / 1000000000 > audioktime)
 
                                             if (!isaudioloss)
                                             {
@@ -410,7 +410,7 @@ namespace customcntrol
                         // luma-average is normalised to 0..1. The value 0.064 used below separates
                         // "black" from dark picture content.
                         decimal luma = Convert.ToDecimal(s.GetValue("luma-average").Val);
-                        decimal varsnce = Convert.ToDecimal(s.GetValue("luma-variance").Val);
+                        decimal variance = Convert.ToDecimal(s.GetValue("luma-variance").Val);
 
                         // Black detection uses the same run-timing pattern as audio loss:
                         // oldblacktime marks the start of the dark run in nanoseconds, and the
@@ -418,13 +418,13 @@ namespace customcntrol
                         if (luma < new decimal(0.064))
                         {
 
-                            ulong timeout = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
+                            ulong timestamp = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
 
                             if (oldblacktime == 0)
                             {
-                                oldblacktime = timeout;
+                                oldblacktime = timestamp;
                             }
-                            if ((timeout - oldblacktime) / 1000000000 > blacktime)
+                            if ((timestamp - oldblacktime) / 1000000000 > blacktime)
 
                                 if (!isblack)
                                 {
@@ -497,16 +497,16 @@ namespace customcntrol
                         if(lumaold==luma || (Math.Abs((decimal)(lumaold - luma))) < new decimal(0.00003))
                         {
                             Console.WriteLine(luma.ToString());
-                            ulong timeout = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
+                            ulong timestamp = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
 
                             if (oldlumatime == 0)
                             {
-                                oldlumatime = timeout;
+                                oldlumatime = timestamp;
                             }
                             // As with black, more than freezektime whole seconds of unchanged luma
                             // are needed before the alarm fires. For example, with freezektime =
                             // 5, 6 s of identical frames trigger it.
-                            if ((timeout - oldlumatime) / 1000000000 > freezektime)
+                            if ((timestamp - oldlumatime) / 1000000000 > freezektime)
 
                                 if (!isfreeze)
                                 {
@@ -590,16 +590,16 @@ namespace customcntrol
             if (!Gst.Video.Global.IsVideoOverlayPrepareWindowHandleMessage(message))
                 return;
 
-            Element geometryOverlay = message.Src as Element;
-            if (geometryOverlay == null)
+            Element msgsrc = message.Src as Element;
+            if (msgsrc == null)
                 return;
 
             // The overlay is looked up by interface on the whole bin, so the sink element choice
             // can change without this code changing.
-            Element src = (_pipeline as Gst.Bin)?.GetByInterface(Gst.Video.VideoOverlayAdapter.GType);
-            if (src == null)
+            Element imagesink = (_pipeline as Gst.Bin)?.GetByInterface(Gst.Video.VideoOverlayAdapter.GType);
+            if (imagesink == null)
                 Console.WriteLine("Overlay is null");
-            Gst.Video.VideoOverlayAdapter overlay = new Gst.Video.VideoOverlayAdapter(src.Handle);
+            Gst.Video.VideoOverlayAdapter overlay = new Gst.Video.VideoOverlayAdapter(imagesink.Handle);
             overlay.WindowHandle= _videoPanelHandle;
             overlay.HandleEvents(true);
         }
@@ -776,8 +776,8 @@ namespace customcntrol
             Element vr = ElementFactory.Make("videorate", "vr");
             Element csp = ElementFactory.Make("videoconvert", "csp");
             Element demux = ElementFactory.Make("tsdemux", "demux");
-            Element vs2 = ElementFactory.Make("d3dvideosink", "autovideosink");
-            Element vid_alayse = ElementFactory.Make("videoanalyse", "videoanalyse");
+            Element videosink = ElementFactory.Make("d3dvideosink", "autovideosink");
+            Element videoanalyse = ElementFactory.Make("videoanalyse", "videoanalyse");
             Element csp1 = ElementFactory.Make("videoconvert", "csp2");
             Element deint = ElementFactory.Make("deinterlace", "deinterlace");
 
@@ -787,11 +787,11 @@ namespace customcntrol
             // alarm_Click toggles the same property at run time.
             if (isalarm)
             {
-                vid_alayse["message"] = true;
+                videoanalyse["message"] = true;
             }
             else
             {
-                vid_alayse["message"] = false;
+                videoanalyse["message"] = false;
             }
             Element vscale = ElementFactory.Make("videoscale", "vscale");
 
@@ -807,7 +807,7 @@ namespace customcntrol
             // Every tile starts muted so the wall is silent. A click on one tile unmutes only that
             // tile after Form19.stopaudio mutes the others.
             vol["mute"] = true;
-            Element asmple = ElementFactory.Make("audioresample", "aesample");
+            Element resample = ElementFactory.Make("audioresample", "aesample");
             Element aout = ElementFactory.Make("autoaudiosink", "as");
 
 
@@ -844,8 +844,8 @@ namespace customcntrol
             Pipeline test_pipeline = new Pipeline("test-pipeline");
             if (src == null || videoQueue1 == null || vdec == null || vr == null || filterdef == null
                 || vscale == null || filterdefvs == null || videoQueue == null || demux == null || csp == null
-                || vs2 == null || test_pipeline == null || overlay == null || audioQueue == null || audioQueue1 == null
-                || adec == null || acv == null || lvl == null || vol == null || asmple == null || aout == null || vid_alayse == null || filterrgbvs == null
+                || videosink == null || test_pipeline == null || overlay == null || audioQueue == null || audioQueue1 == null
+                || adec == null || acv == null || lvl == null || vol == null || resample == null || aout == null || videoanalyse == null || filterrgbvs == null
                 || csp1 == null || deint == null)
             {
                 Console.WriteLine("Not all elements could be created.");
@@ -853,8 +853,8 @@ namespace customcntrol
             }
 
 
-            test_pipeline.Add(src, vdec, csp, videoQueue1, videoQueue, demux, vs2, overlay, vr, filterdef, vscale, filterdefvs, vid_alayse, filterrgbvs, csp1,deint);
-            test_pipeline.Add(audioQueue, audioQueue1, adec, acv, lvl, vol, asmple, aout);
+            test_pipeline.Add(src, vdec, csp, videoQueue1, videoQueue, demux, videosink, overlay, vr, filterdef, vscale, filterdefvs, videoanalyse, filterrgbvs, csp1,deint);
+            test_pipeline.Add(audioQueue, audioQueue1, adec, acv, lvl, vol, resample, aout);
             if (!src.Link(demux))
             {
                 Console.WriteLine("Elements could not be linked.");
@@ -963,12 +963,12 @@ namespace customcntrol
                 return null;
             }
             
-            if (!csp.Link(vid_alayse))
+            if (!csp.Link(videoanalyse))
             {
                 Console.WriteLine("Elements could not be linked.");
                 return null;
             }
-            if (!vid_alayse.Link(overlay))
+            if (!videoanalyse.Link(overlay))
             {
                 Console.WriteLine("Elements could not be linked.");
                 return null;
@@ -1008,7 +1008,7 @@ namespace customcntrol
                     }
                 }
 
-                if (!filterrgbvs.Link(vs2))
+                if (!filterrgbvs.Link(videosink))
                 {
                     Console.WriteLine("Elements could not be linked.");
                     return null;
@@ -1016,7 +1016,7 @@ namespace customcntrol
             }
             else
             {
-                if (!overlay.Link(vs2))
+                if (!overlay.Link(videosink))
                 {
                     Console.WriteLine("Elements could not be linked.");
                     return null;
@@ -1033,12 +1033,12 @@ namespace customcntrol
                 Console.WriteLine("Elements could not be linked.");
                 return null;
             }
-            if (!vol.Link(asmple))
+            if (!vol.Link(resample))
             {
                 Console.WriteLine("Elements could not be linked.");
                 return null;
             }
-            if (!asmple.Link(aout))
+            if (!resample.Link(aout))
             {
                 Console.WriteLine("Elements could not be linked.");
                 return null;
@@ -1068,7 +1068,7 @@ namespace customcntrol
             lvl["message"] = true;
             Element vol = Gst.ElementFactory.Make("volume", "vol");
             vol["mute"] = true;
-            Element asmple = Gst.ElementFactory.Make("audioresample", "aesample");
+            Element resample = Gst.ElementFactory.Make("audioresample", "aesample");
             Element aout = Gst.ElementFactory.Make("autoaudiosink", "as");
             Element overlay = Gst.ElementFactory.Make("textoverlay", "txt");
             // Integer values follow the textoverlay alignment enums (see getvlighn and gethlighn).
@@ -1084,25 +1084,25 @@ namespace customcntrol
             overlay["shaded-background"] = ismviewbg;
             overlay["valignment"] = getvlighn(valign);
             overlay["halignment"] = gethlighn(halign);
-            Element overlaysudio = Gst.ElementFactory.Make("textoverlay", "txt1");
-            overlaysudio["valignment"] = (int)2;
-            overlaysudio["halignment"] = (int)2;
-            overlaysudio["font-desc"] = "Sans, 20";
-            overlaysudio["draw-outline"] = true;
+            Element overlay1 = Gst.ElementFactory.Make("textoverlay", "txt1");
+            overlay1["valignment"] = (int)2;
+            overlay1["halignment"] = (int)2;
+            overlay1["font-desc"] = "Sans, 20";
+            overlay1["draw-outline"] = true;
 
             Pipeline test_pipeline = new Pipeline("test-pipeline");
             if (src == null || vdec == null || videoQueue == null || demux == null || videoConvert == null || sink == null
                 || test_pipeline == null || overlay == null || audioQueue == null || adec == null || audioConvert == null || lvl == null
-                || vol == null || asmple == null || aout == null
-                || overlaysudio == null)
+                || vol == null || resample == null || aout == null
+                || overlay1 == null)
             {
                 Console.WriteLine("Not all elements could be created.");
                 return null;
             }
 
 
-            test_pipeline.Add(src, vdec, videoConvert, videoQueue, demux, sink, overlay, overlaysudio);
-            test_pipeline.Add(audioQueue, adec, audioConvert, lvl, vol, asmple, aout);
+            test_pipeline.Add(src, vdec, videoConvert, videoQueue, demux, sink, overlay, overlay1);
+            test_pipeline.Add(audioQueue, adec, audioConvert, lvl, vol, resample, aout);
 
             if (!src.Link(demux))
             {
@@ -1164,12 +1164,12 @@ namespace customcntrol
                 Console.WriteLine("Elements could not be linked.");
                 return null;
             }
-            if (!overlay.Link(overlaysudio))
+            if (!overlay.Link(overlay1))
             {
                 Console.WriteLine("Elements could not be linked.");
                 return null;
             }
-            if (!overlaysudio.Link(sink))
+            if (!overlay1.Link(sink))
             {
                 Console.WriteLine("Elements could not be linked.");
                 return null;
@@ -1185,12 +1185,12 @@ namespace customcntrol
                 Console.WriteLine("Elements could not be linked.");
                 return null;
             }
-            if (!vol.Link(asmple))
+            if (!vol.Link(resample))
             {
                 Console.WriteLine("Elements could not be linked.");
                 return null;
             }
-            if (!asmple.Link(aout))
+            if (!resample.Link(aout))
             {
                 Console.WriteLine("Elements could not be linked.");
                 return null;
@@ -1233,17 +1233,17 @@ namespace customcntrol
                 y = this.Location.Y;
                 ledcount = audiometer.LEDCount;
 
-                Gst.Element udpfile = ((Gst.Bin)_pipeline).GetByName("udp");
+                Gst.Element source = ((Gst.Bin)_pipeline).GetByName("udp");
                 Gst.Element overlay = ((Gst.Bin)_pipeline).GetByName("txt");
                 Gst.Element demux = ((Gst.Bin)_pipeline).GetByName("demux");
 
                 // tsdemux exposes pads only for this program, so a stream that carries several
                 // programs shows one of them.
                 demux["program-number"] = prog;
-                udpfile["uri"] = address;
+                source["uri"] = address;
                 if (networkname != "")
                 {
-                    udpfile["multicast-iface"] = networkname;
+                    source["multicast-iface"] = networkname;
                 }
                 // textoverlay parses its text as Pango markup, so markup characters in the channel
                 // name are escaped. "&" is replaced first; doing it later would re-escape the
@@ -1768,8 +1768,8 @@ DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath
             {
                 using MailMessage mail = new MailMessage();
                 mail.From = new MailAddress(mail_from, "MV Multiview");
-                string[] Multi1 = mail_to.Split(',');
-                foreach (string email in Multi1)
+                string[] MultiTo = mail_to.Split(',');
+                foreach (string email in MultiTo)
                 {
                     try
                     {
@@ -1777,8 +1777,8 @@ DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath
                     }
                     catch (Exception ex) { }
                 }
-                string[] Multi = cc_to.Split(',');
-                foreach (string email in Multi)
+                string[] MultiCC = cc_to.Split(',');
+                foreach (string email in MultiCC)
                 {
                     try
                     {
@@ -1825,51 +1825,51 @@ DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath
             {
                 lastmenu?.Dispose();
                 ContextMenuStrip m = lastmenu = new ContextMenuStrip();
-                ToolStripMenuItem c = new ToolStripMenuItem();
-                c.Name = "addToolStripMenuItem1";
-                c.Size = new System.Drawing.Size(175, 24);
+                ToolStripMenuItem fullscreenItem = new ToolStripMenuItem();
+                fullscreenItem.Name = "addToolStripMenuItem1";
+                fullscreenItem.Size = new System.Drawing.Size(175, 24);
                 if (isfullscreen)
                 {
-                    c.Text = "Exit FullScreen";
-                    c.Image = gstreamer15.Properties.Resources.collase;
+                    fullscreenItem.Text = "Exit FullScreen";
+                    fullscreenItem.Image = gstreamer15.Properties.Resources.collase;
                 }
                 else
                 {
-                    c.Text = "FullScreen";
-                    c.Image = gstreamer15.Properties.Resources.fullscreen;
+                    fullscreenItem.Text = "FullScreen";
+                    fullscreenItem.Image = gstreamer15.Properties.Resources.fullscreen;
                 }
 
                 // The fullscreen menu item reuses the double-click toggle, so its label depends on
                 // the current state when the menu opens.
-                c.Click += new EventHandler(videoPanel_doubleClick);
+                fullscreenItem.Click += new EventHandler(videoPanel_doubleClick);
 
-                ToolStripMenuItem d = new ToolStripMenuItem();
-                d.Name = "removeToolStripMenuItem1";
-                d.Size = new System.Drawing.Size(175, 24);
-                d.Text = "Reload";
-                d.Image = gstreamer15.Properties.Resources.reload;
-                d.Click += new EventHandler(reloadpanel);
+                ToolStripMenuItem reloadItem = new ToolStripMenuItem();
+                reloadItem.Name = "removeToolStripMenuItem1";
+                reloadItem.Size = new System.Drawing.Size(175, 24);
+                reloadItem.Text = "Reload";
+                reloadItem.Image = gstreamer15.Properties.Resources.reload;
+                reloadItem.Click += new EventHandler(reloadpanel);
                 ToolStripMenuItem mute = new ToolStripMenuItem();
                 mute.Name = "muteToolStripMenuItem1";
                 mute.Size = new System.Drawing.Size(175, 24);
                 mute.Text = "Mute";
                 mute.Image = gstreamer15.Properties.Resources.mute;
                 mute.Click += new EventHandler(pic_Click);
-                ToolStripMenuItem alarmx = new ToolStripMenuItem();
-                alarmx.Name = "alarmToolStripMenuItem1";
-                alarmx.Size = new System.Drawing.Size(175, 24);
+                ToolStripMenuItem alarmItem = new ToolStripMenuItem();
+                alarmItem.Name = "alarmToolStripMenuItem1";
+                alarmItem.Size = new System.Drawing.Size(175, 24);
                 if(isalarm)
                 {
-                    alarmx.Text = "Disable Alarm";
-                    alarmx.Image = gstreamer15.Properties.Resources.desablealarm;
+                    alarmItem.Text = "Disable Alarm";
+                    alarmItem.Image = gstreamer15.Properties.Resources.desablealarm;
                 }
                 else
                 {
-                    alarmx.Text = "Enable Alarm";
-                    alarmx.Image = gstreamer15.Properties.Resources.enablealarm; 
+                    alarmItem.Text = "Enable Alarm";
+                    alarmItem.Image = gstreamer15.Properties.Resources.enablealarm; 
                 }
-                alarmx.Click += new EventHandler(alarm_Click);
-                m.Items.AddRange(new ToolStripItem[] { c,d, mute,alarmx });
+                alarmItem.Click += new EventHandler(alarm_Click);
+                m.Items.AddRange(new ToolStripItem[] { fullscreenItem,reloadItem, mute,alarmItem });
                 m.Name = "contextMenuStrip1";
                 m.Size = new System.Drawing.Size(176, 104);
                 m.Show(videoPanel, e.Location);
@@ -2154,8 +2154,8 @@ DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath
                     oldlumatime = 0;
                     isblack = false;
                     isfreeze = false;
-                    Gst.Element vid_alayse = ((Gst.Bin)_pipeline).GetByName("videoanalyse");
-                    vid_alayse["message"] = false;
+                    Gst.Element videoanalyse = ((Gst.Bin)_pipeline).GetByName("videoanalyse");
+                    videoanalyse["message"] = false;
                 }
                 else
                 {
@@ -2164,8 +2164,8 @@ DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath
                     oldlumatime = 0;
                     isblack = false;
                     isfreeze = false;
-                    Gst.Element vid_alayse = ((Gst.Bin)_pipeline).GetByName("videoanalyse");
-                    vid_alayse["message"] = true;
+                    Gst.Element videoanalyse = ((Gst.Bin)_pipeline).GetByName("videoanalyse");
+                    videoanalyse["message"] = true;
                 }
             }
             catch (Exception ex)
@@ -2237,27 +2237,27 @@ DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath
         /// </summary>
         private int getvlighn(string v)
         {
-            int vid = 2;
+            int align = 2;
             switch (v)
             {
                 case "top":
-                    vid = 2;
+                    align = 2;
                     break;
                 case "center":
-                    vid = 4;
+                    align = 4;
                     break;
                 case "bottom":
-                    vid = 1;
+                    align = 1;
                     break;
                 case "baseline":
-                    vid = 0;
+                    align = 0;
                     break;
                 default:
-                    vid = 2;
+                    align = 2;
                     break;
 
             }
-            return vid;
+            return align;
             
         }
         /// <summary>
@@ -2266,24 +2266,24 @@ DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath
         /// </summary>
         private int gethlighn(string v)
         {
-            int did = 0;
+            int align = 0;
             switch (v)
             {
                 case "left":
-                    did = 0;
+                    align = 0;
                     break;
                 case "center":
-                    did = 1;
+                    align = 1;
                     break;
                 case "right":
-                    did = 2;
+                    align = 2;
                     break;
                 default:
-                    did =0;
+                    align =0;
                     break;
 
             }
-            return did;
+            return align;
 
         }
 
