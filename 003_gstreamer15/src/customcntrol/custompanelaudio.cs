@@ -188,17 +188,17 @@ namespace customcntrol
                                 // meter. 0 dB gives 100, -20 dB gives 10 and -40 dB gives 1. So
                                 // the "< 1" test below means the left channel is quieter than -40
                                 // dBFS.
-                                double rmsLinearL = Math.Pow(10, (Double)((GLib.Value)list[0]).Val / 20) * 100;
-                                double rmsLinearR = Math.Pow(10, (Double)((GLib.Value)list[1]).Val / 20) * 100;
-                                int[] colr = new int[2];
-                                colr[0] = (int)rmsLinearL;
-                                colr[1] = (int)rmsLinearR;
+                                double peakL = Math.Pow(10, (Double)((GLib.Value)list[0]).Val / 20) * 100;
+                                double peakR = Math.Pow(10, (Double)((GLib.Value)list[1]).Val / 20) * 100;
+                                int[] channels = new int[2];
+                                channels[0] = (int)peakL;
+                                channels[1] = (int)peakR;
                                 try
                                 {
                                     
-                                        audiometer.SetData(colr, 0, colr.Length);
+                                        audiometer.SetData(channels, 0, channels.Length);
                                     
-                                    if (rmsLinearL < 1)
+                                    if (peakL < 1)
                                     {
                                         var time = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
                                         // An oldaudiotime of 0 means no silent run is being timed.
@@ -259,7 +259,7 @@ namespace customcntrol
                                     }
                                     else
                                     {
-                                        if (cl == Color.Red && colr[0] > 1)
+                                        if (cl == Color.Red && channels[0] > 1)
                                         {
                                             cl = Color.Green;
                                             Invalidate();
@@ -304,17 +304,17 @@ namespace customcntrol
                                 lbl2.NewText = "No Audio";
                                 // In mono only the left band gets data, and lbl2 shows "No Audio"
                                 // in place of a right-channel value.
-                                double rmsLinearL = Math.Pow(10, (Double)((GLib.Value)list[0]).Val / 20) * 100;
+                                double peakL = Math.Pow(10, (Double)((GLib.Value)list[0]).Val / 20) * 100;
 
-                                int[] colr = new int[1];
-                                colr[0] = (int)rmsLinearL;
+                                int[] channels = new int[1];
+                                channels[0] = (int)peakL;
                                 try
                                 {
                                     
-                                        audiometer.SetData(colr, 0, colr.Length);
+                                        audiometer.SetData(channels, 0, channels.Length);
                                     
                                     
-                                    if (rmsLinearL < 1)
+                                    if (peakL < 1)
                                     {
                                         var time = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
                                         if (oldaudiotime == 0)
@@ -365,7 +365,7 @@ namespace customcntrol
                                     }
                                     else
                                     {
-                                        if (cl == Color.Red && colr[0] > 1)
+                                        if (cl == Color.Red && channels[0] > 1)
                                         {
                                             cl = Color.Green;
                                             Invalidate();
@@ -600,15 +600,15 @@ namespace customcntrol
 
         public Pipeline CreatePipeline(string name)
         {
-            // deint and deinter are computed here, but the launch string below is fixed text.
-            string deint = "false";
+            // ismute and deinter are computed here, but the launch string below is fixed text.
+            string ismute = "false";
             if (isalarm)
             {
-                deint = "true";
+                ismute = "true";
             }
             else
             {
-                deint = "false";
+                ismute = "false";
             }
             deinter = "";
             if (ismviewbg || isdeinterlace)
@@ -717,7 +717,7 @@ namespace customcntrol
             Element demux = ((Bin)_pipeline).GetByName("demux");
             // This looks for an element named "decoder" for its pad events; those events drive the
             // isaudio/isvideo flags.
-            Element vsrc = ((Bin)_pipeline).GetByName("decoder");
+            Element decoder = ((Bin)_pipeline).GetByName("decoder");
             src["location"] = address;
             text["text"] = chname.Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;");
             text["font-desc"] = mviewfontfamily + ", " + fontdis;
@@ -728,7 +728,7 @@ namespace customcntrol
             text["shading-value"] = (int)(mviewbgalpha * 25.5);
             text["valignment"] = getvlighn(valign);
             text["halignment"] = gethlighn(halign);
-            vsrc.PadAdded += (o, args) =>
+            decoder.PadAdded += (o, args) =>
             {
                 var newPadCaps = args.NewPad.QueryCaps();
                 if (newPadCaps == null)
@@ -744,7 +744,7 @@ namespace customcntrol
                     isaudio = true;
                 }
             };
-            vsrc.NoMorePadsEvent += (o, args) =>
+            decoder.NoMorePadsEvent += (o, args) =>
             {
                 // When pad creation ends without both an audio and a video pad, a long alarm
                 // sounds. Mail names audio first if both are missing.
@@ -773,7 +773,7 @@ namespace customcntrol
                     }
                 }
             };
-            vsrc.PadRemoved += (o, args) =>
+            decoder.PadRemoved += (o, args) =>
             {
                 try
                 {
@@ -1260,30 +1260,30 @@ namespace customcntrol
 
                 lastmenu?.Dispose();
                 ContextMenuStrip m = lastmenu = new ContextMenuStrip();
-                ToolStripMenuItem a1 = new ToolStripMenuItem();
-                a1.Name = "addToolStripMenuItem1";
-                a1.Size = new System.Drawing.Size(175, 24);
+                ToolStripMenuItem fullscreenItem = new ToolStripMenuItem();
+                fullscreenItem.Name = "addToolStripMenuItem1";
+                fullscreenItem.Size = new System.Drawing.Size(175, 24);
                 if (isfullscreen == true)
                 {
-                    a1.Text = "Exit FullScreen";
-                    a1.Image = global::gstreamer15.Properties.Resources.collase;
+                    fullscreenItem.Text = "Exit FullScreen";
+                    fullscreenItem.Image = global::gstreamer15.Properties.Resources.collase;
                 }
                 else
                 {
-                    a1.Text = "FullScreen";
-                    a1.Image = global::gstreamer15.Properties.Resources.fullscreen;
+                    fullscreenItem.Text = "FullScreen";
+                    fullscreenItem.Image = global::gstreamer15.Properties.Resources.fullscreen;
                 }
                 // The fullscreen menu item reuses the double-click handler, so both paths toggle
                 // the same way.
-                a1.Click += (senderr, eee) => videoPanel_doubleClick(videoPanel, EventArgs.Empty);
+                fullscreenItem.Click += (s, ev) => videoPanel_doubleClick(videoPanel, EventArgs.Empty);
 
 
-                ToolStripMenuItem a = new ToolStripMenuItem();
-                a.Name = "removeToolStripMenuItem1";
-                a.Size = new System.Drawing.Size(175, 24);
-                a.Text = "Reload";
-                a.Image = global::gstreamer15.Properties.Resources.reload;
-                a.Click += new System.EventHandler(this.reloadpanel);
+                ToolStripMenuItem reloadItem = new ToolStripMenuItem();
+                reloadItem.Name = "removeToolStripMenuItem1";
+                reloadItem.Size = new System.Drawing.Size(175, 24);
+                reloadItem.Text = "Reload";
+                reloadItem.Image = global::gstreamer15.Properties.Resources.reload;
+                reloadItem.Click += new System.EventHandler(this.reloadpanel);
 
                 ToolStripMenuItem muteitem = new ToolStripMenuItem();
                 muteitem.Name = "muteToolStripMenuItem1";
@@ -1307,7 +1307,7 @@ namespace customcntrol
                 }
                 alarmitem.Click += new System.EventHandler(this.alarm_Click);
 
-                m.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { a1, a, muteitem, alarmitem });
+                m.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { fullscreenItem, reloadItem, muteitem, alarmitem });
                 m.Name = "contextMenuStrip1";
                 m.Size = new System.Drawing.Size(176, 104);
 
@@ -1412,25 +1412,25 @@ namespace customcntrol
         private void startalarm(string path,string videosrccodec)
         {
 
-            string source ="";
+            string arguments ="";
             // Quotes are removed from the path so it stays one quoted argument on the command
             // line.
-            source = " -hide_banner -nostats -thread_queue_size 4120 -re -i \"" + (path ?? "").Replace("\"", "") + "\"";
+            arguments = " -hide_banner -nostats -thread_queue_size 4120 -re -i \"" + (path ?? "").Replace("\"", "") + "\"";
             // The helper is run with black-frame and freeze filters, and their reports arrive on
             // stderr.
-            source += " -vf \"blackframe=99:32,blackdetect,freezedetect = n = -65dB: d = 4\" -f null -";
-            System.Diagnostics.ProcessStartInfo proc = new System.Diagnostics.ProcessStartInfo();
-            proc.FileName = AppDomain.CurrentDomain.BaseDirectory + @"config\mvc.exe";
-            proc.CreateNoWindow = true;
-            proc.RedirectStandardError = true;
-            proc.UseShellExecute = false;
-            proc.Arguments = source;
-            proc.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+            arguments += " -vf \"blackframe=99:32,blackdetect,freezedetect = n = -65dB: d = 4\" -f null -";
+            System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo();
+            startInfo.FileName = AppDomain.CurrentDomain.BaseDirectory + @"config\mvc.exe";
+            startInfo.CreateNoWindow = true;
+            startInfo.RedirectStandardError = true;
+            startInfo.UseShellExecute = false;
+            startInfo.Arguments = arguments;
+            startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
             System.Diagnostics.Process p = new System.Diagnostics.Process();
             p.EnableRaisingEvents = true;
             p.ErrorDataReceived += ffmpeg_ErrorDataReceived;
             p.Exited += new EventHandler(myProcess_Exited);
-            p.StartInfo = proc;
+            p.StartInfo = startInfo;
             p.Start();
             // ErrorDataReceived only fires after asynchronous stderr reading has begun.
             p.BeginErrorReadLine();
