@@ -525,15 +525,13 @@ namespace customcntrol
         /// </summary>
         private void OnBusSyncMessage(object o, SyncMessageArgs args)
         {
-            var bus = o as Bus;
             var msg = args.Message;
 
             if (!Gst.Video.Global.IsVideoOverlayPrepareWindowHandleMessage(msg)) return;
             var src = msg.Src as Element;
             if (src == null) return;
 
-            var pipeline = _pipeline as Pipeline;
-            Element imagesink = (pipeline as Bin).GetByInterface(VideoOverlayAdapter.GType);
+            Element imagesink = _pipeline.GetByInterface(VideoOverlayAdapter.GType);
             if (imagesink == null) Console.WriteLine("Overlay is null");
 
             VideoOverlayAdapter overlayAdapter = new VideoOverlayAdapter(imagesink.Handle);
@@ -1315,19 +1313,19 @@ namespace customcntrol
             }
 
 
-            ((Bin)pipeline).Add(source, mainqueue, _videoDecoder, csp, video_queue1, video_queue, _demux, _videoSink
+            pipeline.Add(source, mainqueue, _videoDecoder, csp, video_queue1, video_queue, _demux, _videoSink
                 , txt, videorate, capsfilter, videoscale, filtervs, filterrgb, csp2, deinterlace);
 
 
 
-            ((Bin)pipeline).Add(audio_queue, audio_queue1, _audioDecoder, audioConvert, level, volume, audioresample, autoaudiosink);
-            ((Bin)pipeline).Add(videotee);
-            ((Bin)pipeline).Add(previewQueue);
-            ((Bin)pipeline).Add(analysisQueue);
-            ((Bin)pipeline).Add(grayconvert);
-            ((Bin)pipeline).Add(grayfilter);
-            ((Bin)pipeline).Add(analysis);
-            ((Bin)pipeline).Add(analysisSink);
+            pipeline.Add(audio_queue, audio_queue1, _audioDecoder, audioConvert, level, volume, audioresample, autoaudiosink);
+            pipeline.Add(videotee);
+            pipeline.Add(previewQueue);
+            pipeline.Add(analysisQueue);
+            pipeline.Add(grayconvert);
+            pipeline.Add(grayfilter);
+            pipeline.Add(analysis);
+            pipeline.Add(analysisSink);
 
 
 
@@ -1657,8 +1655,8 @@ namespace customcntrol
 
 
 
-            ((Bin)pipeline).Add(source, _videoDecoder, videoConvert, video_queue, _demux, _videoSink, txt, txt1);
-            ((Bin)pipeline).Add(audio_queue, _audioDecoder, audioConvert, level, volume, audioresample, autoaudiosink);
+            pipeline.Add(source, _videoDecoder, videoConvert, video_queue, _demux, _videoSink, txt, txt1);
+            pipeline.Add(audio_queue, _audioDecoder, audioConvert, level, volume, audioresample, autoaudiosink);
 
             if (!source.Link(_demux))
             {
@@ -1791,7 +1789,7 @@ namespace customcntrol
             {
                 overlay.VideoCodec = info.VideoCodec;
                 overlay.Resolution = _videoWidth + "x" + _videoHeight;
-                overlay.FPS = (_fps) + "";
+                overlay.FPS = _fps + "";
                 overlay.VideoPID = info.VideoPID + "";
             }
             else
@@ -1873,8 +1871,8 @@ namespace customcntrol
 
 
 
-                var source = ((Bin)_pipeline).GetByName("udp");
-                var mainQueue = ((Bin)_pipeline).GetByName("mainqueue");
+                var source = _pipeline.GetByName("udp");
+                var mainQueue = _pipeline.GetByName("mainqueue");
 
                 Pad inputPad = mainQueue.GetStaticPad("src");
                 // Raw TS packets are tapped after the main queue and before demuxing, so the
@@ -1882,8 +1880,8 @@ namespace customcntrol
                 inputPad.AddProbe(PadProbeType.Buffer, OnBuffer);
 
 
-                var t = ((Bin)_pipeline).GetByName("txt");
-                var demux = ((Bin)_pipeline).GetByName("demux");
+                var t = _pipeline.GetByName("txt");
+                var demux = _pipeline.GetByName("demux");
                 // tsdemux exposes pads only for this program number.
                 demux["program-number"] = prog;
 
@@ -1920,8 +1918,8 @@ namespace customcntrol
 
 
 
-                var videoQueue = ((Bin)_pipeline).GetByName("video_queue");
-                var audioQueue = ((Bin)_pipeline).GetByName("audio_queue");
+                var videoQueue = _pipeline.GetByName("video_queue");
+                var audioQueue = _pipeline.GetByName("audio_queue");
 
 
 
@@ -2185,7 +2183,7 @@ namespace customcntrol
         {
             try
             {
-                var volume1 = ((Bin)_pipeline).GetByName("vol");
+                var volume1 = _pipeline.GetByName("vol");
                 volume1["mute"] = true;
                 pic.Visible = false;
 
@@ -2254,7 +2252,7 @@ namespace customcntrol
                 p.stopaudio();
 
 
-                var volume1 = ((Bin)_pipeline).GetByName("vol");
+                var volume1 = _pipeline.GetByName("vol");
                 volume1["mute"] = false;
                 pic.Visible = true;
 
@@ -2266,7 +2264,7 @@ namespace customcntrol
         {
             try
             {
-                var volume1 = ((Bin)_pipeline).GetByName("vol");
+                var volume1 = _pipeline.GetByName("vol");
                 volume1["mute"] = true;
                 pic.Visible = false;
 
@@ -2989,7 +2987,7 @@ namespace customcntrol
         {
             try
             {
-                Process proc = Process.GetProcessById((procid));
+                Process proc = Process.GetProcessById(procid);
                 proc.Kill();
             }
             catch (Exception er) { }
@@ -3007,7 +3005,7 @@ namespace customcntrol
                 {
                     if (procid != 0)
                     {
-                        Process myProcess = Process.GetProcessById(Convert.ToInt32(procid));
+                        Process myProcess = Process.GetProcessById(procid);
                         myProcess.Dispose();
                     }
                 }

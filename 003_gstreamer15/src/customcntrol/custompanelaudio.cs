@@ -452,7 +452,6 @@ namespace customcntrol
        
         void OnBusSyncMessage(object o, SyncMessageArgs args)
         {
-            Bus bus = o as Bus;
             Gst.Message message = args.Message;
             // This runs synchronously on a streaming thread. The window handle has to be set here,
             // before the sink opens its own window.
@@ -463,8 +462,7 @@ namespace customcntrol
                 return;
             // The overlay element is looked up from the whole pipeline, not from the message
             // source, so the d3dvideosink is found whatever element posted the request.
-            msgsrc = _pipeline;
-            Element overlay = (msgsrc as Bin)?.GetByInterface(Gst.Video.VideoOverlayAdapter.GType);
+            Element overlay = _pipeline?.GetByInterface(Gst.Video.VideoOverlayAdapter.GType);
             if (overlay is null)
                 Console.WriteLine("Overlay is null");
 
@@ -653,10 +651,10 @@ namespace customcntrol
             x = this.Location.X;
             y = this.Location.Y;
             ledcount = audiometer.LEDCount;
-            Element src = ((Bin)_pipeline).GetByName("udp");
-            Element text = ((Bin)_pipeline).GetByName("txt");
-            Element demux = ((Bin)_pipeline).GetByName("demux");
-            Element vsrc = ((Bin)_pipeline).GetByName("vsrc");
+            Element src = _pipeline.GetByName("udp");
+            Element text = _pipeline.GetByName("txt");
+            Element demux = _pipeline.GetByName("demux");
+            Element vsrc = _pipeline.GetByName("vsrc");
             // program-number picks which program of a multi-program transport stream the demuxer
             // outputs.
             demux["program-number"] = prog;
@@ -712,12 +710,12 @@ namespace customcntrol
             x = this.Location.X;
             y = this.Location.Y;
             ledcount = audiometer.LEDCount;
-            Element src = ((Bin)_pipeline).GetByName("udp");
-            Element text = ((Bin)_pipeline).GetByName("txt");
-            Element demux = ((Bin)_pipeline).GetByName("demux");
+            Element src = _pipeline.GetByName("udp");
+            Element text = _pipeline.GetByName("txt");
+            Element demux = _pipeline.GetByName("demux");
             // This looks for an element named "decoder" for its pad events; those events drive the
             // isaudio/isvideo flags.
-            Element decoder = ((Bin)_pipeline).GetByName("decoder");
+            Element decoder = _pipeline.GetByName("decoder");
             src["location"] = address;
             text["text"] = chname.Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;");
             text["font-desc"] = mviewfontfamily + ", " + fontdis;
@@ -830,7 +828,7 @@ namespace customcntrol
         {
             try
             {
-                Element vol = ((Bin)this._pipeline).GetByName("vol");
+                Element vol = this._pipeline.GetByName("vol");
 
                 vol["mute"] = true;
                 pic.Visible = false;
@@ -890,7 +888,7 @@ namespace customcntrol
             {
                 gstreamer15.Form19 fr = this.Parent as gstreamer15.Form19;
                 fr.stopaudio();
-                Element vol = ((Bin)this._pipeline).GetByName("vol");
+                Element vol = this._pipeline.GetByName("vol");
                 vol["mute"] = false;
                
                 pic.Visible = true;
@@ -908,7 +906,7 @@ namespace customcntrol
         {
             try
             {
-                Element vol = ((Bin)this._pipeline).GetByName("vol");
+                Element vol = this._pipeline.GetByName("vol");
                 vol["mute"] = true;
                 pic.Visible = false;
             }
@@ -1576,7 +1574,7 @@ namespace customcntrol
                 {
                     if (procid != 0)
                     {
-                        System.Diagnostics.Process p = System.Diagnostics.Process.GetProcessById(Convert.ToInt32(procid));
+                        System.Diagnostics.Process p = System.Diagnostics.Process.GetProcessById(procid);
 
                         p.Dispose();
                     }
@@ -1607,7 +1605,7 @@ namespace customcntrol
                     oldlumatime = 0;
                     isblack = false;
                     isfreeze = false;
-                    Element videoanalyse = ((Bin)this._pipeline).GetByName("videoanalyse");
+                    Element videoanalyse = this._pipeline.GetByName("videoanalyse");
                     videoanalyse["message"] = false;
                 }
                 else
@@ -1618,7 +1616,7 @@ namespace customcntrol
                     oldlumatime = 0;
                     isblack = false;
                     isfreeze = false;
-                    Element videoanalyse = ((Bin)this._pipeline).GetByName("videoanalyse");
+                    Element videoanalyse = this._pipeline.GetByName("videoanalyse");
                     videoanalyse["message"] = true;
                 }
             }

@@ -494,7 +494,7 @@ namespace customcntrol
                         // analysis message to the next. lumaold is refreshed only in the else
                         // branch, so a long freeze keeps comparing against the last luma value
                         // that differed.
-                        if(lumaold==luma || (Math.Abs((decimal)(lumaold - luma))) < new decimal(0.00003))
+                        if(lumaold==luma || Math.Abs(lumaold - luma) < new decimal(0.00003))
                         {
                             Console.WriteLine(luma.ToString());
                             ulong timestamp = Convert.ToUInt64(s.GetValue("timestamp").Val.ToString().Trim());
@@ -584,7 +584,6 @@ namespace customcntrol
         /// </summary>
         private void OnBusSyncMessage(object o, SyncMessageArgs args)
         {
-            Bus bus = o as Bus;
             Gst.Message message = args.Message;
 
             if (!Gst.Video.Global.IsVideoOverlayPrepareWindowHandleMessage(message))
@@ -596,7 +595,7 @@ namespace customcntrol
 
             // The overlay is looked up by interface on the whole bin, so the sink element choice
             // can change without this code changing.
-            Element imagesink = (_pipeline as Gst.Bin)?.GetByInterface(Gst.Video.VideoOverlayAdapter.GType);
+            Element imagesink = _pipeline?.GetByInterface(Gst.Video.VideoOverlayAdapter.GType);
             if (imagesink == null)
                 Console.WriteLine("Overlay is null");
             Gst.Video.VideoOverlayAdapter overlay = new Gst.Video.VideoOverlayAdapter(imagesink.Handle);
@@ -1073,8 +1072,8 @@ namespace customcntrol
             Element overlay = Gst.ElementFactory.Make("textoverlay", "txt");
             // Integer values follow the textoverlay alignment enums (see getvlighn and gethlighn).
             // The later assignments replace these defaults with the configured ones.
-            overlay["valignment"] = (int)2;
-            overlay["halignment"] = (int)0;
+            overlay["valignment"] = 2;
+            overlay["halignment"] = 0;
             overlay["font-desc"] = "Sans, 20";
             overlay["draw-outline"] = true;
             overlay["font-desc"] = mviewfontfamily + ", " + fontdis;
@@ -1085,8 +1084,8 @@ namespace customcntrol
             overlay["valignment"] = getvlighn(valign);
             overlay["halignment"] = gethlighn(halign);
             Element overlay1 = Gst.ElementFactory.Make("textoverlay", "txt1");
-            overlay1["valignment"] = (int)2;
-            overlay1["halignment"] = (int)2;
+            overlay1["valignment"] = 2;
+            overlay1["halignment"] = 2;
             overlay1["font-desc"] = "Sans, 20";
             overlay1["draw-outline"] = true;
 
@@ -1233,9 +1232,9 @@ namespace customcntrol
                 y = this.Location.Y;
                 ledcount = audiometer.LEDCount;
 
-                Gst.Element source = ((Gst.Bin)_pipeline).GetByName("udp");
-                Gst.Element overlay = ((Gst.Bin)_pipeline).GetByName("txt");
-                Gst.Element demux = ((Gst.Bin)_pipeline).GetByName("demux");
+                Gst.Element source = _pipeline.GetByName("udp");
+                Gst.Element overlay = _pipeline.GetByName("txt");
+                Gst.Element demux = _pipeline.GetByName("demux");
 
                 // tsdemux exposes pads only for this program, so a stream that carries several
                 // programs shows one of them.
@@ -1259,8 +1258,8 @@ namespace customcntrol
                 overlay["shading-value"] = (int)(mviewbgalpha * 25.5);
                 overlay["valignment"] = getvlighn(valign);
                 overlay["halignment"] = gethlighn(halign);
-                Gst.Element videoQueue = ((Gst.Bin)_pipeline).GetByName("video_queue");
-                Gst.Element audioQueue = ((Gst.Bin)_pipeline).GetByName("audio_queue");
+                Gst.Element videoQueue = _pipeline.GetByName("video_queue");
+                Gst.Element audioQueue = _pipeline.GetByName("audio_queue");
          
                 // tsdemux pads appear only after the PMT is parsed. The video and audio flags
                 // recorded here are checked in NoMorePadsEvent to detect programs with a missing
@@ -1359,7 +1358,7 @@ namespace customcntrol
                     }
                 };
 
-                StateChangeReturn ret = (_pipeline).SetState(State.Playing);
+                StateChangeReturn ret = _pipeline.SetState(State.Playing);
                 if (ret == StateChangeReturn.Failure)
                 {
                     Console.WriteLine("Unable to set the pipeline to the playing state");
@@ -1385,7 +1384,7 @@ namespace customcntrol
         {
             try
             {
-                Gst.Element vol = ((Gst.Bin)_pipeline).GetByName("vol");
+                Gst.Element vol = _pipeline.GetByName("vol");
                 vol["mute"] = true;
                 this.pic.Visible = false;
             }
@@ -1444,7 +1443,7 @@ namespace customcntrol
                 {
                     Form19 mvform = (this.Parent) as Form19;
                     mvform.stopaudio();
-                    Gst.Element vol = ((Gst.Bin)_pipeline).GetByName("vol");
+                    Gst.Element vol = _pipeline.GetByName("vol");
                     vol["mute"] = false;
                     this.pic.Visible = true;
 
@@ -1458,7 +1457,7 @@ namespace customcntrol
           
                 try
                 {
-                    Gst.Element vol = ((Gst.Bin)_pipeline).GetByName("vol");
+                    Gst.Element vol = _pipeline.GetByName("vol");
                     vol["mute"] = true;
                 pic.Visible = false;
                 }
@@ -2126,7 +2125,7 @@ DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath
             {
                 if (!isexit && procid != 0)
                 {
-                    Process pidproc = Process.GetProcessById(Convert.ToInt32(procid));
+                    Process pidproc = Process.GetProcessById(procid);
                     pidproc.Dispose();
                 }
             }
@@ -2154,7 +2153,7 @@ DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath
                     oldlumatime = 0;
                     isblack = false;
                     isfreeze = false;
-                    Gst.Element videoanalyse = ((Gst.Bin)_pipeline).GetByName("videoanalyse");
+                    Gst.Element videoanalyse = _pipeline.GetByName("videoanalyse");
                     videoanalyse["message"] = false;
                 }
                 else
@@ -2164,7 +2163,7 @@ DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath
                     oldlumatime = 0;
                     isblack = false;
                     isfreeze = false;
-                    Gst.Element videoanalyse = ((Gst.Bin)_pipeline).GetByName("videoanalyse");
+                    Gst.Element videoanalyse = _pipeline.GetByName("videoanalyse");
                     videoanalyse["message"] = true;
                 }
             }
