@@ -237,7 +237,6 @@ namespace customcntrol
         /// </summary>
         private bool OnBusMessage(object o, Gst.Message message)
         {
-            Element src = message.Src as Element;
             switch (message.Type)
             {
 

@@ -134,7 +134,6 @@ namespace customcntrol
         }
         private bool OnBusMessage(object o, Gst.Message message)
         {
-            var src = message.Src as Element;
             switch (message.Type)
             {
                 case MessageType.Eos:

@@ -152,8 +152,6 @@ namespace customcntrol
         /// </summary>
         private bool OnBusMessage(object o, Gst.Message message)
         {
-            Element sourceElement = message.Src as Element;
-
             Console.WriteLine(message.Type);
             switch (message.Type)
             {
