@@ -112,7 +112,7 @@ namespace customcntrol
         string trans = "";
         
         
-        ushort serviceId = 101; // Set this from your program number or let user select
+        ushort serviceId = 101;
         ushort pmtPid = 0xFFFF;
         bool patFound = false;
         bool pmtFound = false;
