@@ -1291,8 +1291,8 @@ namespace customcntrol
             txt["draw-outline"] = ismviewoutline;
             txt["outline-color"] = System.Drawing.ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
             txt["shaded-background"] = ismviewbg;
-            txt["valignment"] = getvlighn(valign);
-            txt["halignment"] = gethlighn(halign);
+            txt["valignment"] = getvalign(valign);
+            txt["halignment"] = gethalign(halign);
 
 
 
@@ -1633,8 +1633,8 @@ namespace customcntrol
             txt["draw-outline"] = ismviewoutline;
             txt["outline-color"] = System.Drawing.ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
             txt["shaded-background"] = ismviewbg;
-            txt["valignment"] = getvlighn(valign);
-            txt["halignment"] = gethlighn(halign);
+            txt["valignment"] = getvalign(valign);
+            txt["halignment"] = gethalign(halign);
 
             Element txt1 = ElementFactory.Make("textoverlay", "txt1");
             txt1["valignment"] = 2;
@@ -1911,8 +1911,8 @@ namespace customcntrol
                 // Converts the 0–10 setting to textoverlay's 0–255 shading: 10 * 25.5 = 255, 5
                 // gives 127.
                 t["shading-value"] = (int)(mviewbgalpha * 25.5);
-                t["valignment"] = getvlighn(valign);
-                t["halignment"] = gethlighn(halign);
+                t["valignment"] = getvalign(valign);
+                t["halignment"] = gethalign(halign);
 
 
 
@@ -3121,7 +3121,7 @@ namespace customcntrol
         /// Maps to GStreamer textoverlay valignment values: baseline 0, bottom 1, top 2, center 4.
         /// Unknown text falls back to top.
         /// </summary>
-        private int getvlighn(string v)
+        private int getvalign(string v)
         {
             int a = 2;
             switch (v)
@@ -3141,7 +3141,7 @@ namespace customcntrol
         /// Maps to textoverlay halignment values: left 0, center 1, right 2. Unknown text falls
         /// back to left.
         /// </summary>
-        private int gethlighn(string v)
+        private int gethalign(string v)
         {
             int a = 0;
             switch (v)

@@ -680,8 +680,8 @@ namespace customcntrol
             text["shaded-background"] = ismviewbg;
             // The setting runs 0..10 and the overlay wants 0..255: 5 gives 127 and 10 gives 255.
             text["shading-value"] = (int)(mviewbgalpha * 25.5);
-            text["valignment"] = getvlighn(valign);
-            text["halignment"] = gethlighn(halign);
+            text["valignment"] = getvalign(valign);
+            text["halignment"] = gethalign(halign);
             // A status reset of "0" (alarms armed) or "" (alarms off) is written only when the
             // Playing transition did not fail.
             var ret = _pipeline.SetState(Gst.State.Playing);
@@ -723,8 +723,8 @@ namespace customcntrol
             text["outline-color"] = ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
             text["shaded-background"] = ismviewbg;
             text["shading-value"] = (int)(mviewbgalpha * 25.5);
-            text["valignment"] = getvlighn(valign);
-            text["halignment"] = gethlighn(halign);
+            text["valignment"] = getvalign(valign);
+            text["halignment"] = gethalign(halign);
             decoder.PadAdded += (o, args) =>
             {
                 var newPadCaps = args.NewPad.QueryCaps();
@@ -1701,7 +1701,7 @@ namespace customcntrol
         /// These map names to the textoverlay valignment values: baseline 0, bottom 1, top 2,
         /// center 4. Unknown names fall back to top.
         /// </summary>
-        private int getvlighn(string v)
+        private int getvalign(string v)
         {
             int ret = 2;
             switch (v)
@@ -1728,7 +1728,7 @@ namespace customcntrol
         /// These map names to the textoverlay halignment values: left 0, center 1, right 2. Unknown
         /// names fall back to left.
         /// </summary>
-        private int gethlighn(string v)
+        private int gethalign(string v)
         {
             int ret = 0;
             switch (v)

@@ -835,8 +835,8 @@ namespace customcntrol
             overlay["draw-outline"] = ismviewoutline;
             overlay["outline-color"] = ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
             overlay["shaded-background"] = ismviewbg;
-            overlay["valignment"] = getvlighn(valign);
-            overlay["halignment"] = gethlighn(halign);
+            overlay["valignment"] = getvalign(valign);
+            overlay["halignment"] = gethalign(halign);
 
             Pipeline test_pipeline = new Pipeline("test-pipeline");
             if (src == null || videoQueue1 == null || vdec == null || vr == null || filterdef == null
@@ -1068,7 +1068,7 @@ namespace customcntrol
             Element resample = Gst.ElementFactory.Make("audioresample", "aesample");
             Element aout = Gst.ElementFactory.Make("autoaudiosink", "as");
             Element overlay = Gst.ElementFactory.Make("textoverlay", "txt");
-            // Integer values follow the textoverlay alignment enums (see getvlighn and gethlighn).
+            // Integer values follow the textoverlay alignment enums (see getvalign and gethalign).
             // The later assignments replace these defaults with the configured ones.
             overlay["valignment"] = 2;
             overlay["halignment"] = 0;
@@ -1079,8 +1079,8 @@ namespace customcntrol
             overlay["draw-outline"] = ismviewoutline;
             overlay["outline-color"] = ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
             overlay["shaded-background"] = ismviewbg;
-            overlay["valignment"] = getvlighn(valign);
-            overlay["halignment"] = gethlighn(halign);
+            overlay["valignment"] = getvalign(valign);
+            overlay["halignment"] = gethalign(halign);
             Element overlay1 = Gst.ElementFactory.Make("textoverlay", "txt1");
             overlay1["valignment"] = 2;
             overlay1["halignment"] = 2;
@@ -1254,8 +1254,8 @@ namespace customcntrol
                 // Maps the configured alpha to the 0..255 shading range: 5 becomes 127 and 10
                 // becomes 255. Values above 10 exceed that range.
                 overlay["shading-value"] = (int)(mviewbgalpha * 25.5);
-                overlay["valignment"] = getvlighn(valign);
-                overlay["halignment"] = gethlighn(halign);
+                overlay["valignment"] = getvalign(valign);
+                overlay["halignment"] = gethalign(halign);
                 Gst.Element videoQueue = _pipeline.GetByName("video_queue");
                 Gst.Element audioQueue = _pipeline.GetByName("audio_queue");
          
@@ -2232,7 +2232,7 @@ DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath
         /// Maps the configured text to textoverlay's valignment values: baseline 0, bottom 1, top
         /// 2, center 4. Unknown text falls back to top.
         /// </summary>
-        private int getvlighn(string v)
+        private int getvalign(string v)
         {
             int align = 2;
             switch (v)
@@ -2261,7 +2261,7 @@ DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss") + ", " + (idx + 1) + ", " + udppath
         /// Maps the configured text to textoverlay's halignment values: left 0, center 1, right 2.
         /// Unknown text falls back to left.
         /// </summary>
-        private int gethlighn(string v)
+        private int gethalign(string v)
         {
             int align = 0;
             switch (v)

@@ -888,8 +888,8 @@ namespace customcntrol
            
 
             txt["shaded-background"] = ismviewbg;
-            txt["valignment"] = getvlighn(valign);
-            txt["halignment"] = gethlighn(halign);
+            txt["valignment"] = getvalign(valign);
+            txt["halignment"] = gethalign(halign);
 
             var pipeline = new Pipeline("test-pipeline");
 
@@ -1153,8 +1153,8 @@ namespace customcntrol
 
 
             txt["shaded-background"] = ismviewbg;
-            txt["valignment"] = getvlighn(valign);
-            txt["halignment"] = gethlighn(halign);
+            txt["valignment"] = getvalign(valign);
+            txt["halignment"] = gethalign(halign);
 
             Element txt1 = ElementFactory.Make("textoverlay", "txt1");
             txt1["valignment"] = 2;
@@ -1328,8 +1328,8 @@ namespace customcntrol
                 // The alpha setting is on a 0–10 scale mapped to 0–255: 5 gives 127 and 10 gives
                 // 255.
                 txt["shading-value"] = (int)(mviewbgalpha * 25.5);
-                txt["valignment"] = getvlighn(valign);
-                txt["halignment"] = gethlighn(halign);
+                txt["valignment"] = getvalign(valign);
+                txt["halignment"] = gethalign(halign);
                 // Overlay properties are set before Playing so the first frame already has the
                 // right text.
                 var status = this._pipeline.SetState(State.Playing);
@@ -2233,7 +2233,7 @@ namespace customcntrol
         /// Maps config words to the textoverlay vertical alignment values. Anything unknown falls
         /// back to top, value 2.
         /// </summary>
-        private int getvlighn(string v)
+        private int getvalign(string v)
         {
             int i = 2;
             switch(v)
@@ -2260,7 +2260,7 @@ namespace customcntrol
         /// Maps config words to the textoverlay horizontal alignment values. Anything unknown falls
         /// back to left, value 0.
         /// </summary>
-        private int gethlighn(string v)
+        private int gethalign(string v)
         {
             int i = 0;
             switch (v)

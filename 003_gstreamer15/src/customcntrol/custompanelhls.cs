@@ -1198,8 +1198,8 @@ namespace customcntrol
             txt["shading-value"] = (int)(mviewbgalpha*25.5);
             // The vertical and horizontal names are turned into the numeric textoverlay alignment
             // values by the helpers at the end of the class.
-            txt["valignment"] = getvlighn(valign);
-            txt["halignment"] = gethlighn(halign);
+            txt["valignment"] = getvalign(valign);
+            txt["halignment"] = gethalign(halign);
 
             // These handlers only record which stream kinds decodebin exposed. Linking is done by
             // the launch line.
@@ -1331,8 +1331,8 @@ namespace customcntrol
             txt["outline-color"] = ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
             txt["shaded-background"] = ismviewbg;
             txt["shading-value"] = (int)(mviewbgalpha * 25.5);
-            txt["valignment"] = getvlighn(valign);
-            txt["halignment"] = gethlighn(halign);
+            txt["valignment"] = getvalign(valign);
+            txt["halignment"] = gethalign(halign);
 
             decoder.PadAdded += (o, args) =>
             {
@@ -2368,7 +2368,7 @@ namespace customcntrol
         /// Returns the numeric textoverlay vertical alignment for a setting name. Unknown names
         /// fall back to top (2).
         /// </summary>
-        private int getvlighn(string v)
+        private int getvalign(string v)
         {
             int res = 2;
             switch (v)
@@ -2394,7 +2394,7 @@ namespace customcntrol
         /// <summary>
         /// Returns the numeric horizontal alignment. Unknown names fall back to left (0).
         /// </summary>
-        private int gethlighn(string v)
+        private int gethalign(string v)
         {
             int res = 0;
             switch (v)

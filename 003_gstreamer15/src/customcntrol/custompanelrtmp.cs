@@ -933,8 +933,8 @@ namespace customcntrol
             txt["outline-color"] = System.Drawing.ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
             txt["shaded-background"] = ismviewbg;
             txt["shading-value"] = (int)(mviewbgalpha * 25.5);
-            txt["valignment"] = getvlighn(valign);
-            txt["halignment"] = gethlighn(halign);
+            txt["valignment"] = getvalign(valign);
+            txt["halignment"] = gethalign(halign);
             decoder.PadAdded += (o, args) =>
             {
                 Gst.Caps caps = args.NewPad.QueryCaps();
@@ -1059,8 +1059,8 @@ namespace customcntrol
             txt["outline-color"] = System.Drawing.ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
             txt["shaded-background"] = ismviewbg;
             txt["shading-value"] = (int)(mviewbgalpha * 25.5);
-            txt["valignment"] = getvlighn(valign);
-            txt["halignment"] = gethlighn(halign);
+            txt["valignment"] = getvalign(valign);
+            txt["halignment"] = gethalign(halign);
             Element video_queue = _pipeline.GetByName("video_queue");
             Element audio_queue = _pipeline.GetByName("audio_queue");
             decoder.PadAdded += (o, args) =>
@@ -1935,7 +1935,7 @@ namespace customcntrol
             }
             return status;
         }
-        private int getvlighn(string v)
+        private int getvalign(string v)
         {
             int val = 2;
             switch(v)
@@ -1953,7 +1953,7 @@ namespace customcntrol
             }
             return val;
         }
-        private int gethlighn(string v)
+        private int gethalign(string v)
         {
             int val = 0;
             switch (v)

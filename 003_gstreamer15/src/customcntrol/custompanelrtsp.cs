@@ -845,7 +845,7 @@ namespace customcntrol
       Element scaleFilter = Gst.ElementFactory.Make("capsfilter", "filtervs");
       scaleFilter["caps"] = scaleCaps;
       Element txt = Gst.ElementFactory.Make("textoverlay", "txt");
-      // The textoverlay enums match getvlighn and gethlighn: valignment 2 is top and halignment 0
+      // The textoverlay enums match getvalign and gethalign: valignment 2 is top and halignment 0
       // is left.
       txt["valignment"] = 2;
       txt["halignment"] = 0;
@@ -1085,8 +1085,8 @@ namespace customcntrol
       // mviewbgalpha runs 0..10, and shading-value runs 0..255. For example, 5 gives 127 and 10
       // gives 255.
       txt["shading-value"] = (int)(mviewbgalpha * 25.5);
-      txt["valignment"] = getvlighn(valign);
-      txt["halignment"] = gethlighn(halign);
+      txt["valignment"] = getvalign(valign);
+      txt["halignment"] = gethalign(halign);
       // These handlers only track whether audio and video pads appeared. Linking is done by the
       // launch string.
       decoder.PadAdded += (object o, PadAddedArgs args) =>
@@ -1296,8 +1296,8 @@ namespace customcntrol
       txt["outline-color"] = System.Drawing.ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
       txt["shaded-background"] = ismviewbg;
       txt["shading-value"] = (int)(mviewbgalpha * 25.5);
-      txt["valignment"] = getvlighn(valign);
-      txt["halignment"] = gethlighn(halign);
+      txt["valignment"] = getvalign(valign);
+      txt["halignment"] = gethalign(halign);
       Element queue1 = _pipeline.GetByName("video_queue");
       Element queue2 = _pipeline.GetByName("audio_queue");
       decoder.PadAdded += (object o, PadAddedArgs args) =>
@@ -2430,7 +2430,7 @@ namespace customcntrol
     /// Maps a name to the textoverlay valignment value: baseline 0, bottom 1, top 2, center 4.
     /// Unknown names fall back to top.
     /// </summary>
-    private int getvlighn(string v)
+    private int getvalign(string v)
     {
       int al = 2;
       switch (v)
@@ -2460,7 +2460,7 @@ namespace customcntrol
     /// Maps a name to the textoverlay halignment value: left 0, center 1, right 2. Unknown names
     /// fall back to left.
     /// </summary>
-    private int gethlighn(string v)
+    private int gethalign(string v)
     {
       int al = 0;
       switch (v)

@@ -1631,8 +1631,8 @@ namespace customcntrol
                 // mviewbgalpha on a 0–10 scale maps to 0–255 shading: 5 gives 127, and 10 gives
                 // 255.
                 text["shading-value"] = (int)(mviewbgalpha * 25.5);
-                text["valignment"] = getvlighn(valign);
-                text["halignment"] = gethlighn(halign);
+                text["valignment"] = getvalign(valign);
+                text["halignment"] = gethalign(halign);
                 decodebin.PadAdded += delegate (object o, PadAddedArgs args)
                 {
 
@@ -1798,8 +1798,8 @@ namespace customcntrol
                 text["outline-color"] = ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
                 text["shaded-background"] = ismviewbg;
                 text["shading-value"] = (int)(mviewbgalpha * 25.5);
-                text["valignment"] = getvlighn(valign);
-                text["halignment"] = gethlighn(halign);
+                text["valignment"] = getvalign(valign);
+                text["halignment"] = gethalign(halign);
                 decodebin.PadAdded += delegate (object o, PadAddedArgs args)
                 {
 
@@ -2594,7 +2594,7 @@ namespace customcntrol
             }
             return status;
         }
-        private int getvlighn(string v)
+        private int getvalign(string v)
         {
             // Values follow textoverlay's valignment enum as set here: top 2, center 4, bottom 1,
             // baseline 0. Unknown strings fall back to top.
@@ -2619,7 +2619,7 @@ namespace customcntrol
             }
             return align;
         }
-        private int gethlighn(string v)
+        private int gethalign(string v)
         {
             // textoverlay halignment as set here: left 0, center 1, right 2. Unknown strings fall
             // back to left.
