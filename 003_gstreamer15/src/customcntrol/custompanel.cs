@@ -87,12 +87,12 @@ namespace customcntrol
         decimal lumaold = 0;
         ulong oldlumatime = 0;
         ulong blacktime = 5;
-        ulong freezektime = 5;
+        ulong freezetime = 5;
         DateTime mailsendvid;
         DateTime lastcallvid;
         DateTime mailsendaud;
         DateTime lastcallaud;
-        ulong audioktime = 5;
+        ulong audiotime = 5;
         ulong pixeltime = 5;
         int idx = 0;
 
@@ -188,7 +188,7 @@ namespace customcntrol
             // Provisional frame counts assuming 25 fps, e.g. 5 s * 25 = 125 frames. PixelProbe
             // replaces them once the real frame rate is known. The pixel detector only runs on
             // every fifth frame, so its count is seconds * 5 rather than seconds * 25.
-            freezeDetector.DurationFrames = (int)freezektime*25;
+            freezeDetector.DurationFrames = (int)freezetime*25;
             blackDetector.DurationFrames = (int)blacktime*25;
             pixelDetector.DurationFrames = (int)pixeltime * 5;
         }
@@ -326,11 +326,11 @@ namespace customcntrol
                                             }
 
                                             // Uses integer division to whole seconds, so with
-                                            // audioktime 5 the alarm fires only once 6 s of
+                                            // audiotime 5 the alarm fires only once 6 s of
                                             // silence have passed. If timestamp were ever smaller than
                                             // oldaudiotime, the unsigned subtraction would wrap to
                                             // a huge value and fire at once.
-                                            if (((timestamp - oldaudiotime) / 1000000000) > audioktime)
+                                            if (((timestamp - oldaudiotime) / 1000000000) > audiotime)
                                             {
                                                 // isaudioloss latches the alarm so that the beep,
                                                 // log and mail happen once per silence, not on every
@@ -376,7 +376,7 @@ namespace customcntrol
 
                                             // Resetting oldaudiotime to 0 restarts the silence
                                             // timer, so a short burst of sound between two
-                                            // silences re-arms the full audioktime delay.
+                                            // silences re-arms the full audiotime delay.
                                             if (oldaudiotime != 0)
                                             {
                                                 oldaudiotime = 0;
@@ -416,7 +416,7 @@ namespace customcntrol
                                                 oldaudiotime = timestamp;
                                             }
 
-                                            if (((timestamp - oldaudiotime) / 1000000000) > audioktime)
+                                            if (((timestamp - oldaudiotime) / 1000000000) > audiotime)
                                             {
                                                 if (!isaudioloss)
                                                 {
@@ -793,7 +793,7 @@ namespace customcntrol
                         _videoHeight = vh;
 
                     _videoStride = _videoWidth;
-                    freezeDetector.DurationFrames = (int)(freezektime * _fps);
+                    freezeDetector.DurationFrames = (int)(freezetime * _fps);
                     blackDetector.DurationFrames = (int)(blacktime * _fps);
                     // The pixel detector is fed one frame in five, so its count is seconds * fps /
                     // 5, e.g. 5 s at 25 fps gives 25 processed frames.
@@ -2463,8 +2463,8 @@ namespace customcntrol
 
                     // The alarm durations are whole seconds.
                     blacktime = Convert.ToUInt32((ds.Tables[0].Rows[0][41].ToString()));
-                    freezektime = Convert.ToUInt32((ds.Tables[0].Rows[0][42].ToString()));
-                    audioktime = Convert.ToUInt32((ds.Tables[0].Rows[0][43].ToString()));
+                    freezetime = Convert.ToUInt32((ds.Tables[0].Rows[0][42].ToString()));
+                    audiotime = Convert.ToUInt32((ds.Tables[0].Rows[0][43].ToString()));
                     isdeinterlace = Convert.ToBoolean(ds.Tables[0].Rows[0][44].ToString());
                     pixeltime = Convert.ToUInt32((ds.Tables[0].Rows[0][45].ToString()));
                     isinfovisible = Convert.ToBoolean(ds.Tables[0].Rows[0][46].ToString());

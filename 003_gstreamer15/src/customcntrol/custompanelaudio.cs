@@ -67,8 +67,8 @@ namespace customcntrol
         private decimal lumaold = 0;
         private ulong oldlumatime = 0;
         private ulong blacktime = 5;
-        private ulong freezektime = 5;
-        private ulong audioktime = 5;
+        private ulong freezetime = 5;
+        private ulong audiotime = 5;
         private string fontdis = "20";
         private int mviewbgalpha = 5;
         private bool ismviewbg = false;
@@ -209,11 +209,11 @@ namespace customcntrol
 
                                         }
                                         // The level timestamp is in nanoseconds. Integer division
-                                        // by 10^9 gives whole seconds, so with audioktime = 5 the
+                                        // by 10^9 gives whole seconds, so with audiotime = 5 the
                                         // alarm fires only once 6 full seconds of silence have
                                         // passed. isaudioloss keeps it to one alarm per silent
                                         // run.
-                                        if ((time - oldaudiotime) / 1000000000 > audioktime && isaudioloss == false)
+                                        if ((time - oldaudiotime) / 1000000000 > audiotime && isaudioloss == false)
                                         {
                                             isaudioloss = true;
                                             cl = Color.Red;
@@ -323,9 +323,9 @@ namespace customcntrol
 
                                         }
                                         // This is the same silence rule as the stereo branch: more
-                                        // than audioktime whole seconds below -40 dBFS raises one
+                                        // than audiotime whole seconds below -40 dBFS raises one
                                         // alarm per run.
-                                        if ((time - oldaudiotime) / 1000000000 > audioktime && isaudioloss == false)
+                                        if ((time - oldaudiotime) / 1000000000 > audiotime && isaudioloss == false)
                                         {
                                             isaudioloss = true;
                                             cl = Color.Red;
@@ -1111,8 +1111,8 @@ namespace customcntrol
                     valign = ds.Tables[0].Rows[0][40].ToString();
                     // These three thresholds are in whole seconds.
                     blacktime = Convert.ToUInt32(ds.Tables[0].Rows[0][41].ToString());
-                    freezektime = Convert.ToUInt32(ds.Tables[0].Rows[0][42].ToString());
-                    audioktime = Convert.ToUInt32(ds.Tables[0].Rows[0][43].ToString());
+                    freezetime = Convert.ToUInt32(ds.Tables[0].Rows[0][42].ToString());
+                    audiotime = Convert.ToUInt32(ds.Tables[0].Rows[0][43].ToString());
                     isdeinterlace = Convert.ToBoolean(ds.Tables[0].Rows[0][44].ToString());
                     
                 }

@@ -70,8 +70,8 @@ namespace customcntrol
         private decimal lumaold = 0;
         private ulong oldlumatime = 0;
         private ulong blacktime = 5;
-        private ulong freezektime = 5;
-        private ulong audioktime = 5;
+        private ulong freezetime = 5;
+        private ulong audiotime = 5;
         private string fontdis = "20";
         private int mviewbgalpha = 5;
         private bool ismviewbg = false;
@@ -226,11 +226,11 @@ namespace customcntrol
                                             oldaudiotime = timestamp;
                                         }
                                         // Integer division truncates to whole seconds, so with
-                                        // audioktime = 5 the alarm fires only once 6 whole seconds
+                                        // audiotime = 5 the alarm fires only once 6 whole seconds
                                         // of silence have passed (for example, 6 000 000 000 ns
                                         // gives 6 > 5). The isaudioloss latch makes the beep, log,
                                         // mail and status write happen once per silent run.
-                                        if ((timestamp - oldaudiotime) / 1000000000 > audioktime)
+                                        if ((timestamp - oldaudiotime) / 1000000000 > audiotime)
 
                                             if (!isaudioloss)
                                             {
@@ -273,7 +273,7 @@ namespace customcntrol
 
                                         }
                                         // Leaving silence resets the run start and the latch, so
-                                        // the next silence has to last the full audioktime again
+                                        // the next silence has to last the full audiotime again
                                         // before it alarms.
                                         if (oldaudiotime != 0)
                                         {
@@ -308,7 +308,7 @@ namespace customcntrol
                                         {
                                             oldaudiotime = timestamp;
                                         }
-                                        if ((timestamp - oldaudiotime) / 1000000000 > audioktime)
+                                        if ((timestamp - oldaudiotime) / 1000000000 > audiotime)
 
                                             if (!isaudioloss)
                                             {
@@ -501,10 +501,10 @@ namespace customcntrol
                             {
                                 oldlumatime = timestamp;
                             }
-                            // As with black, more than freezektime whole seconds of unchanged luma
-                            // are needed before the alarm fires. For example, with freezektime =
+                            // As with black, more than freezetime whole seconds of unchanged luma
+                            // are needed before the alarm fires. For example, with freezetime =
                             // 5, 6 s of identical frames trigger it.
-                            if ((timestamp - oldlumatime) / 1000000000 > freezektime)
+                            if ((timestamp - oldlumatime) / 1000000000 > freezetime)
 
                                 if (!isfreeze)
                                 {
@@ -1656,8 +1656,8 @@ namespace customcntrol
                     // Thresholds are in whole seconds and are compared against nanosecond deltas
                     // divided by 1e9 in OnBusMessage.
                     blacktime = Convert.ToUInt32(ds.Tables[0].Rows[0][41].ToString());
-                    freezektime= Convert.ToUInt32(ds.Tables[0].Rows[0][42].ToString());
-                    audioktime= Convert.ToUInt32(ds.Tables[0].Rows[0][43].ToString());
+                    freezetime= Convert.ToUInt32(ds.Tables[0].Rows[0][42].ToString());
+                    audiotime= Convert.ToUInt32(ds.Tables[0].Rows[0][43].ToString());
                     isdeinterlace = Convert.ToBoolean(ds.Tables[0].Rows[0][44].ToString());
                 }
             }

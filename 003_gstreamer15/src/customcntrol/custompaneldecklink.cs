@@ -92,8 +92,8 @@ namespace customcntrol
 
         /*load from config */
         ulong blacktime = 5; // seconds
-        ulong freezektime = 5; //seconds
-        ulong audioktime = 5;
+        ulong freezetime = 5; //seconds
+        ulong audiotime = 5;
         int idx=0;
         string fontdis = "20";
 
@@ -266,11 +266,11 @@ namespace customcntrol
                                         }
                                         System.Diagnostics.Debug.WriteLine((ct - oldaudiotime) / 1000000000);
                                         // With integer seconds and a strict ">", the alarm fires
-                                        // only once elapsed time reaches audioktime+1 whole
-                                        // seconds. With audioktime 5, 5.9 s is still 5 and does
+                                        // only once elapsed time reaches audiotime+1 whole
+                                        // seconds. With audiotime 5, 5.9 s is still 5 and does
                                         // not trigger; 6.0 s does. isaudioloss keeps it to one
                                         // alarm per silence.
-                                        if (((ct - oldaudiotime) / 1000000000) > audioktime && !isaudioloss)
+                                        if (((ct - oldaudiotime) / 1000000000) > audiotime && !isaudioloss)
                                         {
                                             isaudioloss = true;
                                             cl = System.Drawing.Color.Red;
@@ -351,8 +351,8 @@ namespace customcntrol
                                         }
                                         System.Diagnostics.Debug.WriteLine((((ct - oldaudiotime) / 1000000000)));
                                         // Same rule as the stereo path: silence must last at least
-                                        // audioktime+1 whole seconds before one alarm fires.
-                                        if (((ct - oldaudiotime) / 1000000000) > audioktime && !isaudioloss)
+                                        // audiotime+1 whole seconds before one alarm fires.
+                                        if (((ct - oldaudiotime) / 1000000000) > audiotime && !isaudioloss)
                                         {
                                             isaudioloss = true;
                                             cl = System.Drawing.Color.Red;
@@ -548,9 +548,9 @@ namespace customcntrol
                             {
                                 oldlumatime = ct;
                             }
-                            // With freezektime 5, the freeze alarm needs at least 6 whole seconds
+                            // With freezetime 5, the freeze alarm needs at least 6 whole seconds
                             // of unchanged luma.
-                            if (((ct - oldlumatime) / 1000000000) > freezektime && !isfreeze)
+                            if (((ct - oldlumatime) / 1000000000) > freezetime && !isfreeze)
                             {
                                 isfreeze = true;
 
@@ -1678,8 +1678,8 @@ namespace customcntrol
                     // The thresholds are whole seconds and compared against elapsed whole seconds
                     // in OnBusMessage.
                     blacktime = Convert.ToUInt32(ds.Tables[0].Rows[0][41].ToString());
-                    freezektime = Convert.ToUInt32(ds.Tables[0].Rows[0][42].ToString());
-                    audioktime = Convert.ToUInt32(ds.Tables[0].Rows[0][43].ToString());
+                    freezetime = Convert.ToUInt32(ds.Tables[0].Rows[0][42].ToString());
+                    audiotime = Convert.ToUInt32(ds.Tables[0].Rows[0][43].ToString());
                     isdeinterlace= Convert.ToBoolean(ds.Tables[0].Rows[0][44].ToString());
                 }
 

@@ -74,8 +74,8 @@ namespace customcntrol
         private ulong oldlumatime = 0;
         int blackcnt = 0;
         private ulong blacktime = 5;
-        private ulong freezektime = 5;
-        private ulong audioktime = 5;
+        private ulong freezetime = 5;
+        private ulong audiotime = 5;
         public bool isalarm = false;
         private System.ComponentModel.IContainer components = null;
         PictureBox pic;
@@ -232,10 +232,10 @@ namespace customcntrol
 
                                         // Timestamps are in nanoseconds. Integer division by 1e9
                                         // gives whole seconds, and the test is strict. So with
-                                        // audioktime = 5, a 5.9 s silence gives 5 and does not
+                                        // audiotime = 5, a 5.9 s silence gives 5 and does not
                                         // alarm, while 6.0 s gives 6 and does. isaudioloss makes
                                         // the alarm fire only once per silent stretch.
-                                        if ((((timestamp - oldaudiotime) / 1000000000)) > audioktime && !isaudioloss)
+                                        if ((((timestamp - oldaudiotime) / 1000000000)) > audiotime && !isaudioloss)
                                         {
                                             isaudioloss = true;
                                             cl = Color.Red;
@@ -308,7 +308,7 @@ namespace customcntrol
                                             oldaudiotime = timestamp;
                                         }
 
-                                        if ((((timestamp - oldaudiotime) / 1000000000)) > audioktime && !isaudioloss)
+                                        if ((((timestamp - oldaudiotime) / 1000000000)) > audiotime && !isaudioloss)
                                         {
 
                                             isaudioloss = true;
@@ -519,10 +519,10 @@ namespace customcntrol
                                 oldlumatime = timestamp;
                             }
 
-                            // Freeze needs more than freezektime whole seconds of near-constant
+                            // Freeze needs more than freezetime whole seconds of near-constant
                             // luma. isfreeze keeps it to a single alarm until the picture changes
                             // again.
-                            if ((((timestamp - oldlumatime) / 1000000000)) > freezektime && !isfreeze)
+                            if ((((timestamp - oldlumatime) / 1000000000)) > freezetime && !isfreeze)
                             {
                                 isfreeze = true;
                                 Thread beep = new Thread(PlayBeep);
@@ -1687,8 +1687,8 @@ namespace customcntrol
                     halign = dset.Tables[0].Rows[0][39].ToString();
                     valign = dset.Tables[0].Rows[0][40].ToString();
                     blacktime = Convert.ToUInt32(dset.Tables[0].Rows[0][41].ToString());
-                    freezektime = Convert.ToUInt32(dset.Tables[0].Rows[0][42].ToString());
-                    audioktime = Convert.ToUInt32(dset.Tables[0].Rows[0][43].ToString());
+                    freezetime = Convert.ToUInt32(dset.Tables[0].Rows[0][42].ToString());
+                    audiotime = Convert.ToUInt32(dset.Tables[0].Rows[0][43].ToString());
                     isdeinterlace = Convert.ToBoolean(dset.Tables[0].Rows[0][44].ToString());
                 }
             }

@@ -85,8 +85,8 @@ namespace customcntrol
         private decimal lumaold = 0;
         private ulong oldlumatime = 0;
         private ulong blacktime = 5;
-        private ulong freezektime = 5;
-        private ulong audioktime = 5;
+        private ulong freezetime = 5;
+        private ulong audiotime = 5;
         private string fontdis="20";
         private int mviewbgalpha = 5;
         private bool ismviewbg = false;
@@ -205,7 +205,7 @@ namespace customcntrol
                                         {
                                             oldaudiotime = tm1;
                                         }
-                                        if ((tm1 - oldaudiotime) / 1000000000 > audioktime && !isaudioloss)
+                                        if ((tm1 - oldaudiotime) / 1000000000 > audiotime && !isaudioloss)
                                         {
                                             isaudioloss = true;
                                             cl = Color.Red;
@@ -266,7 +266,7 @@ namespace customcntrol
                                         {
                                             oldaudiotime = tm1;
                                         }
-                                        if ((tm1 - oldaudiotime) / 1000000000 > audioktime && !isaudioloss)
+                                        if ((tm1 - oldaudiotime) / 1000000000 > audiotime && !isaudioloss)
                                         {
                                             isaudioloss = true;
                                             cl = Color.Red;
@@ -435,7 +435,7 @@ namespace customcntrol
                             {
                                 oldlumatime = tm1;
                             }
-                            if ((tm1 - oldlumatime) / 1000000000 > freezektime)
+                            if ((tm1 - oldlumatime) / 1000000000 > freezetime)
                             {
                                 if (!isfreeze)
                                 {
@@ -1391,8 +1391,8 @@ namespace customcntrol
                       halign = ds.Tables[0].Rows[0][39].ToString();
                       valign = ds.Tables[0].Rows[0][40].ToString();
                       blacktime = Convert.ToUInt32(ds.Tables[0].Rows[0][41].ToString());
-                      freezektime = Convert.ToUInt32(ds.Tables[0].Rows[0][42].ToString());
-                      audioktime = Convert.ToUInt32(ds.Tables[0].Rows[0][43].ToString());
+                      freezetime = Convert.ToUInt32(ds.Tables[0].Rows[0][42].ToString());
+                      audiotime = Convert.ToUInt32(ds.Tables[0].Rows[0][43].ToString());
                       isdeinterlace = Convert.ToBoolean(ds.Tables[0].Rows[0][44].ToString());
                 }
             }

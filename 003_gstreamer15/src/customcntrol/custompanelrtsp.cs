@@ -72,8 +72,8 @@ namespace customcntrol
     private decimal lumaold = 0;
     private ulong oldlumatime = 0;
     private ulong blacktime = 5;
-    private ulong freezektime = 5;
-    private ulong audioktime = 5;
+    private ulong freezetime = 5;
+    private ulong audiotime = 5;
     private string mviewfontfamily;
     private string mviewfontcolor;
     private string mviewoutlinecolor;
@@ -255,10 +255,10 @@ namespace customcntrol
                       // it.
                       ulong timestamp = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
                       if (oldaudiotime == 0) { oldaudiotime = timestamp; }
-                      // Integer division by 1e9 gives whole seconds, so with audioktime = 5 the
+                      // Integer division by 1e9 gives whole seconds, so with audiotime = 5 the
                       // alarm fires once 6 full seconds of silence have passed. isaudioloss makes
                       // the alarm fire once per silent spell.
-                      if ((timestamp - oldaudiotime) / 1000000000 > audioktime && !isaudioloss)
+                      if ((timestamp - oldaudiotime) / 1000000000 > audiotime && !isaudioloss)
                       {
                         isaudioloss = true;
                         cl = Color.Red;
@@ -328,7 +328,7 @@ namespace customcntrol
                     {
                       ulong timestamp = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
                       if (oldaudiotime == 0) { oldaudiotime = timestamp; }
-                      if ((timestamp - oldaudiotime) / 1000000000 > audioktime && !isaudioloss)
+                      if ((timestamp - oldaudiotime) / 1000000000 > audiotime && !isaudioloss)
                       {
                         isaudioloss = true;
                         cl = Color.Red;
@@ -513,9 +513,9 @@ namespace customcntrol
             {
               ulong timestamp = Convert.ToUInt64(structure.GetValue("timestamp").Val.ToString().Trim());
               if (oldlumatime == 0) { oldlumatime = timestamp; }
-              // freezektime follows the same rule as the other detectors: more than that many
+              // freezetime follows the same rule as the other detectors: more than that many
               // whole seconds since the first unchanged frame.
-              if ((timestamp - oldlumatime) / 1000000000 > freezektime && !isfreeze)
+              if ((timestamp - oldlumatime) / 1000000000 > freezetime && !isfreeze)
               {
                 isfreeze = true;
                 {
@@ -1773,8 +1773,8 @@ namespace customcntrol
           halign = ds.Tables[0].Rows[0][39].ToString();
           valign = ds.Tables[0].Rows[0][40].ToString();
           blacktime = Convert.ToUInt32(ds.Tables[0].Rows[0][41].ToString());
-          freezektime = Convert.ToUInt32(ds.Tables[0].Rows[0][42].ToString());
-          audioktime = Convert.ToUInt32(ds.Tables[0].Rows[0][43].ToString());
+          freezetime = Convert.ToUInt32(ds.Tables[0].Rows[0][42].ToString());
+          audiotime = Convert.ToUInt32(ds.Tables[0].Rows[0][43].ToString());
           isdeinterlace = Convert.ToBoolean(ds.Tables[0].Rows[0][44].ToString());
         }
       }

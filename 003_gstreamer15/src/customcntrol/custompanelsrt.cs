@@ -63,8 +63,8 @@ namespace customcntrol
         private decimal lumaold = 0;
         private ulong oldlumatime = 0;
         private ulong blacktime = 5;
-        private ulong freezektime = 5;
-        private ulong audioktime = 5;
+        private ulong freezetime = 5;
+        private ulong audiotime = 5;
         private string fontdis = "20";
         private int mviewbgalpha = 5;
         private bool ismviewbg = false;
@@ -238,7 +238,7 @@ namespace customcntrol
                                         // Unsigned subtraction: timestamp is expected to be at least
                                         // oldaudiotime, since both come from the same running
                                         // pipeline clock.
-                                        if ((timestamp - oldaudiotime) / 1000000000 > audioktime && !isaudioloss)
+                                        if ((timestamp - oldaudiotime) / 1000000000 > audiotime && !isaudioloss)
                                         {
                                             isaudioloss = true;
                                             cl = Color.Red;
@@ -311,7 +311,7 @@ namespace customcntrol
                                         {
                                             oldaudiotime = timestamp;
                                         }
-                                        if ((timestamp - oldaudiotime) / 1000000000 > audioktime && !isaudioloss)
+                                        if ((timestamp - oldaudiotime) / 1000000000 > audiotime && !isaudioloss)
                                         {
                                             isaudioloss = true;
                                             cl = Color.Red;
@@ -513,9 +513,9 @@ namespace customcntrol
                             {
                                 oldlumatime = timestamp;
                             }
-                            // Same whole-second rule as black: with freezektime 5, "Freeze Start"
+                            // Same whole-second rule as black: with freezetime 5, "Freeze Start"
                             // needs at least 6 s of unchanged luma.
-                            if ((timestamp - oldlumatime) / 1000000000 > freezektime && !isfreeze)
+                            if ((timestamp - oldlumatime) / 1000000000 > freezetime && !isfreeze)
                             {
                                 isfreeze = true;
                                 Thread t = new Thread(PlayBeep);
@@ -2307,8 +2307,8 @@ namespace customcntrol
                     // Seconds before black, freeze and silence alarms. Each is compared against
                     // whole elapsed seconds using a strict "greater than".
                     blacktime = Convert.ToUInt32(ds.Tables[0].Rows[0][42 - 1].ToString());
-                    freezektime = Convert.ToUInt32(ds.Tables[0].Rows[0][43 - 1].ToString());
-                    audioktime = Convert.ToUInt32(ds.Tables[0].Rows[0][44 - 1].ToString());
+                    freezetime = Convert.ToUInt32(ds.Tables[0].Rows[0][43 - 1].ToString());
+                    audiotime = Convert.ToUInt32(ds.Tables[0].Rows[0][44 - 1].ToString());
                     isdeinterlace = Convert.ToBoolean(ds.Tables[0].Rows[0][45 - 1].ToString());
                 }
             }
