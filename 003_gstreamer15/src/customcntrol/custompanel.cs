@@ -99,7 +99,7 @@ namespace customcntrol
         string mviewfontfamily;
         string mviewfontcolor;
         string mviewoutlinecolor;
-        string fontdis = "20";
+        string fontsize = "20";
         int mviewbgalpha = 5;
         bool ismviewbg = false;
         bool ismviewoutline = false;
@@ -1284,7 +1284,7 @@ namespace customcntrol
             Element txt = ElementFactory.Make("textoverlay", "txt");
             // The font and colour values come from loadsetting. ColorTranslator.FromHtml throws on
             // a null or invalid colour string, which would abort the build here.
-            txt["font-desc"] = mviewfontfamily + ", " + fontdis;
+            txt["font-desc"] = mviewfontfamily + ", " + fontsize;
 
 
             txt["color"] = System.Drawing.ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
@@ -1626,7 +1626,7 @@ namespace customcntrol
             txt["draw-outline"] = true;
 
 
-            txt["font-desc"] = mviewfontfamily + ", " + fontdis;
+            txt["font-desc"] = mviewfontfamily + ", " + fontsize;
 
 
             txt["color"] = System.Drawing.ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
@@ -1901,7 +1901,7 @@ namespace customcntrol
     .Replace("<", "&lt;");
 
 
-                t["font-desc"] = mviewfontfamily + ", " + fontdis;
+                t["font-desc"] = mviewfontfamily + ", " + fontsize;
 
 
                 t["color"] = System.Drawing.ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
@@ -2451,7 +2451,7 @@ namespace customcntrol
                     islog = Convert.ToBoolean(ds.Tables[0].Rows[0][31].ToString());
                     isalarm = Convert.ToBoolean(ds.Tables[0].Rows[0][15].ToString());
 
-                    fontdis = ds.Tables[0].Rows[0][32].ToString();
+                    fontsize = ds.Tables[0].Rows[0][32].ToString();
                     mviewfontfamily = ds.Tables[0].Rows[0][33].ToString();
                     mviewfontcolor = ds.Tables[0].Rows[0][34].ToString();
                     mviewoutlinecolor = ds.Tables[0].Rows[0][35].ToString();

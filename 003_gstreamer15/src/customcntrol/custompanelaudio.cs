@@ -69,7 +69,7 @@ namespace customcntrol
         private ulong blacktime = 5;
         private ulong freezetime = 5;
         private ulong audiotime = 5;
-        private string fontdis = "20";
+        private string fontsize = "20";
         private int mviewbgalpha = 5;
         private bool ismviewbg = false;
         private bool ismviewoutline = false;
@@ -671,7 +671,7 @@ namespace customcntrol
             // The caption is parsed as Pango markup. "&" is escaped first so the entities added by
             // the later replacements are not escaped again.
             text["text"] = chname.Replace("&", "&amp;") .Replace("'", "&apos;").Replace("\"", "&quot;") .Replace(">", "&gt;").Replace("<", "&lt;");
-            text["font-desc"] = mviewfontfamily+", "+fontdis;
+            text["font-desc"] = mviewfontfamily+", "+fontsize;
             // ColorTranslator.FromHtml needs a color string; if settings never loaded, these
             // fields are null.
             text["color"] = ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
@@ -717,7 +717,7 @@ namespace customcntrol
             Element decoder = _pipeline.GetByName("decoder");
             src["location"] = address;
             text["text"] = chname.Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;");
-            text["font-desc"] = mviewfontfamily + ", " + fontdis;
+            text["font-desc"] = mviewfontfamily + ", " + fontsize;
             text["color"] = ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
             text["draw-outline"] = ismviewoutline;
             text["outline-color"] = ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
@@ -1100,7 +1100,7 @@ namespace customcntrol
                     repeat_mail = Convert.ToInt32(ds.Tables[0].Rows[0][18].ToString());
                     islog = Convert.ToBoolean(ds.Tables[0].Rows[0][31].ToString());
                     isalarm =Convert.ToBoolean(ds.Tables[0].Rows[0][15].ToString());
-                    fontdis = ds.Tables[0].Rows[0][32].ToString();
+                    fontsize = ds.Tables[0].Rows[0][32].ToString();
                     mviewfontfamily = ds.Tables[0].Rows[0][33].ToString();
                     mviewfontcolor = ds.Tables[0].Rows[0][34].ToString();
                     mviewoutlinecolor = ds.Tables[0].Rows[0][35].ToString();

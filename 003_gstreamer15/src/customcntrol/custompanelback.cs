@@ -72,7 +72,7 @@ namespace customcntrol
         private ulong blacktime = 5;
         private ulong freezetime = 5;
         private ulong audiotime = 5;
-        private string fontdis = "20";
+        private string fontsize = "20";
         private int mviewbgalpha = 5;
         private bool ismviewbg = false;
         private PictureBox errorpic;
@@ -828,7 +828,7 @@ namespace customcntrol
             filterrgbvs["caps"] = filterrgb;
 
             Element overlay = ElementFactory.Make("textoverlay", "txt");
-            overlay["font-desc"] = mviewfontfamily + ", " + fontdis;
+            overlay["font-desc"] = mviewfontfamily + ", " + fontsize;
             // The textoverlay colour is a 32-bit ARGB value. ToArgb gives that layout from an HTML
             // colour string such as "#FFFFFF".
             overlay["color"] = ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
@@ -1074,7 +1074,7 @@ namespace customcntrol
             overlay["halignment"] = 0;
             overlay["font-desc"] = "Sans, 20";
             overlay["draw-outline"] = true;
-            overlay["font-desc"] = mviewfontfamily + ", " + fontdis;
+            overlay["font-desc"] = mviewfontfamily + ", " + fontsize;
             overlay["color"] = ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
             overlay["draw-outline"] = ismviewoutline;
             overlay["outline-color"] = ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
@@ -1246,7 +1246,7 @@ namespace customcntrol
                 // name are escaped. "&" is replaced first; doing it later would re-escape the
                 // entities produced by the other replacements.
                 overlay["text"] = chname.Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;");
-                overlay["font-desc"] = mviewfontfamily + ", " + fontdis;
+                overlay["font-desc"] = mviewfontfamily + ", " + fontsize;
                 overlay["color"] = ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
                 overlay["draw-outline"] = ismviewoutline;
                 overlay["outline-color"] = ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
@@ -1644,7 +1644,7 @@ namespace customcntrol
                     // Column 15 (isalarm) is read after column 31. The order of the reads has no
                     // effect, since each field is independent.
                     isalarm = Convert.ToBoolean(ds.Tables[0].Rows[0][15].ToString());
-                    fontdis = ds.Tables[0].Rows[0][32].ToString();
+                    fontsize = ds.Tables[0].Rows[0][32].ToString();
                     mviewfontfamily = ds.Tables[0].Rows[0][33].ToString();
                     mviewfontcolor = ds.Tables[0].Rows[0][34].ToString();
                     mviewoutlinecolor = ds.Tables[0].Rows[0][35].ToString();

@@ -95,7 +95,7 @@ namespace customcntrol
         ulong freezetime = 5; //seconds
         ulong audiotime = 5;
         int idx=0;
-        string fontdis = "20";
+        string fontsize = "20";
 
         string mviewfontfamily;
         string mviewfontcolor;
@@ -879,7 +879,7 @@ namespace customcntrol
             Element csprgb = ElementFactory.Make("capsfilter", "filterrgb");
             csprgb["caps"] = rgbcsp;
             Element txt = ElementFactory.Make("textoverlay", "txt");
-            txt["font-desc"] = mviewfontfamily + ", " + fontdis;
+            txt["font-desc"] = mviewfontfamily + ", " + fontsize;
             // Colours are given as HTML strings in the config and converted to an ARGB integer for
             // the overlay.
             txt["color"] = System.Drawing.ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
@@ -1146,7 +1146,7 @@ namespace customcntrol
             txt["draw-outline"] = true;
             // These settings replace the fixed font and outline set just above, so the configured
             // values win.
-            txt["font-desc"] = mviewfontfamily + ", " + fontdis;
+            txt["font-desc"] = mviewfontfamily + ", " + fontsize;
             txt["color"] = System.Drawing.ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
             txt["draw-outline"] = ismviewoutline;
             txt["outline-color"] = System.Drawing.ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
@@ -1318,7 +1318,7 @@ namespace customcntrol
                 // is replaced first so the entities added afterwards are not escaped again.
                 txt["text"] = chname.Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;");
 
-                txt["font-desc"] = mviewfontfamily + ", " + fontdis;
+                txt["font-desc"] = mviewfontfamily + ", " + fontsize;
                 txt["color"] = System.Drawing.ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
                 txt["draw-outline"] = ismviewoutline;
                 txt["outline-color"] = System.Drawing.ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
@@ -1666,7 +1666,7 @@ namespace customcntrol
                     repeat_mail = Convert.ToInt32(ds.Tables[0].Rows[0][18].ToString());
                     islog = Convert.ToBoolean(ds.Tables[0].Rows[0][31].ToString());
                     isalarm = Convert.ToBoolean(ds.Tables[0].Rows[0][15].ToString());
-                    fontdis = ds.Tables[0].Rows[0][32].ToString();
+                    fontsize = ds.Tables[0].Rows[0][32].ToString();
                     mviewfontfamily = ds.Tables[0].Rows[0][33].ToString();
                     mviewfontcolor = ds.Tables[0].Rows[0][34].ToString();
                     mviewoutlinecolor = ds.Tables[0].Rows[0][35].ToString();

@@ -79,7 +79,7 @@ namespace customcntrol
         public bool isalarm = false;
         private System.ComponentModel.IContainer components = null;
         PictureBox pic;
-        private string fontdis = "20";
+        private string fontsize = "20";
         private int mviewbgalpha = 5;
         private bool ismviewbg = false;
         private bool ismviewoutline = false;
@@ -1188,7 +1188,7 @@ namespace customcntrol
             // textoverlay parses its text as Pango markup. "&" is escaped first, so that the
             // entities produced by the later replacements are not escaped twice.
             txt["text"] = (chname.Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;"));
-            txt["font-desc"] = mviewfontfamily + ", " + fontdis;
+            txt["font-desc"] = mviewfontfamily + ", " + fontsize;
             txt["color"] = ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
             txt["draw-outline"] = ismviewoutline;
             txt["outline-color"] = ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
@@ -1325,7 +1325,7 @@ namespace customcntrol
             var decoder = _pipeline.GetByName("decoder");
             udpsource["location"] = address;
             txt["text"] = (chname.Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;"));
-            txt["font-desc"] = mviewfontfamily + ", " + fontdis;
+            txt["font-desc"] = mviewfontfamily + ", " + fontsize;
             txt["color"] = ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
             txt["draw-outline"] = ismviewoutline;
             txt["outline-color"] = ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
@@ -1677,7 +1677,7 @@ namespace customcntrol
                     repeat_mail = Convert.ToInt32(dset.Tables[0].Rows[0][18].ToString());
                     islog = Convert.ToBoolean(dset.Tables[0].Rows[0][31].ToString());
                     isalarm = Convert.ToBoolean(dset.Tables[0].Rows[0][15].ToString());
-                    fontdis = dset.Tables[0].Rows[0][32].ToString();
+                    fontsize = dset.Tables[0].Rows[0][32].ToString();
                     mviewfontfamily = dset.Tables[0].Rows[0][33].ToString();
                     mviewfontcolor = dset.Tables[0].Rows[0][34].ToString();
                     mviewoutlinecolor = dset.Tables[0].Rows[0][35].ToString();

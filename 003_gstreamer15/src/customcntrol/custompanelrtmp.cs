@@ -87,7 +87,7 @@ namespace customcntrol
         private ulong blacktime = 5;
         private ulong freezetime = 5;
         private ulong audiotime = 5;
-        private string fontdis="20";
+        private string fontsize="20";
         private int mviewbgalpha = 5;
         private bool ismviewbg = false;
         private bool ismviewoutline = false;
@@ -927,7 +927,7 @@ namespace customcntrol
             udpsrc["location"] = address + " live=1";
             
             txt["text"] = chname.Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;");
-            txt["font-desc"] = mviewfontfamily + ", " + fontdis;
+            txt["font-desc"] = mviewfontfamily + ", " + fontsize;
             txt["color"] = System.Drawing.ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
             txt["draw-outline"] = ismviewoutline;
             txt["outline-color"] = System.Drawing.ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
@@ -1053,7 +1053,7 @@ namespace customcntrol
             Element decoder = _pipeline.GetByName("decoder");
             udpsrc["location"] = address + " live=1";
             txt["text"] = chname.Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;");
-            txt["font-desc"] = mviewfontfamily + ", " + fontdis;
+            txt["font-desc"] = mviewfontfamily + ", " + fontsize;
             txt["color"] = System.Drawing.ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
             txt["draw-outline"] = ismviewoutline;
             txt["outline-color"] = System.Drawing.ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
@@ -1381,7 +1381,7 @@ namespace customcntrol
                     repeat_mail = Convert.ToInt32(ds.Tables[0].Rows[0][18].ToString());
                     islog = Convert.ToBoolean(ds.Tables[0].Rows[0][31].ToString());
                     isalarm = Convert.ToBoolean(ds.Tables[0].Rows[0][15].ToString());
-                     fontdis = ds.Tables[0].Rows[0][32].ToString();
+                     fontsize = ds.Tables[0].Rows[0][32].ToString();
                      mviewfontfamily = ds.Tables[0].Rows[0][33].ToString();
                      mviewfontcolor = ds.Tables[0].Rows[0][34].ToString();
                      mviewoutlinecolor = ds.Tables[0].Rows[0][35].ToString();

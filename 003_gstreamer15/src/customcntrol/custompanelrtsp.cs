@@ -77,7 +77,7 @@ namespace customcntrol
     private string mviewfontfamily;
     private string mviewfontcolor;
     private string mviewoutlinecolor;
-    private string fontdis = "20";
+    private string fontsize = "20";
     private int mviewbgalpha = 5;
     private bool ismviewbg = false;
     private bool ismviewoutline = false;
@@ -1077,7 +1077,7 @@ namespace customcntrol
       // textoverlay parses its text as Pango markup, so markup characters in the channel name are
       // escaped. & is replaced first so that the other entities are not escaped twice.
       txt["text"] =chname.Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;");
-      txt["font-desc"] = mviewfontfamily + ", " + fontdis;
+      txt["font-desc"] = mviewfontfamily + ", " + fontsize;
       txt["color"] =System.Drawing.ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
       txt["draw-outline"] = ismviewoutline;
       txt["outline-color"] = System.Drawing.ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
@@ -1290,7 +1290,7 @@ namespace customcntrol
       src["location"] = address;
 
       txt["text"] = chname.Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;");
-      txt["font-desc"] = mviewfontfamily + ", " + fontdis;
+      txt["font-desc"] = mviewfontfamily + ", " + fontsize;
       txt["color"] = System.Drawing.ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
       txt["draw-outline"] = ismviewoutline;
       txt["outline-color"] = System.Drawing.ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
@@ -1762,7 +1762,7 @@ namespace customcntrol
           repeat_mail = Convert.ToInt32(ds.Tables[0].Rows[0][18].ToString());
           islog = Convert.ToBoolean(ds.Tables[0].Rows[0][31].ToString());
           isalarm = Convert.ToBoolean(ds.Tables[0].Rows[0][15].ToString());
-          fontdis = ds.Tables[0].Rows[0][32].ToString();
+          fontsize = ds.Tables[0].Rows[0][32].ToString();
 
           mviewfontfamily = ds.Tables[0].Rows[0][33].ToString();
           mviewfontcolor = ds.Tables[0].Rows[0][34].ToString();

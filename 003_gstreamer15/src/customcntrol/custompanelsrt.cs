@@ -65,7 +65,7 @@ namespace customcntrol
         private ulong blacktime = 5;
         private ulong freezetime = 5;
         private ulong audiotime = 5;
-        private string fontdis = "20";
+        private string fontsize = "20";
         private int mviewbgalpha = 5;
         private bool ismviewbg = false;
         private bool ismviewoutline = false;
@@ -1619,7 +1619,7 @@ namespace customcntrol
                 // escaped. The ampersand goes first so the other entities are not escaped twice.
                 text["text"] = chname.Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;");
 
-                text["font-desc"] = mviewfontfamily + ", " + fontdis;
+                text["font-desc"] = mviewfontfamily + ", " + fontsize;
                 // The colours are HTML strings from config, such as "#FFFFFF", turned into ARGB
                 // integers for textoverlay.
                 text["color"] = ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
@@ -1792,7 +1792,7 @@ namespace customcntrol
                 Source["uri"] = address + "?mode=caller";
                 text["text"] = chname.Replace("&", "&amp;").Replace("'", "&apos;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<", "&lt;");
 
-                text["font-desc"] = mviewfontfamily + ", " + fontdis;
+                text["font-desc"] = mviewfontfamily + ", " + fontsize;
                 text["color"] = ColorTranslator.FromHtml(mviewfontcolor).ToArgb();
                 text["draw-outline"] = ismviewoutline;
                 text["outline-color"] = ColorTranslator.FromHtml(mviewoutlinecolor).ToArgb();
@@ -2295,7 +2295,7 @@ namespace customcntrol
                     repeat_mail = Convert.ToInt32(ds.Tables[0].Rows[0][19 - 1].ToString());
                     islog = Convert.ToBoolean(ds.Tables[0].Rows[0][32 - 1].ToString());
                     isalarm = Convert.ToBoolean(ds.Tables[0].Rows[0][16 - 1].ToString());
-                    fontdis = ds.Tables[0].Rows[0][33 - 1].ToString();
+                    fontsize = ds.Tables[0].Rows[0][33 - 1].ToString();
                     mviewfontfamily = ds.Tables[0].Rows[0][34 - 1].ToString();
                     mviewfontcolor = ds.Tables[0].Rows[0][35 - 1].ToString();
                     mviewoutlinecolor = ds.Tables[0].Rows[0][36 - 1].ToString();
