@@ -697,7 +697,7 @@ namespace customcntrol
 
             this.MinimumSize = new Size(120, 100); 
             this.Size = new System.Drawing.Size(541, 356);
-            this.videoPanel.KeyDown += new KeyEventHandler(this.Form19_KeyDown);
+            this.videoPanel.KeyDown += new KeyEventHandler(this.videoPanel_KeyDown);
             this.ResumeLayout(false);
 
         }
@@ -2314,7 +2314,7 @@ namespace customcntrol
             form.StartPosition = FormStartPosition.Manual;
         }
 
-        private void Form19_KeyDown(object sender, KeyEventArgs e)
+        private void videoPanel_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Escape)
             {

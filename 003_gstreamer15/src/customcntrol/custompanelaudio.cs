@@ -577,7 +577,7 @@ namespace customcntrol
             this.Resize+=new System.EventHandler(this.Pan_Resize);
             this.MinimumSize = new Size(120, 100);
             this.Size = new System.Drawing.Size(541, 356);
-            this.videoPanel.KeyDown += new KeyEventHandler(this.Form19_KeyDown);
+            this.videoPanel.KeyDown += new KeyEventHandler(this.videoPanel_KeyDown);
             this.ResumeLayout(false);
         }
 
@@ -963,7 +963,7 @@ namespace customcntrol
         /// Escape only restores a tile that is in fullscreen. Key presses go to videoPanel, which
         /// gets focus on entering fullscreen.
         /// </summary>
-        private void Form19_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
+        private void videoPanel_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Escape)
             {

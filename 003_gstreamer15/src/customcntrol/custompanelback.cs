@@ -732,7 +732,7 @@ namespace customcntrol
 
             this.MinimumSize = new System.Drawing.Size(120, 100);
             this.Size = new System.Drawing.Size(541, 356);
-            videoPanel.KeyDown += new System.Windows.Forms.KeyEventHandler(this.Form19_KeyDown);
+            videoPanel.KeyDown += new System.Windows.Forms.KeyEventHandler(this.videoPanel_KeyDown);
 
 
             this.ResumeLayout(false);
@@ -1506,7 +1506,7 @@ namespace customcntrol
         /// Escape only leaves fullscreen. It reaches this handler only while videoPanel has focus,
         /// which fullscreen gives it.
         /// </summary>
-        private void Form19_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
+        private void videoPanel_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Escape)
             {

@@ -796,7 +796,7 @@ namespace customcntrol
             this.pic.BringToFront();
             this.MinimumSize = new System.Drawing.Size(120, 100);
             this.Size = new System.Drawing.Size(541, 356);
-            this.videoPanel.KeyDown += new System.Windows.Forms.KeyEventHandler(this.Form19_KeyDown);
+            this.videoPanel.KeyDown += new System.Windows.Forms.KeyEventHandler(this.videoPanel_KeyDown);
             this.ResumeLayout(false);
         }
 
@@ -1524,7 +1524,7 @@ namespace customcntrol
         /// <summary>
         /// Escape only leaves full screen; it never enters it.
         /// </summary>
-        private void Form19_KeyDown(object sender, KeyEventArgs e)
+        private void videoPanel_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Escape)
             {

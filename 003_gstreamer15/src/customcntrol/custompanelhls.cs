@@ -764,7 +764,7 @@ namespace customcntrol
            
             this.MinimumSize = new System.Drawing.Size(120, 100);
             this.Size = new System.Drawing.Size(541, 356);
-          videoPanel.KeyDown += new KeyEventHandler(Form19_KeyDown);
+          videoPanel.KeyDown += new KeyEventHandler(videoPanel_KeyDown);
             ResumeLayout(false);
 
         }
@@ -1548,7 +1548,7 @@ namespace customcntrol
             form.SetBounds(bounds.X, bounds.Y, bounds.Width, bounds.Height);
             form.StartPosition = FormStartPosition.Manual;
         }
-        private void Form19_KeyDown(object sender, KeyEventArgs e)
+        private void videoPanel_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Escape)
             {

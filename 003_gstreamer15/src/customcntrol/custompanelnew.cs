@@ -138,7 +138,7 @@ namespace customcntrol
             this.Controls.Add(this.videoPanel);
             this.MinimumSize = new System.Drawing.Size(120, 100);
             this.Size = new System.Drawing.Size(541, 356);
-            this.videoPanel.KeyDown += new System.Windows.Forms.KeyEventHandler(this.Form19_KeyDown);
+            this.videoPanel.KeyDown += new System.Windows.Forms.KeyEventHandler(this.videoPanel_KeyDown);
             this.ResumeLayout(false);
 
         }
@@ -276,7 +276,7 @@ namespace customcntrol
         /// Escape only leaves the full-size view and does nothing when the panel is already at its
         /// normal size.
         /// </summary>
-        private void Form19_KeyDown(object sender, KeyEventArgs e)
+        private void videoPanel_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Escape)
             {

@@ -304,7 +304,7 @@ GtkSharp.GstreamerSharp.ObjectManager.Initialize();
             this.MinimumSize = new System.Drawing.Size(120, 100);
             this.Size = new System.Drawing.Size(541, 356);
             
-            this.videoPanel.KeyDown += new System.Windows.Forms.KeyEventHandler(this.Form19_KeyDown);
+            this.videoPanel.KeyDown += new System.Windows.Forms.KeyEventHandler(this.videoPanel_KeyDown);
             this.ResumeLayout(false);
 
         }
@@ -716,7 +716,7 @@ GtkSharp.GstreamerSharp.ObjectManager.Initialize();
             }
             catch (Exception ex) { }
         }
-        private void Form19_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
+        private void videoPanel_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
 
             // Escape restores the docked geometry only when full size is active.

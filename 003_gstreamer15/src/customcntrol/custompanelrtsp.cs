@@ -759,7 +759,7 @@ namespace customcntrol
       pic.BringToFront();
       this.MinimumSize = new System.Drawing.Size(120, 100);
       this.Size = new System.Drawing.Size(541, 356);
-      videoPanel.KeyDown += Form19_KeyDown;
+      videoPanel.KeyDown += videoPanel_KeyDown;
       this.ResumeLayout(false);
 
     }
@@ -1606,7 +1606,7 @@ namespace customcntrol
     }
 
 
-    void Form19_KeyDown(object sender, KeyEventArgs e)
+    void videoPanel_KeyDown(object sender, KeyEventArgs e)
     {
       if (e.KeyCode == Keys.Escape)
       {

@@ -831,7 +831,7 @@ namespace customcntrol
             this.MinimumSize = new System.Drawing.Size(120, 100);
 
             this.Size = new System.Drawing.Size(541, 356);
-            videoPanel.KeyDown += new System.Windows.Forms.KeyEventHandler(this.Form19_KeyDown);
+            videoPanel.KeyDown += new System.Windows.Forms.KeyEventHandler(this.videoPanel_KeyDown);
             this.ResumeLayout(false);
         }
         // The menu of the last right click, disposed when the next one is built.
@@ -2078,7 +2078,7 @@ namespace customcntrol
             form.StartPosition = FormStartPosition.Manual;
         }
         //my ESC button for leaving fullscreen
-        private void Form19_KeyDown(object sender, KeyEventArgs e)
+        private void videoPanel_KeyDown(object sender, KeyEventArgs e)
         {
             // Escape leaves full screen and restores the geometry saved in startview.
             if (e.KeyCode == Keys.Escape)

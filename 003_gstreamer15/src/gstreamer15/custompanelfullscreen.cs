@@ -534,7 +534,7 @@ namespace gstreamer15
         private DateTime mailsendaud = new DateTime();
         private DateTime lastcallaud = new DateTime();
 
-        private void Form19_KeyDown(object sender, KeyEventArgs e)
+        private void videoPanel_KeyDown(object sender, KeyEventArgs e)
         {
             MessageBox.Show(e.KeyCode + "");
             if(e.KeyCode==Keys.Escape)
