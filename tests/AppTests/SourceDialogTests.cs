@@ -52,7 +52,7 @@ namespace AppTests
                 Field<ComboBox>(dialog, "ddl_src_type").SelectedItem = "LOG";
                 Field<ComboBox>(dialog, "ddl_fontfamily").Text = "DejaVu Sans Mono";
                 Field<Button>(dialog, "button1").PerformClick();
-                Assert.Equal("DejaVu Sans Mono", dialog.ResultText.iface);
+                Assert.Equal("DejaVu Sans Mono", dialog.ResultCell.iface);
             }
         }
     }

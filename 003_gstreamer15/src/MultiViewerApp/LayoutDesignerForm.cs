@@ -343,7 +343,7 @@ namespace MultiViewerApp
             CellConfig result;
             if (frm.ShowDialog() == DialogResult.OK)
             {
-                result = frm.ResultText;
+                result = frm.ResultCell;
             }
             else
                 return;
