@@ -34,7 +34,6 @@ namespace gstreamer15
                 DES.Key = hashMD5.ComputeHash(ASCIIEncoding.ASCII.GetBytes(strkey));
                 DES.Mode = CipherMode.ECB;
                 ICryptoTransform DESEncrypt = DES.CreateEncryptor();
-                ASCIIEncoding ByteConverter = new ASCIIEncoding();
 
                 byte[] buffer = Encoding.UTF8.GetBytes(myString);
 
