@@ -110,12 +110,6 @@ namespace gstreamer15.TSInfo
 
             for (int pos = offset; pos + TSConstants.TS_PACKET_SIZE <= end; pos += TSConstants.TS_PACKET_SIZE)
             {
-                if (buffer[pos] != TSConstants.SYNC_BYTE)
-                {
-                    _statistics.SyncByteErrors++;
-                    continue;
-                }
-
                 ProcessPacket(buffer, pos);
             }
 
