@@ -285,11 +285,19 @@ namespace MultiViewerApp
                 }
             }
             // What a removed cell covered outside the new area gets 1×1 cells again.
+            FillFreeCells();
+            resizeTarget = null;
+            BuildGrid();
+        }
+
+        /// <summary>
+        /// Every grid position that no cell's span covers gets a 1×1 cell.
+        /// </summary>
+        void FillFreeCells()
+        {
             for (int r = 0; r < layout.Rows; r++)
                 for (int c = 0; c < layout.Columns; c++)
                     if (!IsOccupied(r, c)) AddCell(r, c);
-            resizeTarget = null;
-            BuildGrid();
         }
 
         void AddCell(int r, int c)
@@ -489,9 +497,7 @@ namespace MultiViewerApp
             cell.RowSpan = rowSpan;
 
             // What a removed cell covered outside the merged area gets 1×1 cells again.
-            for (int row = 0; row < layout.Rows; row++)
-                for (int col = 0; col < layout.Columns; col++)
-                    if (!IsOccupied(row, col)) AddCell(row, col);
+            FillFreeCells();
 
             BuildGrid();
         }
