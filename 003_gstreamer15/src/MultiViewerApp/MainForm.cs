@@ -27,13 +27,11 @@ namespace MultiViewerApp
         private void btnDesign_Click(object sender, EventArgs e)
         {
             // ShowDialog blocks until the designer closes, so the list reloads only after any new
-            // layout has been saved; the layout selected before stays selected.
-            string selected = cmbLayouts.Text;
+            // layout has been saved.
             new LayoutDesignerForm()
                 .ShowDialog();
 
             LoadLayoutList();
-            cmbLayouts.SelectedItem = selected;
 
             LoadLayout();
         }
@@ -172,6 +170,8 @@ namespace MultiViewerApp
 
         void LoadLayoutList()
         {
+            // The layout selected before stays selected while it is still in the list.
+            string selected = cmbLayouts.Text;
             cmbLayouts.Items.Clear();
 
             var layouts =
@@ -181,6 +181,7 @@ namespace MultiViewerApp
                 var item
                 in layouts)
                 cmbLayouts.Items.Add(item);
+            cmbLayouts.SelectedItem = selected;
         }
 
         private void btnLoad_Click_1(object sender, EventArgs e)
@@ -190,11 +191,9 @@ namespace MultiViewerApp
 
         private void btnDesign_Click_1(object sender, EventArgs e)
         {
-            string selected = cmbLayouts.Text;
             new LayoutDesignerForm().ShowDialog();
 
             LoadLayoutList();
-            cmbLayouts.SelectedItem = selected;
 
             LoadLayout();
         }
